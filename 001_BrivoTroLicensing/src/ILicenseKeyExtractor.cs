@@ -1,0 +1,8 @@
+namespace BrivoTro.Licensing {
+    /// <summary>
+    /// Picks candidate key strings out of free text.
+    /// </summary>
+    public interface ILicenseKeyExtractor {
+        string[] ExtractCandidateLicenseKeys(string containingText);
+    }
+}

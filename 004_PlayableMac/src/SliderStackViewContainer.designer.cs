@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace Playable.Mac
+{
+    partial class SliderStackViewContainer
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

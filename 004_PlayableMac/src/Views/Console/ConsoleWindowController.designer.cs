@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace Playable.Mac.Views.Console
+{
+    partial class ConsoleWindowController
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

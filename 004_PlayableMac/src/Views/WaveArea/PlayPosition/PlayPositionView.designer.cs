@@ -1,0 +1,9 @@
+namespace Playable.Mac.Views.WaveArea.PlayPosition
+{
+	partial class PlayPositionView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using AppKit;
+using Foundation;
+using EventA = System.EventArgs;
+
+namespace Playable.Mac
+{
+    using Native;
+
+    using System;
+
+    // A delegate is a way for an NSWindow to communicate interesting
+    // events, for instance when the window is about to close.
+    public class WindowDelegate : NSWindowDelegate
+    {
+        public WindowDelegate() { }
+
+        public Func<bool> GetWindowShouldClose { get; set; }
+
+        public event EventHandler WindowWillClose;
+
+        public override bool WindowShouldClose(NSObject sender)
+        {
+            // With no callback set, the window may always close.
+            var result = GetWindowShouldClose?.Invoke() ?? true;
+            return result;
+        }
+
+        public override void WillClose(NSNotification notification)
+        {
+            WindowWillClose?.Invoke(this, EventA.Empty);
+        }
+
+        public event EventHandler WindowDidBecomeKey;
+
+        public override void DidBecomeKey(NSNotification notification)
+        {
+            WindowDidBecomeKey?.Invoke(this, EventA.Empty);
+        }
+
+        public event EventHandler WindowDidResignKey;
+
+        public override void DidResignKey(NSNotification notification)
+        {
+            WindowDidResignKey?.Invoke(this, EventA.Empty);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Playable.Application.Activation
+{
+    public interface IDeactivatable
+    {
+        /// <summary>
+        /// Counterpart to IActivatable.Activate.
+        /// </summary>
+        void Deactivate();
+    }
+}

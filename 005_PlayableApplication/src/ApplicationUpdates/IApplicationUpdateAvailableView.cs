@@ -1,0 +1,7 @@
+namespace Playable.Application.ApplicationUpdates
+{
+    public interface IApplicationUpdateAvailableView
+    {
+        void Show();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Playable.Application.ApplicationUpdates
+{
+    public interface IApplicationUpdateAvailableViewProvider
+    {
+        IApplicationUpdateAvailableView GetUpdateAvailableView(IApplicationUpdateAvailableViewModel viewModel);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Playable.Domain
+{
+    /// <summary>
+    /// Describes an audio file format only by its file extension.
+    /// </summary>
+    public class AudioFormat
+    {
+        public string FileTypeExtension { get; set; }
+    }
+}

@@ -870,7 +870,7 @@ namespace Playable.Application
             LoadProject(filePath);
             // The ProjectOpened message is sent only after a successful save prompt, and after the
             // project view model has been replaced.
-            _messageService.Send<string>("ProjectOpened", filePath);
+            _messageService.Send("ProjectOpened", ProjectViewModel.Project);
         }
 
         /// <summary>

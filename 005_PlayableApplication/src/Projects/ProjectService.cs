@@ -41,7 +41,7 @@ namespace Playable.Application.Projects
 
             // ProjectChanged is blocked while loading, since setting FilePath and paths would
             // otherwise report edits. The finally block turns it back on on every path.
-            MessageService.Instance.Suppress(Domain.Project.MessageIds.ProjectChanged);
+            MessageService.Instance.Suppress(MessageNames.ProjectChanged);
             try
             {
                 Project project;
@@ -68,7 +68,7 @@ namespace Playable.Application.Projects
             }
             finally
             {
-                MessageService.Instance.Allow(Domain.Project.MessageIds.ProjectChanged);
+                MessageService.Instance.Allow(MessageNames.ProjectChanged);
             }
         }
 
@@ -132,7 +132,7 @@ namespace Playable.Application.Projects
         {
             var projectDirectory = Path.GetDirectoryName(project.FilePath);
 
-            var audioItemsWithNotFoundRelativePaths = new List<Track>();
+            var audioItemsWithNotFoundRelativePaths = new List<Domain.Track>();
             foreach (var track in project.Tracks)
             {
                 if (track.RelativePath != null)
@@ -157,16 +157,16 @@ namespace Playable.Application.Projects
 
         private void NotifyProjectOpened(Project project)
         {
-            _messageService.Send(Domain.Project.MessageIds.ProjectOpened, project);
+            _messageService.Send(MessageNames.ProjectOpened, project);
         }
 
         private void NotifyProjectSaved(Project project)
         {
-            _messageService.Send(Domain.Project.MessageIds.ProjectSaved, project);
+            _messageService.Send(MessageNames.ProjectSaved, project);
         }
         public void NotifyProjectCreated(Project project)
         {
-            _messageService.Send(Domain.Project.MessageIds.ProjectOpened, project);
+            _messageService.Send(MessageNames.ProjectOpened, project);
         }
 
         public bool AskToSaveProject(string projectName)
@@ -179,7 +179,7 @@ namespace Playable.Application.Projects
             {
                 // Save is only requested through a message, so the method returns before the save
                 // has finished.
-                MessageService.Instance.Send(MessageIds.ProjectSave);
+                MessageService.Instance.Send(MessageNames.ProjectSave);
                 proceed = true;
             }
             if (response == UserDialogResponses.DontSave)
@@ -191,17 +191,17 @@ namespace Playable.Application.Projects
 
         public void NewProject()
         {
-            _messageService.Send(MessageIds.ProjectNew);
+            _messageService.Send(MessageNames.ProjectNew);
         }
 
         public void SaveCurrentProjectAs()
         {
-            _messageService.Send(MessageIds.ProjectSaveAs);
+            _messageService.Send(MessageNames.ProjectSaveAs);
         }
 
         public void SaveCurrentProject()
         {
-            _messageService.Send(MessageIds.ProjectSave);
+            _messageService.Send(MessageNames.ProjectSave);
         }
     }
 }

@@ -66,7 +66,7 @@ public class ProjectViewModel : IProjectViewModel, IActivatable, IDeactivatable
         _messageService.Unsubscribe<Project>(this, "ProjectOpened");
         _messageService.Unsubscribe(this, "ProjectChanged");
         _messageService.Unsubscribe<Project>(this, "ProjectSaved");
-        _messageService.Unsubscribe<string>(this, "AddFilesToProject");
+        _messageService.Unsubscribe<string[]>(this, "AddFilesToProject");
         _messageService.Unsubscribe<ITrackViewModel>(this, "ProjectItemDelete");
         InsertFilesInProjectMessage.Instance.Unsubscribe(this);
     }

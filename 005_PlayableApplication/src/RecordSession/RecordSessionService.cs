@@ -32,21 +32,21 @@ namespace Playable.Application.RecordSession
             // KeyNotFoundException for a state that was never added.
             _stateEntryActions = new Dictionary<string, Action>
             {
-                { States.Idle, HandleIdleStateEntry },
-                { States.ShowingIntro, HandleShowingIntroStateEntry },
-                { States.GettingFormat, HandleGettingFormatStateEntry },
-                { States.AwaitingCapture, HandleAwaitingCaptureStateEntry },
-                { States.Capturing, HandleCapturingStateEntry },
-                { States.Saving, HandleSavingStateEntry },
+                { RecordSessionStates.Idle, HandleIdleStateEntry },
+                { RecordSessionStates.ShowingIntro, HandleShowingIntroStateEntry },
+                { RecordSessionStates.GettingFormat, HandleGettingFormatStateEntry },
+                { RecordSessionStates.AwaitingCapture, HandleAwaitingCaptureStateEntry },
+                { RecordSessionStates.Capturing, HandleCapturingStateEntry },
+                { RecordSessionStates.Saving, HandleSavingStateEntry },
             };
             _stateExitActions = new Dictionary<string, Action>
             {
-                { States.Idle, HandleIdleStateExit },
-                { States.ShowingIntro, HandleShowingIntroStateExit },
-                { States.GettingFormat, HandleGettingFormatStateExit },
-                { States.AwaitingCapture, HandleAwaitingCaptureStateExit },
-                { States.Capturing, HandleCapturingStateExit },
-                { States.Saving, HandleSavingStateExit },
+                { RecordSessionStates.Idle, HandleIdleStateExit },
+                { RecordSessionStates.ShowingIntro, HandleShowingIntroStateExit },
+                { RecordSessionStates.GettingFormat, HandleGettingFormatStateExit },
+                { RecordSessionStates.AwaitingCapture, HandleAwaitingCaptureStateExit },
+                { RecordSessionStates.Capturing, HandleCapturingStateExit },
+                { RecordSessionStates.Saving, HandleSavingStateExit },
             };
         }
 

@@ -206,33 +206,33 @@ namespace Playable.Application.RecordSession
         {
             _stateMachine = new StateMachine();
 
-            _stateMachine.Add(new State(States.Idle)
-                .AddTransition(Events.Initiate, condition: x => TrackIsSelected && !SkipIntro, transitionedState: States.ShowingIntro)
-                .AddTransition(Events.Initiate, condition: x => TrackIsSelected && SkipIntro, transitionedState: States.GettingFormat));
+            _stateMachine.Add(new State(RecordSessionStates.Idle)
+                .AddTransition(Events.Initiate, condition: x => TrackIsSelected && !SkipIntro, destinationState: RecordSessionStates.ShowingIntro)
+                .AddTransition(Events.Initiate, condition: x => TrackIsSelected && SkipIntro, destinationState: RecordSessionStates.GettingFormat));
 
-            _stateMachine.Add(new State(States.ShowingIntro)
-                .AddTransition(Events.Continue, States.GettingFormat)
-                .AddTransition(Events.Cancel, States.Idle));
+            _stateMachine.Add(new State(RecordSessionStates.ShowingIntro)
+                .AddTransition(Events.Continue, RecordSessionStates.GettingFormat)
+                .AddTransition(Events.Cancel, RecordSessionStates.Idle));
 
-            _stateMachine.Add(new State(States.GettingFormat)
-                .AddTransition(Events.Continue, States.AwaitingCapture)
-                .AddTransition(Events.Cancel, States.Idle));
+            _stateMachine.Add(new State(RecordSessionStates.GettingFormat)
+                .AddTransition(Events.Continue, RecordSessionStates.AwaitingCapture)
+                .AddTransition(Events.Cancel, RecordSessionStates.Idle));
 
-            _stateMachine.Add(new State(States.AwaitingCapture)
-                .AddTransition(Events.PlayStarted, States.Capturing)
-                .AddTransition(Events.Cancel, States.Idle));
+            _stateMachine.Add(new State(RecordSessionStates.AwaitingCapture)
+                .AddTransition(Events.PlayStarted, RecordSessionStates.Capturing)
+                .AddTransition(Events.Cancel, RecordSessionStates.Idle));
 
-            _stateMachine.Add(new State(States.Capturing).AddEntryAction(CapturingStateEntry)
-                .AddTransition(Events.PlayStopped, States.Saving)
-                .AddTransition(Events.Cancel, CancelCaptureInstruction, States.Idle));
+            _stateMachine.Add(new State(RecordSessionStates.Capturing).AddEntryAction(CapturingStateEntry)
+                .AddTransition(Events.PlayStopped, RecordSessionStates.Saving)
+                .AddTransition(Events.Cancel, CancelCaptureInstruction, RecordSessionStates.Idle));
 
             // Saving leaves only through SavingDone, which the entry action sends itself once the
             // save ends.
-            _stateMachine.Add(new State(States.Saving).AddEntryAction(SavingStateEntry)
-                .AddTransition(Events.SavingDone, States.Idle));
+            _stateMachine.Add(new State(RecordSessionStates.Saving).AddEntryAction(SavingStateEntry)
+                .AddTransition(Events.SavingDone, RecordSessionStates.Idle));
 
             _stateMachine.StateChanged += StateMachineOnStateChanged;
-            _stateMachine.SetState(States.Idle);
+            _stateMachine.SetState(RecordSessionStates.Idle);
         }
 
         private void StateMachineOnStateChanged(object sender, EventArgs<string> e)

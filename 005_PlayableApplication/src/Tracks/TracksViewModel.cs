@@ -46,7 +46,7 @@ namespace Playable.Application.Tracks
         {
             _messageService.Subscribe(this, "TrackSelectPreviousTrack", SelectPreviousTrack);
             _messageService.Subscribe(this, "TrackSelectNextTrack", SelectNextTrack);
-            _messageService.Subscribe<Track>(this, "TrackSelectTrack", SelectTrack);
+            _messageService.Subscribe<Domain.Track>(this, "TrackSelectTrack", SelectTrack);
             _messageService.Subscribe<int>(this, "TrackTempoChanged", HandleTrackTempoChangedMessage);
             _messageService.Subscribe<decimal>(this, "TrackPitchChanged", HandleTrackPitchChangedMessage);
             _messageService.Subscribe(this, "TrackShowSelectedTrackInFinder", HandleTrackShowSelectedTrackInFinderMessage);
@@ -61,7 +61,7 @@ namespace Playable.Application.Tracks
         {
             _messageService.Unsubscribe(this, "TrackSelectPreviousTrack");
             _messageService.Unsubscribe(this, "TrackSelectNextTrack");
-            _messageService.Unsubscribe<Track>(this, "TrackSelectTrack");
+            _messageService.Unsubscribe<Domain.Track>(this, "TrackSelectTrack");
             _messageService.Unsubscribe<int>(this, "TrackTempoChanged");
             _messageService.Unsubscribe<decimal>(this, "TrackPitchChanged");
             _messageService.Unsubscribe(this, "TrackShowSelectedTrackInFinder");
@@ -162,7 +162,7 @@ namespace Playable.Application.Tracks
             SelectedTrackViewModel = trackViewModel;
         }
 
-        private void SelectTrack(Track track)
+        private void SelectTrack(Domain.Track track)
         {
             // Tracks are matched with ==, and a track not in the list clears the selection to
             // null.
@@ -179,7 +179,7 @@ namespace Playable.Application.Tracks
 
             // The message carries a whole percentage that is converted to a Tempo before being
             // applied.
-            Tempo tempo = Tempo.FromPercentage(tempoPercentage);
+            Domain.Tempo tempo = Domain.Tempo.FromPercentage(tempoPercentage);
             SelectedTrackViewModel.Tempo = tempo;
         }
 

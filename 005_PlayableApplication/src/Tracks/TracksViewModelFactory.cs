@@ -25,7 +25,7 @@ namespace Playable.Application.Tracks
             _platformFileService = platformFileService;
         }
 
-        public ITracksViewModel GetTracksViewModel(ObservableCollection<Track> tracks,
+        public ITracksViewModel GetTracksViewModel(ObservableCollection<Domain.Track> tracks,
                                                    IApplicationViewModel applicationViewModel)
         {
             // The view model collection is built from the domain tracks before the TracksViewModel

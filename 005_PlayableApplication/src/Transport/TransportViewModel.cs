@@ -124,6 +124,7 @@ namespace Playable.Application.Transport
             SubscribeToFocusingMessage("TransportTogglePlayPositionSelecting", HandleTransportStartOrStopSelectingMessage);
             SubscribeToFocusingMessage<TransportViewHitMessageArgs>(TransportViewHitMessage.Name, HandleTransportViewHitMessage);
             SubscribeToFocusingMessage<TransportViewDraggedMessageArgs>(TransportViewDraggedMessage.Name, HandleTransportViewDraggedMessage);
+            SubscribeToGuardedMessage<double>("TransportViewReleased", HandleTransportViewReleasedMessage);
             SubscribeToGuardedMessage<double>("TransportZoomInToTarget", HandleTransportZoomInToTarget);
             SubscribeToGuardedMessage<double>("TransportZoomOutFromTarget", HandleTransportZoomOutFromTarget);
             SubscribeToGuardedMessage("TransportZoomToAll", HandleTransportZoomToAll);
@@ -520,6 +521,14 @@ namespace Playable.Application.Transport
         {
             ViewDragged(args.DragPosition);
             _lastAction = TransportAction.ViewDragged;
+        }
+
+        /// <summary>
+        /// A release ends the hit and drag gesture, so a later drag extends nothing until a new hit.
+        /// </summary>
+        private void HandleTransportViewReleasedMessage(double releasePosition)
+        {
+            _lastHitTimePositionInTrack = null;
         }
 
         private void HandleTransportStartOrStopSelectingMessage()

@@ -353,6 +353,7 @@ namespace Playable.Mac
         {
             this.AddSeparator(FileMenu);
             this.AddMenu(FileMenu, applicationViewModel.RecordSessionCommand);
+            this.AddMenu(FileMenu, applicationViewModel.ExportCommand);
         }
 
         private void ConfigureTransportMenu(IApplicationViewModel applicationViewModel)

@@ -406,6 +406,11 @@ namespace Playable.Application
         public ApplicationCommand RecordSessionCommand { get; }
 
         /// <summary>
+        /// This command exports the loaded track.
+        /// </summary>
+        public ApplicationCommand ExportCommand { get; }
+
+        /// <summary>
         /// This command adds tracks to the project.
         /// </summary>
         public ApplicationCommand AddTracksCommand { get; }
@@ -1276,6 +1281,10 @@ namespace Playable.Application
                     new KeyGesture(Key.R, ModifierKeys.Shift | ModifierKeys.Command))
                 .WithHandler(HandleRecordSessionCommand)
                 .WithCondition(CanPlayCondition);
+            ExportCommand = new ApplicationCommand(this, "Export", "Export track", "Export the loaded track or its selection to a file",
+                    new KeyGesture(Key.E, ModifierKeys.Command))
+                .WithHandler(HandleExportCommandExecuted)
+                .WithCondition(TrackIsLoadedCondition);
             AddTracksCommand = new ApplicationCommand(this, "Add Tracks", "Add tracks", "Add one or more tracks to the project",
                     new KeyGesture(Key.T, ModifierKeys.Command))
                 .WithMessage("ProjectAddTracks");

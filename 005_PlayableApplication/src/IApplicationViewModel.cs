@@ -197,6 +197,7 @@ namespace Playable.Application
         ApplicationCommand NewProjectCommand { get; }
         ApplicationCommand OpenProjectCommand { get; }
         ApplicationCommand RecordSessionCommand { get; }
+        ApplicationCommand ExportCommand { get; }
         ApplicationCommand AddTracksCommand { get; }
         ApplicationCommand SelectRandomTrackCommand { get; }
         ApplicationCommand ShowSelectedTrackInFinderCommand { get; }

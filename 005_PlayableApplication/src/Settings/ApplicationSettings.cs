@@ -93,7 +93,12 @@ namespace Playable.Application.Settings
         public string ContactUrl => Url.Combine(BrivoTroWebsiteUrl, "contact");
         public string PlayableReleaseUrl => Url.Combine(PlayableUrl, "release");
         public string BrivoTroApiUrl => Url.Combine(BrivoTroWebsiteUrl, "api");
-        public string PlayableApiUrl => Url.Combine(BrivoTroApiUrl, ProjectFileNameExtension);
+        /// <summary>
+        /// The environment variable PLAYABLE_API_URL, where set, points the web API at another server,
+        /// such as the local stand-in in stubs/UpdateServer.
+        /// </summary>
+        public string PlayableApiUrl => Environment.GetEnvironmentVariable("PLAYABLE_API_URL") ??
+            Url.Combine(BrivoTroApiUrl, ProjectFileNameExtension);
         public string LatestVersionApiUrl => Url.Combine(PlayableApiUrl, "latest-version");
 
         public TimeSpan PreCloudFileDownloadInterval => TimeSpan.FromSeconds(1);

@@ -10,6 +10,7 @@ using Playable.Common.Timers;
 using Playable.Domain;
 using Playable.Domain.Export;
 using Playable.Services.Audio;
+using ITimer = Playable.Common.Timers.ITimer;
 
 namespace Playable.Application.Audio
 {

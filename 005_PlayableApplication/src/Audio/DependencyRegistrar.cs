@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Playable.Audio.Abstractions;
 using Playable.Common.DependencyInjection;
 
 namespace Playable.Application.Audio

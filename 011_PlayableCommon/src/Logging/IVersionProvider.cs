@@ -1,0 +1,11 @@
+using System;
+
+namespace Playable.Common.Logging
+{
+    public interface IVersionProvider
+    {
+        Version Version { get; }
+        string VersionString { get; }
+        string VersionAndBuildString { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Playable.Services.Audio
+{
+    public interface ILatencyProvider
+    {
+        /// <summary>
+        /// The output latency in seconds.
+        /// </summary>
+        double LatencySeconds { get; }
+    }
+}

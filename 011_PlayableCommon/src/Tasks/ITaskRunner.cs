@@ -1,0 +1,20 @@
+using System;
+
+namespace Playable.Common.Tasks
+{
+    public interface ITaskRunner
+    {
+        /// <summary>
+        /// Runs the action on the calling thread.
+        /// </summary>
+        void Invoke(Action action);
+
+        /// <summary>
+        /// Runs the action on the main thread and returns when it is done.
+        /// </summary>
+        void InvokeOnMain(Action action);
+
+        void StartInvokeOnBackground(Action action);
+        void StartInvokeOnMain(Action action);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Playable.Common.Timers
+{
+    public interface ITimerFactory
+    {
+        ITimer GetTimer(TimeSpan interval);
+    }
+}

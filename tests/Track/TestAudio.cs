@@ -10,8 +10,9 @@ using Playable.Common;
 using Playable.Common.Timers;
 using Playable.Domain;
 using Playable.Domain.Export;
+using ITimer = Playable.Common.Timers.ITimer;
 
-namespace Playable.Tests.Track
+namespace Playable.Tests.TrackTests
 {
     public class TestAudioFactory : INativeAudioPlayerFactory, ITimerFactory
     {

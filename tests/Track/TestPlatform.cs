@@ -18,7 +18,7 @@ using Playable.Application.Versioning;
 using Playable.Common.DependencyInjection;
 using Playable.Common.Tasks;
 
-namespace Playable.Tests.Track
+namespace Playable.Tests.TrackTests
 {
     public class TestPlatform : IRuntimeContext, IOperatingSystem, IFolderPathProvider, IFileDialogService,
         IFileTypeConverter, IUserDialogService, IUrlLauncher, IBundleInfoProvider, ITaskRunner,

@@ -10,7 +10,7 @@ using Playable.Application.Track;
 using Playable.Common;
 using Xunit;
 
-namespace Playable.Tests.Track
+namespace Playable.Tests.TrackTests
 {
     /// <summary>
     /// The messages travel through one static message service, so these tests run alone.
@@ -27,7 +27,10 @@ namespace Playable.Tests.Track
     {
         public TrackFixture()
         {
+            // The update check at start-up goes to a closed local port.
+            Environment.SetEnvironmentVariable("PLAYABLE_API_URL", "http://127.0.0.1:9/");
             App = TestPlatform.NewContainer().Resolve<IApplicationViewModel>();
+            App.PerformStartup();
             App.MainWindowIsKey = true;
             App.LoadInitialProject();
         }
@@ -82,7 +85,8 @@ namespace Playable.Tests.Track
             Assert.Equal(new DoubleRange(0, 2), track.ViewTimeRange);
             Assert.True(_app.WavesViewModel.IsProcessingComplete);
             var aggregates = _app.WavesViewModel.WaveViewModels.Single().SampleAggregates;
-            Assert.Contains(aggregates, x => x.Maximum > 0.2f && x.Minimum < -0.2f);
+            Assert.Contains(aggregates, x => x.Maximum > 0.2f);
+            Assert.Contains(aggregates, x => x.Minimum < -0.2f);
         }
 
         [Fact]

@@ -113,7 +113,10 @@ namespace Playable.Tests.TrackTests
         public void Stop() => _isPlaying = false;
         public void StartCapture(string outputFilePath) { }
         public void EndCapture() { }
-        public void Export(ExportArguments exportArguments, DoubleRange? timeRange, IProgress<float> progress) { }
+        public static (string FilePath, DoubleRange? TimeRange) LastExport { get; private set; }
+
+        public void Export(ExportArguments exportArguments, DoubleRange? timeRange, IProgress<float> progress) =>
+            LastExport = (exportArguments.ExportFilePath, timeRange);
         public void CancelExport() { }
         public void Dispose() => _isPlaying = false;
 

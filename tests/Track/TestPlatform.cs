@@ -1,5 +1,5 @@
 // Stands in for the macOS platform services of 004/009 (folders, files, dialogs, main thread,
-// licence and trial dialogs): nothing is shown, questions answer Don't Save, work runs on the calling
+// licence and trial dialogs): nothing is shown, questions answer Don't Save, the export dialog OK, work runs on the calling
 // thread, and settings go to a temporary folder.
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ namespace Playable.Tests.TrackTests
     public class TestPlatform : IRuntimeContext, IOperatingSystem, IFolderPathProvider, IFileDialogService,
         IFileTypeConverter, IUserDialogService, IUrlLauncher, IBundleInfoProvider, ITaskRunner,
         IPlatformFileService, IApplicationUpdateAvailableViewProvider, IRecordSessionViewFactory,
-        IExportAudioDialogFactory, IExportingViewFactory, ITrialDialogProvider, ILicenseDetailsDialogProvider,
+        IExportAudioDialogFactory, IExportAudioDialog, IExportingViewFactory, IExportingAudioDialog, ITrialDialogProvider, ILicenseDetailsDialogProvider,
         IAppRunInfoStoreProvider, IAppRunInfoStore
     {
         public static readonly string Folder = Directory.CreateTempSubdirectory("playable-tests").FullName;
@@ -93,8 +93,14 @@ namespace Playable.Tests.TrackTests
             string selectedFilenameExtension) => null;
         public IAwaitingCaptureOverlay CreateNewAwaitingCaptureOverlay() => null;
         public ICapturingOverlay CreateNewCapturingOverlay() => null;
-        public IExportAudioDialog CreateNewExportAudioDialog(IExportAudioViewModel exportAudioViewModel) => null;
-        public IExportingAudioDialog CreateNewExportingAudioDialog() => null;
+        public IExportAudioDialog CreateNewExportAudioDialog(IExportAudioViewModel exportAudioViewModel) => this;
+        public void ShowModal(Action<UserDialogResponse> onResponse) => onResponse(UserDialogResponse.Ok);
+        public IExportingAudioDialog CreateNewExportingAudioDialog() => this;
+        public event EventHandler Cancelled;
+        public string ProgressText { set { } }
+        public Playable.Domain.TimeRangeOption TimeRangeOption { set { } }
+        public void ShowModal() { }
+        public void Close() => Cancelled = null;
         public void ShowTrialReminderDialog() { }
         public void ShowTrialExpiredDialog() { }
         public void DismissTrialReminderDialog() { }

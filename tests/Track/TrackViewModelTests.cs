@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Playable.Application;
 using Playable.Application.Audio;
@@ -321,6 +322,19 @@ namespace Playable.Tests.TrackTests
             Assert.False(track.IsPlayPositionSelecting);
             Assert.Equal(0.2, track.TimeSelection.Value.Start, 6);
             Assert.Equal(0.5, track.TimeSelection.Value.End, 6);
+        }
+
+        [Fact]
+        public void Export_WritesTheSelection()
+        {
+            var track = _fixture.Open(2);
+            track.TimeSelection = new DoubleRange(0.5, 1);
+
+            _app.ExportCommand.Execute();
+
+            Assert.True(SpinWait.SpinUntil(() => TestAudio.LastExport.FilePath?.StartsWith(
+                Path.ChangeExtension(track.FilePath, null)) == true, 5000));
+            Assert.Equal(new DoubleRange(0.5, 1), TestAudio.LastExport.TimeRange);
         }
 
         [Fact]

@@ -125,8 +125,8 @@ namespace Playable.Application.Track
         public ITransportInfoViewModel TransportInfoViewModel { get; }
 
         /// <summary>
-        /// Made on first use after each activation: the application view model deactivates the
-        /// tempo view model of a deselected track, which ends its message subscriptions for good.
+        /// Made on first use, and made afresh after a deactivation: the application view model
+        /// deactivates the tempo view model of a deselected track, which ends its subscriptions.
         /// </summary>
         public ITempoViewModel TempoViewModel => _tempoViewModel ??= new TempoViewModel(this);
 

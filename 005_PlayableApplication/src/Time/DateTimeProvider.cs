@@ -1,0 +1,9 @@
+using System;
+
+namespace Playable.Application.Time
+{
+    public class DateTimeProvider : IDateTimeProvider
+    {
+        public DateTime UtcNow => DateTime.UtcNow;
+    }
+}

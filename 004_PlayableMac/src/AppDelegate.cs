@@ -254,7 +254,9 @@ namespace Playable.Mac
             // Asks the user to save before deciding whether quitting may proceed.
             var shouldTerminate = _applicationViewModel.ProjectViewModel.AskUserToSave();
 
-            if (_licensingStatusProvider.GetLicensedState() == LicensedState.Commercial)
+            // LicensedState has no Commercial value; an unlicensed (locked) app quits even when the
+            // save prompt is cancelled.
+            if (_licensingStatusProvider.GetLicensedState() == LicensedState.Unlicensed)
             {
                 return NSApplicationTerminateReply.Now;
             }

@@ -254,9 +254,7 @@ namespace Playable.Mac
             // Asks the user to save before deciding whether quitting may proceed.
             var shouldTerminate = _applicationViewModel.ProjectViewModel.AskUserToSave();
 
-            // LicensedState has no Commercial value; an unlicensed (locked) app quits even when the
-            // save prompt is cancelled.
-            if (_licensingStatusProvider.GetLicensedState() == LicensedState.Unlicensed)
+            if (_licensingStatusProvider.GetLicensedState() == LicensedState.Licensed)
             {
                 return NSApplicationTerminateReply.Now;
             }

@@ -64,9 +64,19 @@ namespace Playable.Tests.Audio
         }
 
         [Fact]
+        public void AWaveformRequestThatIsCancelledGivesNothing()
+        {
+            using var audio = _host.Load(_host.WriteWav("cancelled-waveform.wav", 8000));
+            var frameWindowProvider = audio.FrameWindowProvider;
+
+            Assert.Null(frameWindowProvider.GetFrameWindows(0, 8000, 100, new CancellationToken(true)));
+            Assert.Equal(100, frameWindowProvider.GetFrameWindows(0, 8000, 100, CancellationToken.None).FrameWindows.Count);
+        }
+
+        [Fact]
         public async Task PlayingAdvancesThePositionAndStopsAtTheEnd()
         {
-            using var audio = _host.Load(_host.WriteWav("play.wav", 4000));
+            using var audio = _host.Load(_host.WriteWav("play.wav", 8000));
             var positions = new ConcurrentQueue<double>();
             audio.PlayPositionChanged += (sender, args) => positions.Enqueue(audio.PlayPosition);
             var stopwatch = Stopwatch.StartNew();
@@ -75,27 +85,27 @@ namespace Playable.Tests.Audio
             Assert.Equal(PlayState.Playing, audio.PlayState);
             await AudioTestHost.WaitUntil(() => audio.PlayState == PlayState.Stopped);
 
-            Assert.InRange(stopwatch.Elapsed.TotalSeconds, 0.45, 3);
-            Assert.Contains(positions, p => p > 0.1 && p < 0.4);
+            Assert.InRange(stopwatch.Elapsed.TotalSeconds, 0.95, 4);
+            Assert.Contains(positions, p => p > 0.1 && p < 0.9);
             Assert.Equal(positions.OrderBy(p => p), positions);
-            Assert.InRange(audio.PlayPosition, 0.5, 0.6);
+            Assert.InRange(audio.PlayPosition, 1, 1.2);
         }
 
         [Fact]
         public async Task AtHalfTempoThePositionAdvancesHalfAsFast()
         {
             using var audio = _host.Load(_host.WriteWav("tempo.wav", 16000));
+            var samples = new ConcurrentQueue<(long Time, double Position)>();
+            audio.PlayPositionChanged += (sender, args) => samples.Enqueue((Stopwatch.GetTimestamp(), audio.PlayPosition));
             audio.Tempo = 0.5;
 
             audio.Play();
-            await Task.Delay(200);
-            var (position1, time1) = (audio.PlayPosition, Stopwatch.GetTimestamp());
-            await Task.Delay(400);
-            var (position2, time2) = (audio.PlayPosition, Stopwatch.GetTimestamp());
+            await AudioTestHost.WaitUntil(() => samples.Count > 1 && samples.Last().Time - samples.First().Time > Stopwatch.Frequency / 2);
             audio.Pause();
 
-            var rate = (position2 - position1) / ((time2 - time1) / (double)Stopwatch.Frequency);
-            Assert.InRange(rate, 0.35, 0.65);
+            var (first, last) = (samples.First(), samples.Last());
+            var rate = (last.Position - first.Position) / ((last.Time - first.Time) / (double)Stopwatch.Frequency);
+            Assert.InRange(rate, 0.4, 0.6);
         }
 
         [Fact]

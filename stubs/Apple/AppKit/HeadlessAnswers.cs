@@ -1,0 +1,43 @@
+// Stands in for the person at the screen: where AppKit waits for an answer (NSAlert, NSOpenPanel,
+// NSSavePanel, modal windows), the stand-in takes the next answer from this queue, which code in
+// the same process (an example, a test, the host) fills. An empty queue answers as a closed
+// dialog would: an alert with its first (default) button, a panel with Cancel.
+using System;
+using System.Collections.Concurrent;
+using Foundation;
+using ObjCRuntime;
+
+namespace AppKit
+{
+    public static class HeadlessAnswers
+    {
+        static readonly ConcurrentQueue<object> Answers = new ConcurrentQueue<object>();
+
+        /// <summary>
+        /// Queues an answer. For an alert: the button's title, or its response number (1000 for the
+        /// first button). For a panel: a path (string), paths (string[]), or NSModalResponse.Cancel.
+        /// For a modal window: the action selector to send to its controller (e.g. "okAction:").
+        /// </summary>
+        public static void Enqueue(object answer) => Answers.Enqueue(answer);
+
+        public static void Clear() => Answers.Clear();
+
+        public static int Count => Answers.Count;
+
+        internal static bool TryTake(string question, out object answer)
+        {
+            var taken = Answers.TryDequeue(out answer);
+            Console.WriteLine($"[{question}] answered: {(taken ? Describe(answer) : "(none, closed)")}");
+            return taken;
+        }
+
+        static string Describe(object answer) => answer is string[] paths ? string.Join(", ", paths) : answer?.ToString() ?? "null";
+
+        internal static void AnswerModalWindow(NSViewController controller)
+        {
+            if (!TryTake($"modal window {controller.GetType().Name}", out var answer)) return;
+            if (answer is string selector) MainQueue.Post(() => { if (!Runtime.TrySend(controller, selector, out _, controller)) throw new InvalidOperationException($"{controller.GetType().Name} has no action {selector}"); });
+            else throw new ArgumentException($"A modal window is answered with an action selector, not {answer}.");
+        }
+    }
+}

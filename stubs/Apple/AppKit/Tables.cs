@@ -1,0 +1,133 @@
+// Stands in for AppKit's table and collection views. A table asks its data source for the rows and
+// its delegate for each cell view (GetView, ReloadData); a collection view makes one item per row
+// of its data source and stacks the items' views in one column.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CoreGraphics;
+using Foundation;
+
+namespace AppKit
+{
+    public partial class NSTableView : NSControl
+    {
+        readonly List<NSTableColumn> _columns = new List<NSTableColumn>();
+        readonly Dictionary<(nint, nint), NSView> _views = new Dictionary<(nint, nint), NSView>();
+        NSTableViewDataSource _dataSource;
+        NSTableViewDelegate _delegate;
+
+        public NSTableView() { }
+        public NSTableView(IntPtr handle) : base(handle) { }
+        public NSTableViewDataSource DataSource { get => _dataSource; set { _dataSource = value; _views.Clear(); } }
+        public NSTableViewDelegate Delegate { get => _delegate; set { _delegate = value; _views.Clear(); } }
+        public nfloat RowHeight { get; set; } = 17;
+        public nint RowCount => _dataSource?.GetRowCount(this) ?? 0;
+        public nint ColumnCount => _columns.Count;
+        public NSTableColumn[] TableColumns() => _columns.ToArray();
+        public void AddColumn(NSTableColumn tableColumn) { _columns.Add(tableColumn); tableColumn.TableView = this; }
+
+        /// <summary>Forgets the cell views, so they are asked for again.</summary>
+        public void ReloadData() => _views.Clear();
+
+        /// <summary>The cell view of a column and row, made by the delegate when asked for the first time.</summary>
+        public NSView GetView(nint column, nint row, bool makeIfNecessary)
+        {
+            if (_views.TryGetValue((column, row), out var view) || !makeIfNecessary || _delegate == null || row < 0 || row >= RowCount) return view;
+            return _views[(column, row)] = _delegate.GetViewForItem(this, _columns[(int)column], row);
+        }
+
+        /// <summary>A reusable cell view from the nib for the identifier; the stand-in has none, so null (the caller makes one).</summary>
+        public NSView MakeView(string identifier, NSObject owner) => null;
+
+        /// <summary>The rows in the rectangle, with rows RowHeight high from the top.</summary>
+        public NSRange RowsInRect(CGRect rect)
+        {
+            var first = (nint)Math.Max(0, Math.Floor((double)(rect.Y / RowHeight)));
+            var last = (nint)Math.Min(RowCount, Math.Ceiling((double)((rect.Y + rect.Height) / RowHeight)));
+            return new NSRange(first, Math.Max(0, last - first));
+        }
+
+        public void NoteHeightOfRowsWithIndexesChanged(NSIndexSet indexSet) { }
+    }
+
+    public partial class NSTableColumn : NSObject
+    {
+        public NSTableColumn() { }
+        public NSTableColumn(string identifier) { Identifier = identifier; }
+        public string Identifier { get; set; }
+        public string Title { get; set; }
+        public NSTableView TableView { get; internal set; }
+    }
+
+    public partial class NSTableViewDataSource : NSObject
+    {
+        public virtual nint GetRowCount(NSTableView tableView) => 0;
+    }
+
+    public partial class NSTableViewDelegate : NSObject
+    {
+        public virtual NSView GetViewForItem(NSTableView tableView, NSTableColumn tableColumn, nint row) => null;
+    }
+
+    public partial class NSCollectionView : NSView
+    {
+        readonly Dictionary<string, Type> _itemClasses = new Dictionary<string, Type>();
+        readonly List<NSCollectionViewItem> _items = new List<NSCollectionViewItem>();
+
+        public NSCollectionView() { }
+        public NSCollectionView(IntPtr handle) : base(handle) { }
+        public NSCollectionViewDataSource DataSource { get; set; }
+        public NSCollectionViewLayout CollectionViewLayout { get; set; }
+        public NSCollectionViewItem[] VisibleItems() => _items.ToArray();
+        public void RegisterClassForItem(Type itemClass, string identifier) => _itemClasses[identifier] = itemClass;
+
+        /// <summary>A new item of the class registered for the identifier (its parameterless constructor).</summary>
+        public NSCollectionViewItem MakeItem(string identifier, NSIndexPath indexPath)
+        {
+            if (!_itemClasses.TryGetValue(identifier, out var type)) throw new InvalidOperationException($"No item class is registered for {identifier}.");
+            return (NSCollectionViewItem)Activator.CreateInstance(type);
+        }
+
+        /// <summary>Asks the data source for every item again and lays their views out top to bottom, each the full width.</summary>
+        public virtual void ReloadData()
+        {
+            foreach (var item in _items) item.View.RemoveFromSuperview();
+            _items.Clear();
+            if (DataSource == null) return;
+            for (nint section = 0; section < DataSource.GetNumberOfSections(this); section++)
+            {
+                for (nint i = 0; i < DataSource.GetNumberofItems(this, section); i++) _items.Add(DataSource.GetItem(this, new NSIndexPath(section, i)));
+            }
+            var height = _items.Count == 0 ? 0 : Bounds.Height / _items.Count;
+            for (var i = 0; i < _items.Count; i++)
+            {
+                _items[i].View.Frame = new CGRect(0, IsFlipped ? i * height : Bounds.Height - (i + 1) * height, Bounds.Width, height);
+                AddSubview(_items[i].View);
+            }
+        }
+    }
+
+    public partial class NSCollectionViewLayout : NSObject { }
+
+    public partial class NSCollectionViewGridLayout : NSCollectionViewLayout
+    {
+        public nuint MaximumNumberOfColumns { get; set; }
+        public nuint MaximumNumberOfRows { get; set; }
+    }
+
+    public partial class NSCollectionViewDataSource : NSObject
+    {
+        public virtual nint GetNumberOfSections(NSCollectionView collectionView) => 1;
+        public virtual nint GetNumberofItems(NSCollectionView collectionView, nint section) => 0;
+        public virtual NSCollectionViewItem GetItem(NSCollectionView collectionView, NSIndexPath indexPath) => null;
+    }
+
+    public partial class NSCollectionViewItem : NSViewController
+    {
+        public NSCollectionViewItem() { }
+        public NSCollectionViewItem(IntPtr handle) : base(handle) { }
+        public NSCollectionViewItem(NSCoder coder) : base(coder) { }
+        public NSCollectionViewItem(string nibNameOrNull, NSBundle nibBundleOrNull) : base(nibNameOrNull, nibBundleOrNull) { }
+        public bool Selected { get; set; }
+    }
+}

@@ -1,0 +1,68 @@
+// Stands in for CoreAnimation's layers and animations: values are kept and nothing is rendered.
+// An added animation runs out at once: its "to" value is not applied (as in CoreAnimation, the
+// model layer keeps its value) and AnimationStopped reports it finished.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using Foundation;
+
+namespace CoreAnimation
+{
+    public partial class CALayer : NSObject
+    {
+        readonly Dictionary<string, CAAnimation> _animations = new Dictionary<string, CAAnimation>();
+        public float Opacity { get; set; } = 1;
+        public CALayer PresentationLayer => this;
+        public string[] AnimationKeys => new List<string>(_animations.Keys).ToArray();
+
+        public void AddAnimation(CAAnimation animation, string key)
+        {
+            if (key != null) _animations[key] = animation;
+            animation.Stop(true);
+            if (key != null) _animations.Remove(key);
+        }
+
+        public void RemoveAllAnimations() => _animations.Clear();
+    }
+
+    public partial class CAAnimationStateEventArgs : EventArgs
+    {
+        public CAAnimationStateEventArgs(bool finished) { Finished = finished; }
+        public bool Finished { get; set; }
+    }
+
+    public partial class CAAnimation : NSObject
+    {
+        static readonly Stopwatch Clock = Stopwatch.StartNew();
+        public static double CurrentMediaTime() => Clock.Elapsed.TotalSeconds;
+        public double BeginTime { get; set; }
+        public string FillMode { get; set; }
+        public double Duration { get; set; }
+        public bool AutoReverses { get; set; }
+        public float RepeatCount { get; set; }
+        public bool RemovedOnCompletion { get; set; } = true;
+        public event EventHandler<CAAnimationStateEventArgs> AnimationStarted;
+        public event EventHandler<CAAnimationStateEventArgs> AnimationStopped;
+        internal void Stop(bool finished) { AnimationStarted?.Invoke(this, new CAAnimationStateEventArgs(false)); AnimationStopped?.Invoke(this, new CAAnimationStateEventArgs(finished)); }
+    }
+
+    public partial class CAPropertyAnimation : CAAnimation
+    {
+        public string KeyPath { get; set; }
+    }
+
+    public partial class CABasicAnimation : CAPropertyAnimation
+    {
+        public static CABasicAnimation FromKeyPath(string path) => new CABasicAnimation { KeyPath = path };
+        public NSObject From { get; set; }
+        public NSObject To { get; set; }
+    }
+
+    public static partial class CAFillMode
+    {
+        public static string Forwards => "forwards";
+        public static string Backwards => "backwards";
+        public static string Both => "both";
+        public static string Removed => "removed";
+    }
+}

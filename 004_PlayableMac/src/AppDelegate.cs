@@ -254,7 +254,7 @@ namespace Playable.Mac
             // Asks the user to save before deciding whether quitting may proceed.
             var shouldTerminate = _applicationViewModel.ProjectViewModel.AskUserToSave();
 
-            if (_licensingStatusProvider.GetLicensedState() == LicensedState.Commercial)
+            if (_licensingStatusProvider.GetLicensedState() == LicensedState.Licensed)
             {
                 return NSApplicationTerminateReply.Now;
             }

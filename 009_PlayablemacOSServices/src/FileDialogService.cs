@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
+using Foundation;
 using Playable.Application.Files;
 
 namespace Playable.macOS.Services;

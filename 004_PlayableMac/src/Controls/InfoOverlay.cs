@@ -1,6 +1,5 @@
 using AppKit;
 using Foundation;
-using Playable.Mac.Controllers;
 using Playable.Mac.Views.WaveArea.WaveOverlay;
 using System;
 using System.Linq;

@@ -158,9 +158,9 @@ namespace Playable.Mac.Views.Export
             // Track button, but the view model value stays unchanged.
             var allowedTimeRangeOption = timeRangeOption == TimeRangeOption.Selection && ViewModel.AllowSelectionOption
                 ? TimeRangeOption.Selection 
-                : TimeRangeOption.WholeTrack; // Can only choose Selection if ViewModel says that's OK.
+                : TimeRangeOption.Track; // Can only choose Selection if ViewModel says that's OK.
 
-            ExportTrackRadioButton.State = allowedTimeRangeOption == TimeRangeOption.WholeTrack
+            ExportTrackRadioButton.State = allowedTimeRangeOption == TimeRangeOption.Track
                 ? NSCellStateValue.On
                 : NSCellStateValue.Off;
 
@@ -247,7 +247,7 @@ namespace Playable.Mac.Views.Export
             // Any sender other than the selection button counts as whole track.
             var timeRangeOption = sender == ExportSelectionRadioButton
                 ? TimeRangeOption.Selection
-                : TimeRangeOption.WholeTrack;
+                : TimeRangeOption.Track;
 
             ViewModel.SelectedTimeRangeOption = timeRangeOption;
         }

@@ -25,9 +25,9 @@ namespace Playable.Mac.Views.Export
         }
         
         public TimeRangeOption TimeRangeOption {
-            // For example, SelectionTimeRange gives "Exporting selection..." and any other option
+            // For example, Selection gives "Exporting selection..." and any other option
             // gives "Exporting track...".
-            set => ViewController.Message = "Exporting " + (value == TimeRangeOption.SelectionTimeRange ? "selection" : "track") + "...";
+            set => ViewController.Message = "Exporting " + (value == TimeRangeOption.Selection ? "selection" : "track") + "...";
         }
 
 

@@ -7,7 +7,6 @@ using Foundation;
 using Playable.Application.ApplicationUpdates;
 using Playable.Application.Events;
 using Playable.Mac.Controls;
-using Playable.Mac.Html;
 using Playable.Mac.Styling;
 
 namespace Playable.Mac.Views.Updates
@@ -97,7 +96,7 @@ namespace Playable.Mac.Views.Updates
         {
             if (ViewModel != null)
             {
-                ViewModel.UserAction = ApplicationUpdateAvailableUserAction.Approve;
+                ViewModel.UserAction = ApplicationUpdateAvailableUserAction.Download;
             }
         }
 
@@ -106,7 +105,7 @@ namespace Playable.Mac.Views.Updates
         {
             if (ViewModel != null)
             {
-                ViewModel.UserAction = ApplicationUpdateAvailableUserAction.Skip;
+                ViewModel.UserAction = ApplicationUpdateAvailableUserAction.SkipUpdate;
             }
         }
 

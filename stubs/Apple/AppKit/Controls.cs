@@ -152,6 +152,15 @@ namespace AppKit
 
         public override bool AcceptsFirstResponder() => true;
 
+        /// <summary>The editor's context menu, which the edited control's delegate may change (textView:menu:forEvent:atIndex:).</summary>
+        public override void RightMouseDown(NSEvent theEvent)
+        {
+            var menu = new NSMenu();
+            foreach (var title in new[] { "Cut", "Copy", "Paste" }) menu.AddItem(new NSMenuItem(title));
+            if (EditedControl != null && Runtime.TrySend(EditedControl.Delegate, "textView:menu:forEvent:atIndex:", out var changed, this, menu, theEvent, (nuint)Value.Length)) menu = changed as NSMenu;
+            if (menu != null) NSMenu.PopUpContextMenu(menu, theEvent, this);
+        }
+
         public override bool ResignFirstResponder()
         {
             EditedControl?.EndEditing(this);

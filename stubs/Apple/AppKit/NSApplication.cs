@@ -7,7 +7,7 @@ namespace AppKit
 {
     public partial class NSApplication
     {
-        public static void Init() { }
+        public static void Init() => MainQueue.MakeCurrentThreadMain();
 
         public static void Main(string[] args)
         {

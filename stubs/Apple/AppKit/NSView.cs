@@ -89,6 +89,9 @@ namespace AppKit
         public string Identifier { get; set; }
         public NSLayoutConstraint[] Constraints => _constraints.ToArray();
 
+        /// <summary>A right click shows the view's context menu (Menu), else goes up the responder chain.</summary>
+        public override void RightMouseDown(NSEvent theEvent) { if (Menu != null) NSMenu.PopUpContextMenu(Menu, theEvent, this); else base.RightMouseDown(theEvent); }
+
         public virtual void DrawRect(CGRect dirtyRect) { }
         public virtual bool AcceptsFirstMouse(NSEvent theEvent) => false;
         public virtual void ResetCursorRects() { }

@@ -320,7 +320,7 @@ namespace AppKit
         /// </summary>
         public void PresentViewControllerAsModalWindow(NSViewController viewController)
         {
-            var window = new NSWindow { Title = viewController.Title ?? "" };
+            var window = new NSPanel { Title = viewController.Title ?? "" };
             window.ContentViewController = viewController;
             viewController.PresentingViewController = this;
             window.MakeKeyAndOrderFront(this);

@@ -14,8 +14,8 @@ namespace Foundation
         static volatile bool _stopRequested;
 
         /// <summary>
-        /// True on the thread that runs the main queue. While no thread runs it, every thread counts
-        /// as the main thread, so work runs where it is asked for.
+        /// True on the main thread (see MakeCurrentThreadMain and Run). While there is none, as in
+        /// tests, every thread counts as the main thread, so work runs where it is asked for.
         /// </summary>
         public static bool IsMainThread => _mainThread == null || _mainThread == Thread.CurrentThread;
 
@@ -45,6 +45,9 @@ namespace Foundation
         {
             while (Queue.TryTake(out var action)) action();
         }
+
+        /// <summary>Makes the calling thread the main thread: from now on other threads' Invoke waits for it to run the queue.</summary>
+        public static void MakeCurrentThreadMain() => _mainThread = Thread.CurrentThread;
 
         /// <summary>Makes the calling thread the main thread and runs the queue until Stop is called.</summary>
         public static void Run()

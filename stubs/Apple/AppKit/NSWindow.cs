@@ -260,6 +260,7 @@ namespace AppKit
         public NSViewController ContentViewController { get => Window?.ContentViewController; set => Window.ContentViewController = value; }
         public virtual void WindowDidLoad() { }
         public virtual void ShowWindow(NSObject sender) => Window?.MakeKeyAndOrderFront(sender);
+        public virtual void PerformSegue(string identifier, NSObject sender) => NSStoryboard.PerformSegue(this, identifier, sender);
         public virtual void Close() => Window?.Close();
     }
 

@@ -13,6 +13,7 @@ namespace AppKit
     {
         readonly List<NSTableColumn> _columns = new List<NSTableColumn>();
         readonly Dictionary<(nint, nint), NSView> _views = new Dictionary<(nint, nint), NSView>();
+        readonly Dictionary<string, NSNib> _nibs = new Dictionary<string, NSNib>();
         NSTableViewDataSource _dataSource;
         NSTableViewDelegate _delegate;
 
@@ -36,8 +37,16 @@ namespace AppKit
             return _views[(column, row)] = _delegate.GetViewForItem(this, _columns[(int)column], row);
         }
 
-        /// <summary>A reusable cell view from the nib for the identifier; the stand-in has none, so null (the caller makes one).</summary>
-        public NSView MakeView(string identifier, NSObject owner) => null;
+        /// <summary>A new cell view from the nib registered for the identifier (a cell prototype in the storyboard), else null.</summary>
+        public NSView MakeView(string identifier, NSObject owner)
+        {
+            if (identifier == null || !_nibs.TryGetValue(identifier, out var nib) || !nib.InstantiateNibWithOwner(owner, out var objects)) return null;
+            var view = objects.OfType<NSView>().FirstOrDefault();
+            if (view != null) view.Identifier = identifier;
+            return view;
+        }
+
+        public void RegisterNib(NSNib nib, string identifier) => _nibs[identifier] = nib;
 
         /// <summary>The rows in the rectangle, with rows RowHeight high from the top.</summary>
         public NSRange RowsInRect(CGRect rect)

@@ -7,8 +7,8 @@ using Foundation;
 namespace Playable.Mac.Views.Preferences
 {
     /// <summary>
-    /// The preferences window. Each tab's pane is the storyboard scene "Preferences" + tab +
-    /// "ViewController"; selecting a tab swaps it into the window with ReplaceViewSegue.
+    /// The preferences window. Selecting a tab performs the storyboard segue named after the tab,
+    /// a ReplaceViewSegue that swaps that tab's pane into the window.
     /// </summary>
     [Register("PreferencesWindowController")]
     public class PreferencesWindowController
@@ -29,8 +29,7 @@ namespace Playable.Mac.Views.Preferences
             set
             {
                 _selectedTab = value;
-                var pane = NSStoryboard.FromName("Main", null).InstantiateControllerWithIdentifier("Preferences" + value + "ViewController");
-                new ReplaceViewSegue(value.ToString(), this, pane).Perform();
+                PerformSegue(value.ToString(), this);
             }
         }
     }

@@ -180,7 +180,7 @@ namespace AppKit
                 if (EditedControl != null && EditedControl.EditorCommand(this, command)) return;
                 switch (command)
                 {
-                    case "deleteBackward:": if (Value.Length > 0) { Value = Value.Substring(0, Value.Length - 1); Changed(); } break;
+                    case "deleteBackward:": if (Value.Length > 0 && EditedControl?.Editable != false) { Value = Value.Substring(0, Value.Length - 1); Changed(); } break;
                     case "insertNewline:":
                     case "insertTab:":
                     case "insertBacktab:": Window?.MakeFirstResponder(null); break;
@@ -188,6 +188,7 @@ namespace AppKit
                 return;
             }
             if (string.IsNullOrEmpty(theEvent.Characters) || (theEvent.ModifierFlags & (NSEventModifierMask.CommandKeyMask | NSEventModifierMask.ControlKeyMask)) != 0) { base.KeyDown(theEvent); return; }
+            if (EditedControl != null && !EditedControl.Editable) return;
             Value += theEvent.Characters;
             Changed();
         }

@@ -6,8 +6,8 @@ using Playable.Application;
 using Playable.Application.Messages;
 using Playable.Domain;
 using Playable.Messaging;
-using Playable.Tests.TrackTests;
 using Xunit;
+using static Playable.Tests.TestInput;
 
 namespace Playable.Tests.ApplicationTests
 {
@@ -15,23 +15,14 @@ namespace Playable.Tests.ApplicationTests
     /// Messages that are sent under one form and heard under another, through the application as the
     /// container joins it.
     /// </summary>
-    [Collection("Track")]
     public class MessageWiringTests
     {
-        private readonly IApplicationViewModel _app;
-        private readonly TrackFixture _fixture;
-
-        public MessageWiringTests(TrackFixture fixture)
-        {
-            _fixture = fixture;
-            _app = fixture.App;
-        }
+        private readonly IApplicationViewModel _app = Program.App;
 
         [Fact]
         public void OpenProjectFile_LoadsItsTracksAndAnnouncesTheOpenedProject()
         {
-            var wavPath = Path.Combine(TestPlatform.Folder, $"{Guid.NewGuid()}.wav");
-            TestAudioFactory.WriteWav(wavPath, 1);
+            var wavPath = WriteWav(1);
             var project = new Project();
             project.Tracks.Add(new Track { AbsolutePath = wavPath });
             var projectPath = Path.ChangeExtension(wavPath, "playable");
@@ -41,7 +32,7 @@ namespace Playable.Tests.ApplicationTests
             MessageService.Instance.Subscribe<Project>(receiver, "ProjectOpened",
                 opened => announcedAfterSwitch.Add(ReferenceEquals(opened, _app.ProjectViewModel.Project)));
 
-            MessageService.Instance.Send("ProjectOpenFile", projectPath);
+            Program.OnMain(() => MessageService.Instance.Send("ProjectOpenFile", projectPath));
             MessageService.Instance.Unsubscribe<Project>(receiver, "ProjectOpened");
 
             Assert.Equal(projectPath, _app.ProjectViewModel.Project.FilePath);
@@ -52,11 +43,11 @@ namespace Playable.Tests.ApplicationTests
         [Fact]
         public void AddFiles_AfterAnotherProjectOpens_GoOnlyToTheNewProject()
         {
-            var first = _fixture.Open(1);
+            var first = OpenWav(1);
             var firstProject = _app.ProjectViewModel.Project;
             var firstCount = firstProject.Tracks.Count;
 
-            var second = _fixture.Open(1);
+            var second = OpenWav(1);
 
             Assert.NotSame(firstProject, _app.ProjectViewModel.Project);
             Assert.Equal(firstCount, firstProject.Tracks.Count);
@@ -67,10 +58,13 @@ namespace Playable.Tests.ApplicationTests
         [Fact]
         public void TrackMessages_SelectTheDomainTrackAndSetItsTempo()
         {
-            var track = _fixture.Open(1);
+            var track = OpenWav(1);
 
-            MessageService.Instance.Send("TrackSelectTrack", track.Track);
-            MessageService.Instance.Send("TrackTempoChanged", 75);
+            Program.OnMain(() =>
+            {
+                MessageService.Instance.Send("TrackSelectTrack", track.Track);
+                MessageService.Instance.Send("TrackTempoChanged", 75);
+            });
 
             Assert.Same(track, _app.SelectedTrackViewModel);
             Assert.Equal(75m, track.Tempo.Percentage);
@@ -79,16 +73,21 @@ namespace Playable.Tests.ApplicationTests
         [Fact]
         public void ViewRelease_EndsTheHitSoALaterDragSelectsNothing()
         {
-            var track = _fixture.Open(4);
-            _app.TransportViewModel.ElementWidth = 400;
-
-            Message<TransportViewHitMessage, TransportViewHitMessageArgs>.Instance.Send(new TransportViewHitMessageArgs(100));
-            Message<TransportViewDraggedMessage, TransportViewDraggedMessageArgs>.Instance.Send(new TransportViewDraggedMessageArgs(200));
+            var track = OpenWav(4);
+            Program.OnMain(() =>
+            {
+                _app.TransportViewModel.ElementWidth = 400;
+                Message<TransportViewHitMessage, TransportViewHitMessageArgs>.Instance.Send(new TransportViewHitMessageArgs(100));
+                Message<TransportViewDraggedMessage, TransportViewDraggedMessageArgs>.Instance.Send(new TransportViewDraggedMessageArgs(200));
+            });
             Assert.NotNull(track.TimeSelection);
 
-            track.TimeSelection = null;
-            MessageService.Instance.Send("TransportViewReleased", 200d);
-            Message<TransportViewDraggedMessage, TransportViewDraggedMessageArgs>.Instance.Send(new TransportViewDraggedMessageArgs(300));
+            Program.OnMain(() =>
+            {
+                track.TimeSelection = null;
+                MessageService.Instance.Send("TransportViewReleased", 200d);
+                Message<TransportViewDraggedMessage, TransportViewDraggedMessageArgs>.Instance.Send(new TransportViewDraggedMessageArgs(300));
+            });
 
             Assert.Null(track.TimeSelection);
         }

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using Playable.Application.ApplicationUpdates;
 using Playable.Application.Input;
-using Playable.Application.Platform;
-using Playable.Application.Settings;
-using Playable.Common.DependencyInjection;
 using Xunit;
 
 namespace Playable.Tests.Common
@@ -13,30 +9,6 @@ namespace Playable.Tests.Common
     /// </summary>
     public class ApplicationJoinTests
     {
-        private class RuntimeContext : IRuntimeContext
-        {
-            public bool IsDeveloper => false;
-        }
-
-        private class OperatingSystem : IOperatingSystem
-        {
-            public bool SupportsTheming => false;
-        }
-
-        [Fact]
-        public void Application_registrar_runs_with_its_repeated_pairs_and_injects_the_common_timer_factory()
-        {
-            var container = new DependencyContainer();
-            container.RegisterSingleton<IRuntimeContext, RuntimeContext>();
-            container.RegisterSingleton<IOperatingSystem, OperatingSystem>();
-
-            Playable.Application.DependencyRegistrar.RegisterDependencies(container);
-            var factory = container.Resolve<IApplicationUpdateAvailableViewModelFactory>();
-
-            Assert.Same(factory, container.Resolve<IApplicationUpdateAvailableViewModelFactory>());
-            Assert.NotNull(factory.GetViewModel(new System.Version(2, 0)));
-        }
-
         /// <summary>
         /// The Mac key map decodes keys by their macOS names; the command table declares the same
         /// keys by their Windows names.

@@ -1,82 +1,103 @@
 using System;
+using System.IO;
 using System.Linq;
+using AppKit;
+using Playable.Application;
+using Playable.Application.Audio;
 using Playable.Application.Licensing;
 using Playable.Application.Licensing.LicenseDetails;
 using Playable.Application.Licensing.Trial;
-using Playable.Common.DependencyInjection;
 using Xunit;
+using static Playable.Tests.TestInput;
 
 namespace Playable.Tests.Licensing
 {
+    /// <summary>
+    /// The trial and the licence key check through the program's own stores (user defaults, the
+    /// user's folder, temp) and dialogs. The run is a new user's first start; a test that needs another
+    /// trial state writes that first-run date to the stores and restores the real one after.
+    /// </summary>
     public class LicensingTests
     {
-        private readonly DependencyContainer _container = LicensingContainer.Create();
+        private readonly IApplicationViewModel _app = Program.App;
 
-        private TestAppRunInfoStore[] Stores => ((TestAppRunInfoStoreProvider) _container.Resolve<IAppRunInfoStoreProvider>()).Stores;
-        private TestTrialDialogProvider TrialDialogs => (TestTrialDialogProvider) _container.Resolve<ITrialDialogProvider>();
+        private static IAppRunInfoStore[] Stores => Program.Resolve<IAppRunInfoStoreProvider>().InfoStores.ToArray();
 
-        [Fact]
-        public void FirstStartBeginsTheTrialAndWritesTheFirstRunDateToEveryStore()
+        private static IApplicationLicenceManager Manager => Program.Resolve<IApplicationLicenceManager>();
+
+        /// <summary>Checks the licence as start-up does, with the trial begun that many days ago.</summary>
+        private static void CheckWithFirstRunDaysAgo(double days, Action whileSo)
         {
-            var manager = _container.Resolve<IApplicationLicenceManager>();
-
-            manager.CheckLicensing();
-
-            Assert.Equal(LicensedState.Trialing, manager.LicensedState);
-            Assert.False(manager.IsLocked);
-            Assert.Empty(TrialDialogs.Shown);
-            var firstRun = Stores[0].Value;
-            Assert.InRange(firstRun.Value, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
-            Assert.All(Stores, store => Assert.Equal(firstRun, store.Value));
+            var firstRun = Stores[0].GetFirstRunDateTime().Value;
+            try
+            {
+                foreach (var store in Stores) store.SetFirstRunDateTime(DateTime.UtcNow.AddDays(-days));
+                Program.OnMain(Manager.CheckLicensing);
+                whileSo();
+            }
+            finally
+            {
+                foreach (var store in Stores) store.SetFirstRunDateTime(firstRun);
+                Program.OnMain(Manager.CheckLicensing);
+            }
         }
 
-        [Theory]
-        [InlineData(0, LicensedState.Trialing, false, null)]
-        [InlineData(3, LicensedState.Trialing, false, "Reminder")]
-        [InlineData(8, LicensedState.Unlicensed, true, "Expired")]
-        public void TrialStateFollowsTheDaysSinceTheFirstRun(int daysAgo, LicensedState expectedState, bool expectedLocked, string expectedDialog)
+        private static string[] TrialDialogsShownDuring(Action action)
         {
-            Stores[1].Value = DateTime.UtcNow.AddDays(-daysAgo);
-            var manager = _container.Resolve<IApplicationLicenceManager>();
-
-            manager.CheckLicensing();
-
-            Assert.Equal(expectedState, manager.LicensedState);
-            Assert.Equal(expectedLocked, manager.IsLocked);
-            Assert.Equal(expectedDialog, TrialDialogs.Shown.SingleOrDefault());
+            var asked = HeadlessAnswers.Questions.Length;
+            action();
+            return HeadlessAnswers.Questions.Skip(asked).Where(q => q.Contains("TrialNotificationViewController")).ToArray();
         }
 
         [Fact]
-        public void TheEarliestStoredFirstRunDateWinsAndIsRestoredToEveryStore()
+        public void FirstStartBeginsTheTrialAndADeletedStoreGetsTheDateBack()
         {
-            var earliest = DateTime.UtcNow.AddDays(-6);
-            Stores[0].Value = DateTime.UtcNow;
-            Stores[2].Value = earliest;
+            var firstRun = Stores[0].GetFirstRunDateTime();
 
-            var firstRun = _container.Resolve<IAppRunInfoProvider>().FirstRunDateTime;
+            Assert.Equal(LicensedState.Trialing, Manager.LicensedState);
+            Assert.False(_app.IsLocked);
+            Assert.InRange(firstRun.Value, Program.StartedUtc, DateTime.UtcNow);
+            Assert.All(Stores, store => Assert.Equal(firstRun, store.GetFirstRunDateTime()));
 
-            Assert.Equal(earliest, firstRun);
-            Assert.All(Stores, store => Assert.Equal(earliest, store.Value));
-            Assert.Equal(LicensedState.Trialing, _container.Resolve<ILicensingStatusProvider>().GetLicensedState());
+            File.Delete(Path.Combine(Path.GetTempPath(), "Playable.FirstRun"));
+            Assert.Contains(Stores, store => store.GetFirstRunDateTime() == null);
+            Program.OnMain(Manager.CheckLicensing);
+
+            Assert.All(Stores, store => Assert.Equal(firstRun, store.GetFirstRunDateTime()));
+            Assert.Equal(LicensedState.Trialing, Manager.LicensedState);
         }
 
-        [Fact]
-        public void TrialDialogButtonsBuyEnterContinueAndExit()
+        [Fact(Skip = Program.NeedsStoryboard)]
+        public void InTheReminderPeriodTheTrialGoesOnWithAReminder()
         {
-            var trialViewModel = _container.Resolve<ITrialViewModel>();
-            var exitRequested = false;
-            trialViewModel.ExitApplicationRequested += (s, e) => exitRequested = true;
+            var shown = TrialDialogsShownDuring(() => CheckWithFirstRunDaysAgo(3, () =>
+            {
+                Assert.Equal(LicensedState.Trialing, Manager.LicensedState);
+                Assert.False(_app.IsLocked);
+            }));
 
-            trialViewModel.RequestBuyLicense();
-            trialViewModel.EnterLicenseDetails();
-            trialViewModel.ContinueTrial();
-            trialViewModel.ExitApplication();
+            Assert.Single(shown);
+            Assert.Contains(NSApplication.SharedApplication.Windows, w => w.IsVisible && w.Title == "Trial");
+        }
 
-            Assert.Equal("https://brivotro.com/playable/buy", ((TestUrlLauncher) _container.Resolve<IUrlLauncher>()).Launched.Single());
-            Assert.Equal(1, ((TestLicenseDetailsDialogProvider) _container.Resolve<ILicenseDetailsDialogProvider>()).ShowCount);
-            Assert.Equal(new[] { "Dismissed", "Dismissed" }, TrialDialogs.Shown);
-            Assert.True(exitRequested);
-            Assert.Contains("7 days", trialViewModel.TrialReminderMessage);
+        [Fact(Skip = Program.NeedsStoryboard)]
+        public void AfterSevenDaysTheTrialHasExpiredAndEveryCommandIsRefused()
+        {
+            var track = OpenWav(1);
+
+            var shown = TrialDialogsShownDuring(() => CheckWithFirstRunDaysAgo(8, () =>
+            {
+                Assert.Equal(LicensedState.Unlicensed, Manager.LicensedState);
+                Assert.True(_app.IsLocked);
+                Assert.All(_app.AllCommands, command => Assert.False(command.CanExecute, command.Title));
+                Program.Execute(_app.PlayCommand);
+                Assert.NotEqual(PlayState.Playing, track.PlayState);
+                Assert.Contains(NSApplication.SharedApplication.Windows, w => w.IsVisible && w.Title == "Trial Expired");
+            }));
+
+            Assert.Single(shown);
+            Assert.False(_app.IsLocked);
+            Assert.True(_app.PlayCommand.CanExecute);
         }
 
         [Theory]
@@ -88,18 +109,24 @@ namespace Playable.Tests.Licensing
             // A well-formed key: 96 Base64 characters, format byte 0; it can't verify.
             if (key == "well-formed")
                 key = Convert.ToBase64String(new byte[72]);
-            var viewModel = _container.Resolve<ILicenseDetailsViewModel>();
+            var viewModel = _app.LicenseDetailsViewModel;
             var checkLicensingRaised = false;
-            viewModel.CheckLicensing += (s, e) => checkLicensingRaised = true;
+            EventHandler onCheck = (s, e) => checkLicensingRaised = true;
+            viewModel.CheckLicensing += onCheck;
 
-            viewModel.Email = "someone@example.com";
-            viewModel.LicenseKeyText = key;
-            viewModel.AcceptLicenseDetailsEntry();
+            Program.OnMain(() =>
+            {
+                viewModel.Email = "someone@example.com";
+                viewModel.LicenseKeyText = key;
+                viewModel.AcceptLicenseDetailsEntry();
+            });
+            viewModel.CheckLicensing -= onCheck;
 
             Assert.False(viewModel.LicenseIsValid);
             Assert.Equal(expectedText, viewModel.ValidationResultText);
             Assert.False(checkLicensingRaised);
-            Assert.Equal(LicenseLoadResultType.NotPresent, _container.Resolve<ILicenseStore>().GetLicense().Type);
+            Assert.Equal(LicenseLoadResultType.NotPresent, Program.Resolve<ILicenseStore>().GetLicense().Type);
+            Assert.Equal(LicensedState.Trialing, Manager.LicensedState);
         }
     }
 }

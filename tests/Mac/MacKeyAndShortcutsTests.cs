@@ -6,7 +6,7 @@ using AppKit;
 using CoreGraphics;
 using Playable.Application;
 using Playable.Application.Input;
-using Playable.Common.DependencyInjection;
+using Playable.Application.Projects;
 using Playable.Common.Logging;
 using Playable.Mac;
 using Playable.Mac.Events;
@@ -20,11 +20,7 @@ namespace Playable.Tests.Mac
     /// </summary>
     public class MacKeyAndShortcutsTests
     {
-        private static readonly Lazy<IApplicationViewModel> ApplicationViewModel = new Lazy<IApplicationViewModel>(() =>
-        {
-            Playable.Mac.DependencyRegistrar.RegisterDependencies();
-            return DependencyContainer.Instance.Resolve<IApplicationViewModel>();
-        });
+        private static IApplicationViewModel ApplicationViewModel => Program.App;
 
         private class RecordingResponder : NSResponder
         {
@@ -38,7 +34,10 @@ namespace Playable.Tests.Mac
         [Fact]
         public void Every_command_gesture_typed_on_the_main_window_is_taken_by_that_gesture()
         {
-            var commands = ApplicationViewModel.Value.AllCommands;
+            // A new, empty project: the gestures reach their commands, and no track is played or changed.
+            Program.OnMain(Program.Resolve<IProjectService>().NewProject);
+            var volume = ApplicationViewModel.Volume;
+            var commands = ApplicationViewModel.AllCommands;
             var window = new Window(IntPtr.Zero);
             var nextResponder = new RecordingResponder();
             window.NextResponder = nextResponder;
@@ -55,7 +54,7 @@ namespace Playable.Tests.Mac
                 {
                     Assert.True(keyCodes.TryGetValue(gesture.Key, out var keyCode), $"No macOS key code gives {gesture.Key}.");
 
-                    window.KeyDown(KeyEvent(keyCode, gesture.ModifierKeys));
+                    Program.OnMain(() => window.KeyDown(KeyEvent(keyCode, gesture.ModifierKeys)));
 
                     lock (log) Assert.Contains(log, line => line.EndsWith("Invoking action for key gesture " + gesture.GetDescription()));
                 }
@@ -65,19 +64,20 @@ namespace Playable.Tests.Mac
                 // A gesture no command has goes on to the next responder.
                 var unused = new KeyGesture(Key.A, ModifierKeys.Command | ModifierKeys.Control | ModifierKeys.Alt | ModifierKeys.Shift);
                 Assert.DoesNotContain(unused, commands.SelectMany(command => command.KeyGestures ?? new KeyGesture[0]));
-                window.KeyDown(KeyEvent(keyCodes[Key.A], unused.ModifierKeys));
+                Program.OnMain(() => window.KeyDown(KeyEvent(keyCodes[Key.A], unused.ModifierKeys)));
                 Assert.Single(nextResponder.Received);
             }
             finally
             {
                 Log.Instance.LogWritten -= onLog;
+                Program.OnMain(() => ApplicationViewModel.Volume = volume);
             }
         }
 
         [Fact]
         public void The_shortcuts_table_lists_every_command_that_has_a_shortcut()
         {
-            var commands = ApplicationViewModel.Value.AllCommands.Where(command => command.KeyGestures.Any()).ToArray();
+            var commands = ApplicationViewModel.AllCommands.Where(command => command.KeyGestures.Any()).ToArray();
             var table = new NSTableView();
             foreach (var column in new[] { "Name", "Description", "Shortcuts" })
             {

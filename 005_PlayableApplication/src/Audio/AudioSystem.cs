@@ -345,7 +345,7 @@ namespace Playable.Application.Audio
             }
           }
 
-          var value = GetCorrectedNativePlayerPosition(nativePlayerPosition);
+          var value = ClampPlayPositionValue(GetCorrectedNativePlayerPosition(nativePlayerPosition));
           SetPlayPositionWithoutNativeUpdate(value);
         }
         finally

@@ -12,6 +12,10 @@ namespace AppKit
     public static class HeadlessAnswers
     {
         static readonly ConcurrentQueue<object> Answers = new ConcurrentQueue<object>();
+        static readonly ConcurrentQueue<string> Asked = new ConcurrentQueue<string>();
+
+        /// <summary>The last questions answered (up to 100), oldest first, as printed: what a person would have seen.</summary>
+        public static string[] Questions => Asked.ToArray();
 
         /// <summary>
         /// Queues an answer. For an alert: the button's title, or its response number (1000 for the
@@ -27,6 +31,8 @@ namespace AppKit
         internal static bool TryTake(string question, out object answer)
         {
             var taken = Answers.TryDequeue(out answer);
+            Asked.Enqueue(question);
+            while (Asked.Count > 100) Asked.TryDequeue(out _);
             Console.WriteLine($"[{question}] answered: {(taken ? Describe(answer) : "(none, closed)")}");
             return taken;
         }

@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using AppKit;
+using Playable.Application;
+using Playable.Application.ApplicationUpdates;
+using Playable.Application.Events;
+using Playable.Common;
+using Playable.Common.Logging;
+using Xunit;
+using static Playable.Tests.TestInput;
+
+namespace Playable.Tests.ApplicationTests
+{
+    /// <summary>
+    /// The export command through the program's export dialog (answered as a person would), and the
+    /// update check at start-up against the update server stand-in.
+    /// </summary>
+    public class ExportAndUpdateTests
+    {
+        private readonly IApplicationViewModel _app = Program.App;
+
+        private static string ExportPathOf(string trackPath) =>
+            Path.Combine(Path.GetDirectoryName(trackPath), Path.GetFileNameWithoutExtension(trackPath) + " export.wav");
+
+        [Fact(Skip = Program.NeedsStoryboard)]
+        public void ExportCommand_WritesTheSelectionToTheFileTheDialogProposes()
+        {
+            var track = OpenWav(2);
+            Program.OnMain(() => track.TimeSelection = new DoubleRange(0.5, 1));
+            var exportPath = ExportPathOf(track.FilePath);
+
+            HeadlessAnswers.Enqueue("OkButtonAction:");
+            Program.Execute(_app.ExportCommand);
+
+            float[][] written = null;
+            WaitUntil(() =>
+            {
+                try { written = ReadWav(exportPath); return written[0].Length == 4000; }
+                catch (Exception) { return false; }
+            }, "the selection is written");
+            Assert.All(Enumerable.Range(0, 4000), i => Assert.Equal(Frame(4000 + i), (written[0][i], written[1][i])));
+        }
+
+        [Fact(Skip = Program.NeedsStoryboard)]
+        public void ExportCommand_CancelledInTheDialog_WritesNothing()
+        {
+            var track = OpenWav(1);
+            var asked = HeadlessAnswers.Questions.Length;
+
+            HeadlessAnswers.Enqueue("CancelButtonAction:");
+            Program.Execute(_app.ExportCommand);
+            // The dialog's answer runs on the main queue after the command.
+            Program.OnMain(() => { });
+
+            Assert.Contains(HeadlessAnswers.Questions.Skip(asked), q => q.Contains(nameof(Playable.Mac.Views.Export.ExportAudioViewController)));
+            Assert.DoesNotContain(HeadlessAnswers.Questions.Skip(asked), q => q.Contains(nameof(Playable.Mac.Views.Export.ExportingAudioViewController)));
+            Assert.False(File.Exists(ExportPathOf(track.FilePath)));
+        }
+
+        /// <summary>
+        /// Runs the start-up steps again with the web API at the given address, and gives the versions
+        /// reported as available and the errors logged within the wait.
+        /// </summary>
+        private (Version[] Available, string[] Errors) StartUpWithApiAt(string url, Func<string[], bool> until)
+        {
+            var available = new ConcurrentQueue<Version>();
+            var errors = new ConcurrentQueue<string>();
+            var service = Program.Resolve<IApplicationUpdateAvailabilityService>();
+            EventHandler<EventArgs<Version>> onAvailable = (s, e) => available.Enqueue(e.Value);
+            EventHandler<LogWrittenEventArgs> onLog = (s, e) => { if (e.Value.Contains("ERROR")) errors.Enqueue(e.Value); };
+            service.UpdateAvailable += onAvailable;
+            Log.Instance.LogWritten += onLog;
+            Environment.SetEnvironmentVariable("PLAYABLE_API_URL", url);
+            try
+            {
+                Program.OnMain(_app.PerformStartup);
+                var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+                while (!until(errors.ToArray()) && available.IsEmpty && stopwatch.ElapsedMilliseconds < 1500) Thread.Sleep(10);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PLAYABLE_API_URL", Program.ClosedPortUrl);
+                service.UpdateAvailable -= onAvailable;
+                Log.Instance.LogWritten -= onLog;
+            }
+            return (available.ToArray(), errors.ToArray());
+        }
+
+        private static UpdateServer.UpdateServer StartServer(string releases, out string url)
+        {
+            var releasesPath = Path.Combine(Program.Input, $"{Guid.NewGuid():N} releases.txt");
+            File.WriteAllText(releasesPath, releases);
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
+            port.Stop();
+            var server = new UpdateServer.UpdateServer(releasesPath, url);
+            server.Start();
+            return server;
+        }
+
+        [Fact(Skip = Program.NeedsStoryboard)]
+        public void UpdateCheck_WithANewerVersion_ShowsTheUpdate()
+        {
+            using var server = StartServer("1.0.0\n1.1.0\n2.0.0\n", out var url);
+
+            var (available, errors) = StartUpWithApiAt(url, _ => false);
+
+            Assert.Equal(new[] { new Version(1, 1, 0) }, available);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void UpdateCheck_WithTheSameVersion_ShowsNothing()
+        {
+            using var server = StartServer("0.9.0\n1.0.0\n2.0.0\n", out var url);
+
+            var (available, errors) = StartUpWithApiAt(url, _ => false);
+
+            Assert.Empty(available);
+            Assert.True(errors.Length == 0, string.Join(Environment.NewLine, errors));
+        }
+
+        [Fact]
+        public void UpdateCheck_WithNoServer_LogsTheFailureAndStartUpGoesOn()
+        {
+            var (available, errors) = StartUpWithApiAt(Program.ClosedPortUrl, logged => logged.Any());
+
+            Assert.Empty(available);
+            Assert.Contains(errors, e => e.Contains("HttpRequestException"));
+            Assert.False(_app.IsLocked);
+            Assert.True(_app.AddTracksCommand.CanExecute);
+        }
+    }
+}

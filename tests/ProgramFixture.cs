@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Foundation;
+using Playable.Application;
+using Playable.Application.Commands;
+using Playable.Application.Settings;
+using Playable.Common.DependencyInjection;
+using Playable.Common.Logging;
+
+namespace Playable.Tests
+{
+    /// <summary>
+    /// The program as it starts, once per test run: a new user on a new machine (home, settings and
+    /// temp in a fresh folder, so the trial starts fresh), the main queue on a thread of its own, the
+    /// program's own registrations, and the start-up steps of AppDelegate and WindowController.
+    /// </summary>
+    internal static class Program
+    {
+        /// <summary>The fresh home folder; test input goes in its Input folder.</summary>
+        public static readonly string Home = Directory.CreateTempSubdirectory("playable-tests-").FullName;
+
+        public static readonly string Input = Path.Combine(Home, "Input");
+
+        /// <summary>When the test run began, before the program's first start.</summary>
+        public static readonly DateTime StartedUtc = DateTime.UtcNow;
+
+        private static readonly Lazy<IApplicationViewModel> _app = new Lazy<IApplicationViewModel>(Start);
+
+        /// <summary>
+        /// Before anything of the program runs: the user's folders, a closed local port for the
+        /// update check at start-up (it fails fast and logs), and the main thread, which
+        /// NSApplication.Main would run.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void Initialize()
+        {
+            Environment.SetEnvironmentVariable("HOME", Home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, ".config"));
+            Environment.SetEnvironmentVariable("TMPDIR", Directory.CreateDirectory(Path.Combine(Home, "tmp")).FullName);
+            Environment.SetEnvironmentVariable("PLAYABLE_API_URL", ClosedPortUrl);
+            Directory.CreateDirectory(Input);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => { try { Directory.Delete(Home, true); } catch (IOException) { } };
+            new Thread(MainQueue.Run) { IsBackground = true, Name = "Main" }.Start();
+            SpinWait.SpinUntil(() => !MainQueue.IsMainThread);
+        }
+
+        public const string ClosedPortUrl = "http://127.0.0.1:9/";
+
+        /// <summary>The skip reason of tests whose dialogs come from Main.storyboard, which the stand-in can't load yet.</summary>
+        public const string NeedsStoryboard = "Needs the Apple stand-in's storyboard loader (NSStoryboard.InstantiateControllerWithIdentifier), not written yet.";
+
+        /// <summary>The application view model, started as the program starts it.</summary>
+        public static IApplicationViewModel App => _app.Value;
+
+        public static T Resolve<T>() where T : class => App != null ? DependencyContainer.Instance.Resolve<T>() : null;
+
+        /// <summary>Runs the action on the main thread and waits for it, as menus and keys run commands.</summary>
+        public static void OnMain(Action action) => MainQueue.Invoke(action);
+
+        public static void Execute(ApplicationCommand command) => OnMain(command.Execute);
+
+        private static IApplicationViewModel Start()
+        {
+            IApplicationViewModel app = null;
+            // The update check at start-up runs in the background: its failure ends the start.
+            using var updateCheckFailed = new ManualResetEventSlim();
+            EventHandler<LogWrittenEventArgs> onLog = (s, e) => { if (e.Value.Contains("HttpRequestException")) updateCheckFailed.Set(); };
+            Log.Instance.LogWritten += onLog;
+            OnMain(() =>
+            {
+                // NSApplication.Init points the native entry points at the stand-in's library.
+                ObjCRuntime.NativeStubLibrary.Install();
+                // AppDelegate's constructor: registrations, then the log in the logs folder.
+                Playable.Mac.DependencyRegistrar.RegisterDependencies();
+                Log.Initialize(DependencyContainer.Instance.Resolve<IFolderPathProvider>().LogsAppFolder);
+                app = DependencyContainer.Instance.Resolve<IApplicationViewModel>();
+                // The main window becomes key (WindowController), the launch ends (AppDelegate
+                // DidFinishLaunching) and the application becomes active (DidBecomeActive).
+                app.MainWindowIsKey = true;
+                app.LoadInitialProject();
+                app.PerformStartup();
+            });
+            updateCheckFailed.Wait(10000);
+            Log.Instance.LogWritten -= onLog;
+            return app;
+        }
+    }
+}

@@ -232,6 +232,9 @@ namespace Playable.Mac
             ConfigureMenus(_applicationViewModel);
 
             _applicationViewModel.LoadInitialProject();
+
+            // A build past its expiry refuses to run: the alert is shown and the app terminates.
+            CheckExpiry();
         }
 
         private void ShowSaveAsDialog()

@@ -44,7 +44,7 @@ namespace AppKit
         public NSMenuItem(string title, EventHandler handler) { Title = title; Activated += handler; }
         public NSMenuItem(string title, Selector selectorAction, string charCode) { Title = title; Action = selectorAction; KeyEquivalent = charCode; }
         public static NSMenuItem SeparatorItem => new NSMenuItem { IsSeparatorItem = true, Enabled = false };
-        public bool IsSeparatorItem { get; private set; }
+        public bool IsSeparatorItem { get; internal set; }
         public string Title { get; set; } = "";
         public NSMenu Menu { get; internal set; }
         public NSMenu Submenu { get => _submenu; set => _submenu = value; }

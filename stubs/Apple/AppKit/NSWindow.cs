@@ -294,8 +294,14 @@ namespace AppKit
             set => _view = value;
         }
 
-        /// <summary>Loads the view from the nib named at construction, if any (see NSNib).</summary>
-        public virtual void LoadView() { if (NibName != null) NSNib.LoadView(this, NibName, NibBundle ?? NSBundle.MainBundle); }
+        /// <summary>Loads the view from the storyboard scene the controller came from, else from the nib named at construction, if any (see NSNib).</summary>
+        public virtual void LoadView()
+        {
+            if (StoryboardViewLoader != null) StoryboardViewLoader();
+            else if (NibName != null) NSNib.LoadView(this, NibName, NibBundle ?? NSBundle.MainBundle);
+        }
+
+        internal Action StoryboardViewLoader;
 
         public virtual void ViewDidLoad() { }
         public virtual void ViewWillAppear() { }

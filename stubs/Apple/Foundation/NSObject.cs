@@ -41,7 +41,35 @@ namespace Foundation
         readonly Dictionary<string, List<Action<NSObservedChange>>> _observers = new Dictionary<string, List<Action<NSObservedChange>>>();
 
         public NSObject() { }
-        protected internal NSObject(IntPtr handle) { _handle = handle; }
+        protected internal NSObject(IntPtr handle)
+        {
+            _handle = handle;
+            var pending = _pendingState;
+            if (pending.Type != GetType()) return;
+            _pendingState = default;
+            pending.Apply(this);
+        }
+
+        [ThreadStatic] static (Type Type, Action<NSObject> Apply) _pendingState;
+
+        /// <summary>
+        /// Makes an object as a nib does: through its (IntPtr) constructor, with the state applied
+        /// in the NSObject constructor, before the type's own constructor bodies run; a type
+        /// without one is made with its parameterless constructor and the state applied after.
+        /// </summary>
+        internal static NSObject Create(Type type, Action<NSObject> state)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            var withHandle = type.GetConstructor(flags, null, new[] { typeof(IntPtr) }, null);
+            try
+            {
+                if (withHandle == null) { var made = (NSObject)Activator.CreateInstance(type, true); state(made); return made; }
+                _pendingState = (type, state);
+                return (NSObject)withHandle.Invoke(new object[] { IntPtr.Zero });
+            }
+            catch (TargetInvocationException e) when (e.InnerException != null) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+            finally { _pendingState = default; }
+        }
         protected NSObject(NSObjectFlag x) { }
 
         /// <summary>

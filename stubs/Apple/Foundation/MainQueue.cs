@@ -49,19 +49,23 @@ namespace Foundation
         /// <summary>Makes the calling thread the main thread: from now on other threads' Invoke waits for it to run the queue.</summary>
         public static void MakeCurrentThreadMain() => _mainThread = Thread.CurrentThread;
 
-        /// <summary>Makes the calling thread the main thread and runs the queue until Stop is called.</summary>
+        /// <summary>
+        /// Makes the calling thread the main thread and runs the queue until Stop is called, or
+        /// until another thread becomes the main thread (NSApplication.Main taking over).
+        /// </summary>
         public static void Run()
         {
-            _mainThread = Thread.CurrentThread;
+            var thread = Thread.CurrentThread;
+            _mainThread = thread;
             _stopRequested = false;
             try
             {
-                while (!_stopRequested)
+                while (!_stopRequested && _mainThread == thread)
                 {
                     if (Queue.TryTake(out var action, 50)) action();
                 }
             }
-            finally { _mainThread = null; }
+            finally { if (_mainThread == thread) _mainThread = null; }
         }
 
         /// <summary>Ends Run after the action that is running.</summary>

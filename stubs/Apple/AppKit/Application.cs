@@ -48,6 +48,7 @@ namespace AppKit
         /// Asks the delegate (ApplicationShouldTerminate); on Now tells it WillTerminate, posts
         /// NSApplicationWillTerminateNotification and ends the main loop, so NSApplication.Main returns.
         /// </summary>
+        [Export("terminate:")]
         public void Terminate(NSObject sender)
         {
             if (Delegate != null && Delegate.ApplicationShouldTerminate(this) != NSApplicationTerminateReply.Now) return;

@@ -5,7 +5,6 @@ using System.Threading;
 using Foundation;
 using Playable.Application;
 using Playable.Application.Commands;
-using Playable.Application.Settings;
 using Playable.Common.DependencyInjection;
 using Playable.Common.Logging;
 
@@ -13,12 +12,12 @@ namespace Playable.Tests
 {
     /// <summary>
     /// The program as it starts, once per test run: a new user on a new machine (home, settings and
-    /// temp in a fresh folder, so the trial starts fresh), the main queue on a thread of its own, the
-    /// program's own registrations, and the start-up steps of AppDelegate and WindowController.
+    /// temp in a fresh folder, so the trial starts fresh), started as `dotnet run` starts it, through
+    /// the stand-in host (MainClass, NSApplication.Main from Main.storyboard; see Host/ProgramHost).
     /// </summary>
     internal static class Program
     {
-        /// <summary>The fresh home folder; test input goes in its Input folder.</summary>
+        /// <summary>A fresh folder for the run (the host makes the program's home inside it); test input goes in its Input folder.</summary>
         public static readonly string Home = Directory.CreateTempSubdirectory("playable-tests-").FullName;
 
         public static readonly string Input = Path.Combine(Home, "Input");
@@ -30,8 +29,8 @@ namespace Playable.Tests
 
         /// <summary>
         /// Before anything of the program runs: the user's folders, a closed local port for the
-        /// update check at start-up (it fails fast and logs), and the main thread, which
-        /// NSApplication.Main would run.
+        /// update check at start-up (it fails fast and logs), and a main thread until
+        /// NSApplication.Main takes over.
         /// </summary>
         [ModuleInitializer]
         internal static void Initialize()
@@ -48,9 +47,6 @@ namespace Playable.Tests
 
         public const string ClosedPortUrl = "http://127.0.0.1:9/";
 
-        /// <summary>The skip reason of tests whose dialogs come from Main.storyboard, which the stand-in can't load yet.</summary>
-        public const string NeedsStoryboard = "Needs the Apple stand-in's storyboard loader (NSStoryboard.InstantiateControllerWithIdentifier), not written yet.";
-
         /// <summary>The application view model, started as the program starts it.</summary>
         public static IApplicationViewModel App => _app.Value;
 
@@ -63,28 +59,14 @@ namespace Playable.Tests
 
         private static IApplicationViewModel Start()
         {
-            IApplicationViewModel app = null;
             // The update check at start-up runs in the background: its failure ends the start.
             using var updateCheckFailed = new ManualResetEventSlim();
             EventHandler<LogWrittenEventArgs> onLog = (s, e) => { if (e.Value.Contains("HttpRequestException")) updateCheckFailed.Set(); };
             Log.Instance.LogWritten += onLog;
-            OnMain(() =>
-            {
-                // NSApplication.Init points the native entry points at the stand-in's library.
-                ObjCRuntime.NativeStubLibrary.Install();
-                // AppDelegate's constructor: registrations, then the log in the logs folder.
-                Playable.Mac.DependencyRegistrar.RegisterDependencies();
-                Log.Initialize(DependencyContainer.Instance.Resolve<IFolderPathProvider>().LogsAppFolder);
-                app = DependencyContainer.Instance.Resolve<IApplicationViewModel>();
-                // The main window becomes key (WindowController), the launch ends (AppDelegate
-                // DidFinishLaunching) and the application becomes active (DidBecomeActive).
-                app.MainWindowIsKey = true;
-                app.LoadInitialProject();
-                app.PerformStartup();
-            });
+            Host.ProgramHost.Start();
             updateCheckFailed.Wait(10000);
             Log.Instance.LogWritten -= onLog;
-            return app;
+            return DependencyContainer.Instance.Resolve<IApplicationViewModel>();
         }
     }
 }

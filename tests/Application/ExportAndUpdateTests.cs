@@ -27,7 +27,7 @@ namespace Playable.Tests.ApplicationTests
         private static string ExportPathOf(string trackPath) =>
             Path.Combine(Path.GetDirectoryName(trackPath), Path.GetFileNameWithoutExtension(trackPath) + " export.wav");
 
-        [Fact(Skip = Program.NeedsStoryboard)]
+        [Fact]
         public void ExportCommand_WritesTheSelectionToTheFileTheDialogProposes()
         {
             var track = OpenWav(2);
@@ -46,7 +46,7 @@ namespace Playable.Tests.ApplicationTests
             Assert.All(Enumerable.Range(0, 4000), i => Assert.Equal(Frame(4000 + i), (written[0][i], written[1][i])));
         }
 
-        [Fact(Skip = Program.NeedsStoryboard)]
+        [Fact]
         public void ExportCommand_CancelledInTheDialog_WritesNothing()
         {
             var track = OpenWav(1);
@@ -104,7 +104,7 @@ namespace Playable.Tests.ApplicationTests
             return server;
         }
 
-        [Fact(Skip = Program.NeedsStoryboard)]
+        [Fact]
         public void UpdateCheck_WithANewerVersion_ShowsTheUpdate()
         {
             using var server = StartServer("1.0.0\n1.1.0\n2.0.0\n", out var url);
@@ -113,7 +113,16 @@ namespace Playable.Tests.ApplicationTests
 
             Assert.Equal(new[] { new Version(1, 1, 0) }, available);
             Assert.Empty(errors);
+            WaitUntil(() =>
+            {
+                var shown = false;
+                Program.OnMain(() => shown = Shows(NSApplication.SharedApplication.MainWindow.ContentView, "Playable 1.1.0 is available"));
+                return shown;
+            }, "the update overlay shows in the main window");
         }
+
+        private static bool Shows(NSView view, string text) =>
+            !view.Hidden && (view is NSTextField field && field.StringValue == text || view.Subviews.Any(subview => Shows(subview, text)));
 
         [Fact]
         public void UpdateCheck_WithTheSameVersion_ShowsNothing()

@@ -7,6 +7,7 @@ using Playable.Application.Audio;
 using Playable.Application.Licensing;
 using Playable.Application.Licensing.LicenseDetails;
 using Playable.Application.Licensing.Trial;
+using Playable.Mac.Views.TrialNotification;
 using Xunit;
 using static Playable.Tests.TestInput;
 
@@ -42,12 +43,19 @@ namespace Playable.Tests.Licensing
             }
         }
 
-        private static string[] TrialDialogsShownDuring(Action action)
+        /// <summary>The trial dialogs shown during the action, by their titles; each is answered with the given button's action.</summary>
+        private static string[] TrialDialogsShownDuring(Action action, params string[] answers)
         {
             var asked = HeadlessAnswers.Questions.Length;
+            foreach (var answer in answers) HeadlessAnswers.Enqueue(answer);
             action();
-            return HeadlessAnswers.Questions.Skip(asked).Where(q => q.Contains("TrialNotificationViewController")).ToArray();
+            return HeadlessAnswers.Questions.Skip(asked).Where(q => q.Contains(nameof(TrialNotificationViewController)))
+                .Select(q => q.Split('"')[1]).ToArray();
         }
+
+        /// <summary>Waits until the queued answers are taken and the dialogs closed, so the main window is key again.</summary>
+        private static void WaitUntilAnswered() =>
+            WaitUntil(() => HeadlessAnswers.Count == 0 && NSApplication.SharedApplication.MainWindow?.IsKeyWindow == true, "the dialogs are answered");
 
         [Fact]
         public void FirstStartBeginsTheTrialAndADeletedStoreGetsTheDateBack()
@@ -67,24 +75,25 @@ namespace Playable.Tests.Licensing
             Assert.Equal(LicensedState.Trialing, Manager.LicensedState);
         }
 
-        [Fact(Skip = Program.NeedsStoryboard)]
+        [Fact]
         public void InTheReminderPeriodTheTrialGoesOnWithAReminder()
         {
             var shown = TrialDialogsShownDuring(() => CheckWithFirstRunDaysAgo(3, () =>
             {
                 Assert.Equal(LicensedState.Trialing, Manager.LicensedState);
                 Assert.False(_app.IsLocked);
-            }));
+                WaitUntilAnswered();
+            }), "continueTrial:");
 
-            Assert.Single(shown);
-            Assert.Contains(NSApplication.SharedApplication.Windows, w => w.IsVisible && w.Title == "Trial");
+            Assert.Equal(new[] { "Trial" }, shown);
         }
 
-        [Fact(Skip = Program.NeedsStoryboard)]
+        [Fact]
         public void AfterSevenDaysTheTrialHasExpiredAndEveryCommandIsRefused()
         {
             var track = OpenWav(1);
 
+            // The person goes to enter a licence and cancels.
             var shown = TrialDialogsShownDuring(() => CheckWithFirstRunDaysAgo(8, () =>
             {
                 Assert.Equal(LicensedState.Unlicensed, Manager.LicensedState);
@@ -92,10 +101,10 @@ namespace Playable.Tests.Licensing
                 Assert.All(_app.AllCommands, command => Assert.False(command.CanExecute, command.Title));
                 Program.Execute(_app.PlayCommand);
                 Assert.NotEqual(PlayState.Playing, track.PlayState);
-                Assert.Contains(NSApplication.SharedApplication.Windows, w => w.IsVisible && w.Title == "Trial Expired");
-            }));
+                WaitUntilAnswered();
+            }), "enterLicense:", "cancelAction:");
 
-            Assert.Single(shown);
+            Assert.Equal(new[] { "Trial Expired" }, shown);
             Assert.False(_app.IsLocked);
             Assert.True(_app.PlayCommand.CanExecute);
         }

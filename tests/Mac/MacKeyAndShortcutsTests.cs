@@ -70,7 +70,12 @@ namespace Playable.Tests.Mac
             finally
             {
                 Log.Instance.LogWritten -= onLog;
-                Program.OnMain(() => ApplicationViewModel.Volume = volume);
+                // The person closes the windows the gestures opened (console, shortcuts), so the main window is key again.
+                Program.OnMain(() =>
+                {
+                    ApplicationViewModel.Volume = volume;
+                    foreach (var opened in NSApplication.SharedApplication.Windows.Where(w => w.IsVisible && !(w is Window))) opened.PerformClose(null);
+                });
             }
         }
 

@@ -4,6 +4,7 @@
 // dialog would: an alert with its first (default) button, a panel with Cancel.
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using Foundation;
 using ObjCRuntime;
 
@@ -37,12 +38,16 @@ namespace AppKit
             return taken;
         }
 
+        static NSControl ControlWithAction(NSView view, string selector) =>
+            view is NSControl control && control.Action?.Name == selector ? control : view.Subviews.Select(v => ControlWithAction(v, selector)).FirstOrDefault(c => c != null);
+
         static string Describe(object answer) => answer is string[] paths ? string.Join(", ", paths) : answer?.ToString() ?? "null";
 
         internal static void AnswerModalWindow(NSViewController controller)
         {
-            if (!TryTake($"modal window {controller.GetType().Name}", out var answer)) return;
-            if (answer is string selector) MainQueue.Post(() => { if (!Runtime.TrySend(controller, selector, out _, controller)) throw new InvalidOperationException($"{controller.GetType().Name} has no action {selector}"); });
+            if (!TryTake($"modal window {controller.GetType().Name} \"{controller.Title}\"", out var answer)) return;
+            // The sender is the control that sends this action, as when a person clicks it.
+            if (answer is string selector) MainQueue.Post(() => { if (!Runtime.TrySend(controller, selector, out _, (NSObject)ControlWithAction(controller.View, selector) ?? controller)) throw new InvalidOperationException($"{controller.GetType().Name} has no action {selector}"); });
             else throw new ArgumentException($"A modal window is answered with an action selector, not {answer}.");
         }
     }

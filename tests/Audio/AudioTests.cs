@@ -92,18 +92,23 @@ namespace Playable.Tests.Audio
         }
 
         [Fact]
-        public void RecordingASessionCapturesWhatPlays()
+        public void RecordingASessionSavesWhatPlays()
         {
             var track = OpenWav(0.5);
-            var capturePath = Path.Combine(Program.Input, $"{Guid.NewGuid():N} session.wav");
+            var savePath = Path.Combine(Program.Input, $"{Guid.NewGuid():N} session.wav");
+            // The intro's OK, the format dialog's OK (WAV), then the file name in the save panel.
+            HeadlessAnswers.Enqueue("OkButtonAction:");
+            HeadlessAnswers.Enqueue("okButtonAction:");
+            HeadlessAnswers.Enqueue(savePath);
 
+            Program.Execute(Program.App.RecordSessionCommand);
+            WaitUntil(() => HeadlessAnswers.Count == 1, "the record session dialogs are answered");
+            Program.OnMain(() => { });
             Program.Execute(Program.App.PlayCommand);
-            Program.OnMain(() => track.StartCapture(capturePath));
-            WaitUntil(() => track.PlayState == PlayState.Stopped, "the track has played to its end");
-            Program.OnMain(track.EndCapture);
+            WaitUntil(() => File.Exists(savePath), "the recorded session is saved");
 
             // The tap starts just after play starts, so the capture begins at a frame near the start.
-            var captured = ReadWav(capturePath);
+            var captured = ReadWav(savePath);
             var firstFrame = (int)Math.Round(captured[0][0] * 32768) + 16000;
             Assert.InRange(firstFrame, 0, 2000);
             Assert.True(captured[0].Length >= 4000 - firstFrame);

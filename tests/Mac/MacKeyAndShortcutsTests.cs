@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AppKit;
 using CoreGraphics;
 using Playable.Application;
@@ -10,7 +9,6 @@ using Playable.Application.Projects;
 using Playable.Common.Logging;
 using Playable.Mac;
 using Playable.Mac.Events;
-using Playable.Mac.Views.Preferences;
 using Xunit;
 
 namespace Playable.Tests.Mac
@@ -79,29 +77,37 @@ namespace Playable.Tests.Mac
             }
         }
 
+        private static T Find<T>(NSView view) where T : NSView =>
+            view as T ?? view.Subviews.Select(Find<T>).FirstOrDefault(found => found != null);
+
         [Fact]
-        public void The_shortcuts_table_lists_every_command_that_has_a_shortcut()
+        public void The_shortcuts_window_lists_every_command_that_has_a_shortcut()
         {
             var commands = ApplicationViewModel.AllCommands.Where(command => command.KeyGestures.Any()).ToArray();
-            var table = new NSTableView();
-            foreach (var column in new[] { "Name", "Description", "Shortcuts" })
-            {
-                table.AddColumn(new NSTableColumn(column));
-            }
 
-            // As the storyboard would: the outlet is connected, then the pane appears.
-            var controller = new PreferencesShortcutsViewController(IntPtr.Zero);
-            typeof(PreferencesShortcutsViewController).GetProperty("ShortcutsTable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, table);
-            controller.ViewWillAppear();
+            Program.Execute(ApplicationViewModel.ShowShortcutsCommand);
 
-            string Cell(int column, int row) => ((NSTextField)table.GetView(column, row, true)).StringValue;
-            Assert.Equal(commands.Length, (int)table.RowCount);
-            for (var row = 0; row < commands.Length; row++)
+            Program.OnMain(() =>
             {
-                Assert.Equal(commands[row].Phrase, Cell(0, row));
-                Assert.Equal(commands[row].Description, Cell(1, row));
-                Assert.Equal(commands[row].KeyGestures.GetDescription(), Cell(2, row));
-            }
+                var window = NSApplication.SharedApplication.KeyWindow;
+                Assert.IsNotType<Window>(window);
+                try
+                {
+                    var table = Find<NSTableView>(window.ContentView);
+                    string Cell(int column, int row) => ((NSTextField)table.GetView(column, row, true)).StringValue;
+                    Assert.Equal(commands.Length, (int)table.RowCount);
+                    for (var row = 0; row < commands.Length; row++)
+                    {
+                        Assert.Equal(commands[row].Phrase, Cell(0, row));
+                        Assert.Equal(commands[row].Description, Cell(1, row));
+                        Assert.Equal(commands[row].KeyGestures.GetDescription(), Cell(2, row));
+                    }
+                }
+                finally
+                {
+                    window.PerformClose(null);
+                }
+            });
         }
     }
 }

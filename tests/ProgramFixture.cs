@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Foundation;
 using Playable.Application;
 using Playable.Application.Commands;
 using Playable.Common.DependencyInjection;
-using Playable.Common.Logging;
+using Playable.Application.Settings;
 
 namespace Playable.Tests
 {
@@ -59,14 +60,18 @@ namespace Playable.Tests
 
         private static IApplicationViewModel Start()
         {
-            // The update check at start-up runs in the background: its failure ends the start.
-            using var updateCheckFailed = new ManualResetEventSlim();
-            EventHandler<LogWrittenEventArgs> onLog = (s, e) => { if (e.Value.Contains("HttpRequestException")) updateCheckFailed.Set(); };
-            Log.Instance.LogWritten += onLog;
             Host.ProgramHost.Start();
-            updateCheckFailed.Wait(10000);
-            Log.Instance.LogWritten -= onLog;
+            // The update check at start-up runs in the background; the start ends when its failure is in the log.
+            var logs = DependencyContainer.Instance.Resolve<IFolderPathProvider>().LogsAppFolder;
+            TestInput.WaitUntil(() => Directory.GetFiles(logs, "*.log").Any(log => Read(log).Contains("HttpRequestException")),
+                "the update check at start-up has failed", 10000);
             return DependencyContainer.Instance.Resolve<IApplicationViewModel>();
+        }
+
+        private static string Read(string path)
+        {
+            using var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            return reader.ReadToEnd();
         }
     }
 }

@@ -6,8 +6,8 @@ using System.Threading;
 using Foundation;
 using Playable.Application;
 using Playable.Application.Commands;
-using Playable.Common.DependencyInjection;
 using Playable.Application.Settings;
+using Playable.Common.DependencyInjection;
 
 namespace Playable.Tests
 {

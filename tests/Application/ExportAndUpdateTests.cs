@@ -27,23 +27,37 @@ namespace Playable.Tests.ApplicationTests
         private static string ExportPathOf(string trackPath) =>
             Path.Combine(Path.GetDirectoryName(trackPath), Path.GetFileNameWithoutExtension(trackPath) + " export.wav");
 
-        [Fact]
-        public void ExportCommand_WritesTheSelectionToTheFileTheDialogProposes()
+        /// <summary>Runs the export command, answers its dialog with OK and reads the file once it holds that many frames.</summary>
+        private float[][] ExportAndRead(string exportPath, int frameCount)
         {
-            var track = OpenWav(2);
-            Program.OnMain(() => track.TimeSelection = new DoubleRange(0.5, 1));
-            var exportPath = ExportPathOf(track.FilePath);
-
+            var asked = HeadlessAnswers.Questions.Length;
             HeadlessAnswers.Enqueue("OkButtonAction:");
             Program.Execute(_app.ExportCommand);
 
             float[][] written = null;
             WaitUntil(() =>
             {
-                try { written = ReadWav(exportPath); return written[0].Length == 4000; }
+                try { written = ReadWav(exportPath); return written[0].Length == frameCount; }
                 catch (Exception) { return false; }
-            }, "the selection is written");
-            Assert.All(Enumerable.Range(0, 4000), i => Assert.Equal(Frame(4000 + i), (written[0][i], written[1][i])));
+            }, $"{Path.GetFileName(exportPath)} is written");
+            // The progress dialog has come and gone.
+            WaitUntil(() => HeadlessAnswers.Questions.Skip(asked).Any(q => q.Contains(nameof(Playable.Mac.Views.Export.ExportingAudioViewController)))
+                && NSApplication.SharedApplication.MainWindow?.IsKeyWindow == true, "the export has ended");
+            return written;
+        }
+
+        [Fact]
+        public void ExportCommand_WritesTheTrackOrTheSelectionToTheFileTheDialogProposes()
+        {
+            var track = OpenWav(2);
+            var exportPath = ExportPathOf(track.FilePath);
+
+            var whole = ExportAndRead(exportPath, 16000);
+            Program.OnMain(() => track.TimeSelection = new DoubleRange(0.5, 1));
+            var selection = ExportAndRead(exportPath.Replace(" export.wav", " export 2.wav"), 4000);
+
+            Assert.All(Enumerable.Range(0, 16000), i => Assert.Equal(Frame(i), (whole[0][i], whole[1][i])));
+            Assert.All(Enumerable.Range(0, 4000), i => Assert.Equal(Frame(4000 + i), (selection[0][i], selection[1][i])));
         }
 
         [Fact]

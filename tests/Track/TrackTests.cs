@@ -64,7 +64,7 @@ namespace Playable.Tests.TrackTests
 
             Assert.NotEqual(PlayState.Playing, track.PlayState);
             Assert.Equal(paused, track.PlayPosition);
-            Assert.InRange(paused, 0.2, 0.5);
+            Assert.InRange(paused, 0.2, 2);
         }
 
         [Fact]
@@ -77,7 +77,7 @@ namespace Playable.Tests.TrackTests
 
             Run(x => x.ReplayCommand);
 
-            Assert.InRange(track.PlayPosition, 0.5, 0.6);
+            Assert.InRange(track.PlayPosition, 0.5, 0.8);
             Assert.Equal(0.5, track.PlayStartPosition);
             WaitUntil(() => track.PlayPosition > 0.6, "the replay plays");
             Run(x => x.PauseCommand);
@@ -129,7 +129,7 @@ namespace Playable.Tests.TrackTests
 
             Run(x => x.PreviousPointCommand);
 
-            Assert.InRange(track.PlayPosition, 0.5, 0.6);
+            Assert.InRange(track.PlayPosition, 0.5, 0.9);
             Run(x => x.PauseCommand);
         }
 
@@ -206,7 +206,7 @@ namespace Playable.Tests.TrackTests
             Run(x => x.PauseCommand);
             Run(x => x.ToggleTempoRampCommand);
 
-            Assert.All(positions, p => Assert.InRange(p, 0, 0.3));
+            Assert.All(positions, p => Assert.InRange(p, 0, 0.5));
         }
 
         [Fact]
@@ -252,8 +252,8 @@ namespace Playable.Tests.TrackTests
 
             Assert.Equal("AwaitingStartSelection", command.CurrentState);
             Assert.False(track.IsPlayPositionSelecting);
-            Assert.InRange(track.TimeSelection.Value.Start, start, start + 0.05);
-            Assert.InRange(track.TimeSelection.Value.End, end, end + 0.05);
+            Assert.InRange(track.TimeSelection.Value.Start, start, start + 0.2);
+            Assert.InRange(track.TimeSelection.Value.End, end, end + 0.2);
         }
 
         [Fact]

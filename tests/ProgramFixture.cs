@@ -51,7 +51,12 @@ namespace Playable.Tests
         /// <summary>The application view model, started as the program starts it.</summary>
         public static IApplicationViewModel App => _app.Value;
 
-        public static T Resolve<T>() where T : class => App != null ? DependencyContainer.Instance.Resolve<T>() : null;
+        /// <summary>A service of the started program, from its container.</summary>
+        public static T Resolve<T>() where T : class
+        {
+            _ = App;
+            return DependencyContainer.Instance.Resolve<T>();
+        }
 
         /// <summary>Runs the action on the main thread and waits for it, as menus and keys run commands.</summary>
         public static void OnMain(Action action) => MainQueue.Invoke(action);

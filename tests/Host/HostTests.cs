@@ -21,7 +21,7 @@ namespace Playable.Tests.Host
         [Fact]
         public void The_program_starts_to_ready_with_its_menus_main_window_and_the_files_it_was_given()
         {
-            var files = new[] { ProgramHost.WriteWav("first.wav", 1), ProgramHost.WriteWav("second.wav", 1) };
+            var files = new[] { TestInput.WriteWav(1), TestInput.WriteWav(1) };
 
             ProgramHost.Start(files);
 

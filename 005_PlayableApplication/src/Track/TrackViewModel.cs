@@ -399,7 +399,7 @@ namespace Playable.Application.Track
                 SetSelection(Math.Min(_selectingAnchor, _playPosition), Math.Max(_selectingAnchor, _playPosition));
             }
 
-            if (PlayState == PlayState.Playing && !ViewTimeRange.Contains(_playPosition))
+            if (PlayState == PlayState.Playing)
             {
                 PlaceViewAfter(_playPosition);
             }

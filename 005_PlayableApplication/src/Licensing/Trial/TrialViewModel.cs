@@ -35,12 +35,13 @@ public class TrialViewModel : ITrialViewModel
     {
         get
         {
-            if (!_trialProvider.TrialIsActive)
+            var remaining = _trialProvider.TrialRemaining;
+            if (remaining <= TimeSpan.Zero)
             {
                 return "Your Playable trial has ended. To keep using Playable, buy a license or enter your license details.";
             }
 
-            var days = (int) Math.Ceiling(_trialProvider.TrialRemaining.TotalDays);
+            var days = (int) Math.Ceiling(remaining.TotalDays);
             return $"Your Playable trial ends in {"day".ToQuantity(days)}. To keep using Playable after that, buy a license or enter your license details.";
         }
     }

@@ -5,11 +5,6 @@ namespace Playable.Common.Tasks
     public interface ITaskRunner
     {
         /// <summary>
-        /// Runs the action on the calling thread.
-        /// </summary>
-        void Invoke(Action action);
-
-        /// <summary>
         /// Runs the action on the main thread and returns when it is done.
         /// </summary>
         void InvokeOnMain(Action action);

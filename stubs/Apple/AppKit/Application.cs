@@ -101,7 +101,6 @@ namespace AppKit
 
     public partial class NSAppearance : NSObject
     {
-        public static readonly NSString NameAqua = new NSString("NSAppearanceNameAqua");
         public static readonly NSString NameDarkAqua = new NSString("NSAppearanceNameDarkAqua");
         NSAppearance(string name) { Name = name; }
         public string Name { get; }
@@ -118,9 +117,7 @@ namespace AppKit
 
     public partial class NSDocumentController : NSObject
     {
-        readonly List<NSUrl> _recent = new List<NSUrl>();
         public static NSDocumentController SharedDocumentController { get; } = new NSDocumentController();
-        public NSUrl[] RecentDocumentUrls => _recent.ToArray();
-        public void NoteNewRecentDocumentURL(NSUrl url) { _recent.Remove(url); _recent.Insert(0, url); }
+        public void NoteNewRecentDocumentURL(NSUrl url) { }
     }
 }

@@ -46,7 +46,6 @@ namespace AppKit
         public NSText CurrentEditor { get; internal set; }
         public NSLineBreakMode LineBreakMode { get; set; }
         public NSFormatter Formatter { get; set; }
-        public NSFont Font { get; set; }
 
         void SetNumber(double value) { _value = value.ToString(CultureInfo.InvariantCulture); if (CurrentEditor != null) CurrentEditor.Value = _value; }
 
@@ -86,7 +85,6 @@ namespace AppKit
         public bool Bezeled { get; set; } = true;
         public bool Selectable { get; set; } = true;
         public bool Editable { get; set; } = true;
-        public bool DrawsBackground { get; set; }
         public virtual string PlaceholderString { get; set; }
 
         public override bool AcceptsFirstResponder() => Enabled && (Editable || Selectable);
@@ -254,10 +252,7 @@ namespace AppKit
         public NSPopUpButton() { }
         public NSPopUpButton(IntPtr handle) : base(handle) { }
         public NSMenuItem[] Items() => _items.ToArray();
-        public nint ItemCount => _items.Count;
         public NSMenuItem SelectedItem { get; private set; }
-        public nint IndexOfSelectedItem => SelectedItem == null ? -1 : _items.IndexOf(SelectedItem);
-        public string TitleOfSelectedItem => SelectedItem?.Title;
         public void RemoveAllItems() { _items.Clear(); SelectedItem = null; }
         public void AddItem(string title) => AddItems(new[] { title });
         public void AddItems(string[] itemTitles) { foreach (var title in itemTitles.Where(t => _items.All(i => i.Title != t))) _items.Add(new NSMenuItem(title)); SelectedItem ??= _items.FirstOrDefault(); }
@@ -315,9 +310,7 @@ namespace AppKit
         public NSColorWell() { }
         public NSColorWell(IntPtr handle) : base(handle) { }
         public NSColor Color { get; set; }
-        public bool IsActive { get; private set; }
-        public virtual void Activate(bool exclusive) => IsActive = true;
-        public virtual void Deactivate() => IsActive = false;
+        public virtual void Deactivate() { }
     }
 
     public partial class NSColorPanel : NSPanel
@@ -347,9 +340,7 @@ namespace AppKit
         public double MaxValue { get; set; } = 100;
         public double DoubleValue { get; set; }
         public bool Indeterminate { get; set; } = true;
-        public bool Animating { get; private set; }
-        public void StartAnimation(NSObject sender) => Animating = true;
-        public void StopAnimation(NSObject sender) => Animating = false;
+        public void StartAnimation(NSObject sender) { }
     }
 
     public partial class NSScrollView : NSView
@@ -369,10 +360,8 @@ namespace AppKit
 
     public partial class NSStackView : NSView
     {
-        readonly List<NSView> _arranged = new List<NSView>();
         public NSStackView() { }
         public NSStackView(IntPtr handle) : base(handle) { }
-        public NSView[] ArrangedSubviews => _arranged.ToArray();
-        public void AddArrangedSubview(NSView view) { _arranged.Add(view); AddSubview(view); }
+        public void AddArrangedSubview(NSView view) => AddSubview(view);
     }
 }

@@ -29,7 +29,6 @@ namespace AppKit
         public CGColor CGColor => new CGColor(RedComponent, GreenComponent, BlueComponent, AlphaComponent);
         public void Set() { }
         public void SetFill() { }
-        public void SetStroke() { }
     }
 
     public partial class NSFont : NSObject { }
@@ -78,6 +77,5 @@ namespace AppKit
     {
         public static NSCursor PointingHandCursor { get; } = new NSCursor();
         public static NSCursor ResizeLeftRightCursor { get; } = new NSCursor();
-        public static NSCursor ArrowCursor { get; } = new NSCursor();
     }
 }

@@ -25,7 +25,6 @@ namespace AppKit
         /// </summary>
         public static void Enqueue(object answer) => Answers.Enqueue(answer);
 
-        public static void Clear() => Answers.Clear();
 
         public static int Count => Answers.Count;
 

@@ -1,6 +1,6 @@
 // Stands in for AppKit's animation context, layout constraints, pasteboard and dragging info.
 // Animations take effect at once (their completion runs right after the changes); constraints are
-// kept on their view and not solved.
+// accepted and not solved.
 using System;
 using System.Linq;
 using Foundation;
@@ -11,7 +11,6 @@ namespace AppKit
     {
         public static NSAnimationContext CurrentContext { get; } = new NSAnimationContext();
         public double Duration { get; set; } = 0.25;
-        public bool AllowsImplicitAnimation { get; set; }
         public static void BeginGrouping() { }
         public static void EndGrouping() { }
 

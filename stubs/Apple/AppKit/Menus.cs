@@ -19,7 +19,6 @@ namespace AppKit
         public bool AllowsContextMenuPlugIns { get; set; } = true;
         public NSMenuItem[] Items => _items.ToArray();
         public nint Count => _items.Count;
-        public NSMenuItem ItemAt(nint index) => _items[(int)index];
         public NSMenuItem ItemWithTitle(string title) => _items.FirstOrDefault(i => i.Title == title);
         public void AddItem(NSMenuItem newItem) { newItem.Menu?.RemoveItem(newItem); _items.Add(newItem); newItem.Menu = this; }
         public void RemoveItem(NSMenuItem item) { if (_items.Remove(item)) item.Menu = null; }
@@ -38,7 +37,6 @@ namespace AppKit
 
     public partial class NSMenuItem : NSObject
     {
-        NSMenu _submenu;
         public NSMenuItem() { }
         public NSMenuItem(string title) { Title = title; }
         public NSMenuItem(string title, EventHandler handler) { Title = title; Activated += handler; }
@@ -47,8 +45,7 @@ namespace AppKit
         public bool IsSeparatorItem { get; internal set; }
         public string Title { get; set; } = "";
         public NSMenu Menu { get; internal set; }
-        public NSMenu Submenu { get => _submenu; set => _submenu = value; }
-        public bool HasSubmenu => _submenu != null;
+        public NSMenu Submenu { get; set; }
         public string ToolTip { get; set; }
         public bool Enabled { get; set; } = true;
         public bool Hidden { get; set; }

@@ -41,7 +41,6 @@ namespace AppKit
 
         readonly List<NSView> _subviews = new List<NSView>();
         readonly List<NSTrackingArea> _trackingAreas = new List<NSTrackingArea>();
-        readonly List<NSLayoutConstraint> _constraints = new List<NSLayoutConstraint>();
         CGRect _frame;
         CGRect _bounds;
         internal NSView _superview;
@@ -87,7 +86,6 @@ namespace AppKit
         public bool PostsFrameChangedNotifications { get; set; } = true;
         public string ToolTip { get; set; }
         public string Identifier { get; set; }
-        public NSLayoutConstraint[] Constraints => _constraints.ToArray();
 
         /// <summary>A right click shows the view's context menu (Menu), else goes up the responder chain.</summary>
         public override void RightMouseDown(NSEvent theEvent) { if (Menu != null) NSMenu.PopUpContextMenu(Menu, theEvent, this); else base.RightMouseDown(theEvent); }
@@ -127,10 +125,9 @@ namespace AppKit
             _superview = null;
         }
 
-        public void AddConstraints(NSLayoutConstraint[] constraints) => _constraints.AddRange(constraints);
+        public void AddConstraints(NSLayoutConstraint[] constraints) { }
 
         public CGPoint ConvertPointFromView(CGPoint aPoint, NSView aView) => FromWindow(aView == null ? aPoint : aView.ToWindow(aPoint));
-        public CGPoint ConvertPointToView(CGPoint aPoint, NSView aView) => aView == null ? ToWindow(aPoint) : aView.FromWindow(ToWindow(aPoint));
 
         public CGRect ConvertRectFromView(CGRect aRect, NSView aView)
         {

@@ -45,7 +45,6 @@ namespace AppKit
         public NSScreen Screen => NSScreen.MainScreen;
         public bool TitlebarAppearsTransparent { get; set; }
         public NSWindow ParentWindow { get; private set; }
-        public NSWindow[] ChildWindows => _childWindows.ToArray();
         public string[] RegisteredDraggedTypes { get; private set; } = new string[0];
         public CGPoint MouseLocationOutsideOfEventStream { get; private set; }
         public override NSResponder NextResponder { get => base.NextResponder ?? WindowController; set => base.NextResponder = value; }
@@ -277,7 +276,6 @@ namespace AppKit
         public string NibName { get; }
         public NSBundle NibBundle { get; }
         public string Title { get; set; }
-        public NSObject RepresentedObject { get; set; }
         public NSViewController ParentViewController { get; private set; }
         public NSViewController PresentingViewController { get; private set; }
         public NSViewController[] ChildViewControllers => _children.ToArray();
@@ -344,7 +342,6 @@ namespace AppKit
     public partial class NSScreen : NSObject
     {
         public static NSScreen MainScreen { get; } = new NSScreen();
-        public static NSScreen[] Screens => new[] { MainScreen };
         public CGRect Frame { get; } = new CGRect(0, 0, 1440, 900);
         public CGRect VisibleFrame { get; } = new CGRect(0, 0, 1440, 875);
     }

@@ -10,7 +10,6 @@ namespace AppKit
     {
         readonly List<NSButton> _buttons = new List<NSButton>();
         public string MessageText { get; set; } = "";
-        public string InformativeText { get; set; } = "";
         public NSAlertStyle AlertStyle { get; set; }
         public NSButton[] Buttons => _buttons.ToArray();
 
@@ -63,7 +62,6 @@ namespace AppKit
         protected virtual void Accept(string[] paths) { Url = NSUrl.FromFilename(paths[0]); NameFieldStringValue = System.IO.Path.GetFileName(paths[0]); }
 
         public void BeginSheet(NSWindow window, Action<nint> onComplete) => onComplete?.Invoke(RunModal());
-        public void Begin(Action<nint> onComplete) => onComplete?.Invoke(RunModal());
     }
 
     public partial class NSOpenPanel : NSSavePanel

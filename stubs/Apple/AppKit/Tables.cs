@@ -23,8 +23,6 @@ namespace AppKit
         public NSTableViewDelegate Delegate { get => _delegate; set { _delegate = value; _views.Clear(); } }
         public nfloat RowHeight { get; set; } = 17;
         public nint RowCount => _dataSource?.GetRowCount(this) ?? 0;
-        public nint ColumnCount => _columns.Count;
-        public NSTableColumn[] TableColumns() => _columns.ToArray();
         public void AddColumn(NSTableColumn tableColumn) { _columns.Add(tableColumn); tableColumn.TableView = this; }
 
         /// <summary>Forgets the cell views, so they are asked for again.</summary>
@@ -87,7 +85,6 @@ namespace AppKit
         public NSCollectionView(IntPtr handle) : base(handle) { }
         public NSCollectionViewDataSource DataSource { get; set; }
         public NSCollectionViewLayout CollectionViewLayout { get; set; }
-        public NSCollectionViewItem[] VisibleItems() => _items.ToArray();
         public void RegisterClassForItem(Type itemClass, string identifier) => _itemClasses[identifier] = itemClass;
 
         /// <summary>A new item of the class registered for the identifier (its parameterless constructor).</summary>
@@ -121,7 +118,6 @@ namespace AppKit
     public partial class NSCollectionViewGridLayout : NSCollectionViewLayout
     {
         public nuint MaximumNumberOfColumns { get; set; }
-        public nuint MaximumNumberOfRows { get; set; }
     }
 
     public partial class NSCollectionViewDataSource : NSObject

@@ -10,19 +10,10 @@ namespace CoreAnimation
 {
     public partial class CALayer : NSObject
     {
-        readonly Dictionary<string, CAAnimation> _animations = new Dictionary<string, CAAnimation>();
         public float Opacity { get; set; } = 1;
         public CALayer PresentationLayer => this;
-        public string[] AnimationKeys => new List<string>(_animations.Keys).ToArray();
 
-        public void AddAnimation(CAAnimation animation, string key)
-        {
-            if (key != null) _animations[key] = animation;
-            animation.Stop(true);
-            if (key != null) _animations.Remove(key);
-        }
-
-        public void RemoveAllAnimations() => _animations.Clear();
+        public void AddAnimation(CAAnimation animation, string key) => animation.Stop(true);
     }
 
     public partial class CAAnimationStateEventArgs : EventArgs
@@ -40,7 +31,6 @@ namespace CoreAnimation
         public double Duration { get; set; }
         public bool AutoReverses { get; set; }
         public float RepeatCount { get; set; }
-        public bool RemovedOnCompletion { get; set; } = true;
         public event EventHandler<CAAnimationStateEventArgs> AnimationStarted;
         public event EventHandler<CAAnimationStateEventArgs> AnimationStopped;
         internal void Stop(bool finished) { AnimationStarted?.Invoke(this, new CAAnimationStateEventArgs(false)); AnimationStopped?.Invoke(this, new CAAnimationStateEventArgs(finished)); }
@@ -60,9 +50,7 @@ namespace CoreAnimation
 
     public static partial class CAFillMode
     {
-        public static string Forwards => "forwards";
         public static string Backwards => "backwards";
         public static string Both => "both";
-        public static string Removed => "removed";
     }
 }

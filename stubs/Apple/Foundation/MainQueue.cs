@@ -40,12 +40,6 @@ namespace Foundation
         /// <summary>Queues the action for the main thread.</summary>
         public static void Post(Action action) => Queue.Add(action);
 
-        /// <summary>Runs the queued actions (and those they queue) until the queue is empty.</summary>
-        public static void Drain()
-        {
-            while (Queue.TryTake(out var action)) action();
-        }
-
         /// <summary>Makes the calling thread the main thread: from now on other threads' Invoke waits for it to run the queue.</summary>
         public static void MakeCurrentThreadMain() => _mainThread = Thread.CurrentThread;
 

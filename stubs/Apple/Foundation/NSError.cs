@@ -8,7 +8,6 @@ namespace Foundation
     {
         public static readonly NSString LocalizedDescriptionKey = new NSString("NSLocalizedDescription");
         public NSError(NSString domain, nint code, NSDictionary userInfo = null) { Domain = domain; Code = code; UserInfo = userInfo ?? new NSDictionary(); }
-        public static NSError FromDomain(NSString domain, nint code, NSDictionary userInfo = null) => new NSError(domain, code, userInfo);
         public string Domain { get; }
         public nint Code { get; }
         public NSDictionary UserInfo { get; }

@@ -29,7 +29,6 @@ namespace Foundation
         }
 
         public void RemoveObserver(NSObject observer) { lock (_observers) _observers.Remove(observer as Observer); }
-        public void RemoveObservers(IEnumerable<NSObject> observers) { foreach (var observer in observers) RemoveObserver(observer); }
 
         public void PostNotification(NSNotification notification)
         {

@@ -16,7 +16,6 @@ namespace Foundation
     {
         public static NSProcessInfo ProcessInfo { get; } = new NSProcessInfo();
         public NSOperatingSystemVersion OperatingSystemVersion { get; } = new NSOperatingSystemVersion(14, 0, 0);
-        public string[] Arguments => Environment.GetCommandLineArgs();
 
         public bool IsOperatingSystemAtLeastVersion(NSOperatingSystemVersion version)
         {

@@ -10,7 +10,6 @@ namespace Foundation
         public NSUrl(string urlString) { _uri = new Uri(urlString, UriKind.Absolute); }
         public NSUrl(string path, bool isDir) { _uri = new Uri(System.IO.Path.GetFullPath(path) + (isDir && !path.EndsWith("/") ? "/" : "")); }
         public static NSUrl FromFilename(string url) => new NSUrl(url, Directory.Exists(url));
-        public bool IsFileUrl => _uri.IsFile;
         public string Path => !_uri.IsFile ? Uri.UnescapeDataString(_uri.AbsolutePath) : _uri.LocalPath.Length > 1 ? _uri.LocalPath.TrimEnd('/') : _uri.LocalPath;
         public string AbsoluteString => _uri.AbsoluteUri;
         public string Scheme => _uri.Scheme;

@@ -55,20 +55,11 @@ namespace Foundation
             }
         }
 
-        public bool BoolForKey(string defaultName)
-        {
-            var text = StringForKey(defaultName);
-            return text != null && (text == "1" || text.Equals("yes", StringComparison.OrdinalIgnoreCase) || text.Equals("true", StringComparison.OrdinalIgnoreCase) || (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) && d != 0));
-        }
-
-        public nint IntForKey(string defaultName) => double.TryParse(StringForKey(defaultName), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? (nint)d : 0;
 
         public void SetString(string value, string defaultName) => Set(defaultName, value);
         public void SetBool(bool value, string defaultName) => Set(defaultName, value);
         public void SetInt(nint value, string defaultName) => Set(defaultName, (long)value);
-        public void SetDouble(double value, string defaultName) => Set(defaultName, value);
         public void RemoveObject(string defaultName) { lock (_values) { if (_values.Remove(defaultName)) Save(); } }
-        public bool Synchronize() { lock (_values) Save(); return true; }
 
         void Set(string key, object value)
         {

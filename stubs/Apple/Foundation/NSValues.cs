@@ -37,15 +37,8 @@ namespace Foundation
         public NSNumber(long value) { _value = value; }
         public NSNumber(uint value) { _value = value; }
         public NSNumber(bool value) { _value = value; }
-        public static NSNumber FromDouble(double value) => new NSNumber(value);
-        public static NSNumber FromInt32(int value) => new NSNumber(value);
-        public static NSNumber FromBoolean(bool value) => new NSNumber(value);
         public double DoubleValue => Convert.ToDouble(_value, CultureInfo.InvariantCulture);
         public float FloatValue => Convert.ToSingle(_value, CultureInfo.InvariantCulture);
-        public int Int32Value => Convert.ToInt32(_value, CultureInfo.InvariantCulture);
-        public long Int64Value => Convert.ToInt64(_value, CultureInfo.InvariantCulture);
-        public uint UInt32Value => Convert.ToUInt32(_value, CultureInfo.InvariantCulture);
-        public bool BoolValue => Convert.ToBoolean(_value, CultureInfo.InvariantCulture);
         public static implicit operator NSNumber(double value) => new NSNumber(value);
         public static implicit operator NSNumber(float value) => new NSNumber(value);
         public static implicit operator NSNumber(int value) => new NSNumber(value);
@@ -61,7 +54,6 @@ namespace Foundation
         protected readonly List<NSObject> Items = new List<NSObject>();
         public NSArray() { }
         public static NSArray FromObjects(params NSObject[] items) { var array = new NSArray(); array.Items.AddRange(items); return array; }
-        public static NSArray FromStrings(params string[] items) => FromObjects(items.Select(x => (NSObject)new NSString(x)).ToArray());
         public nuint Count => (nuint)Items.Count;
         public T GetItem<T>(nuint index) where T : class, INativeObject => Items[(int)index] as T;
         public IEnumerator<NSObject> GetEnumerator() => Items.GetEnumerator();
@@ -73,7 +65,6 @@ namespace Foundation
         protected readonly Dictionary<NSObject, NSObject> Items = new Dictionary<NSObject, NSObject>();
         public NSDictionary() { }
         public static NSDictionary FromObjectAndKey(NSObject obj, NSObject key) { var d = new NSDictionary(); d.Items[key] = obj; return d; }
-        public static NSDictionary FromObjectsAndKeys(NSObject[] objects, NSObject[] keys) { var d = new NSDictionary(); for (var i = 0; i < keys.Length; i++) d.Items[keys[i]] = objects[i]; return d; }
         public nuint Count => (nuint)Items.Count;
         public NSObject[] Keys => Items.Keys.ToArray();
         public NSObject[] Values => Items.Values.ToArray();
@@ -114,7 +105,6 @@ namespace Foundation
     public partial class NSIndexPath : NSObject
     {
         public NSIndexPath(nint section, nint item) { Section = section; Item = item; }
-        public static NSIndexPath FromItemSection(nint item, nint section) => new NSIndexPath(section, item);
         public nint Section { get; }
         public nint Item { get; }
     }

@@ -35,17 +35,6 @@ namespace ObjCRuntime
     {
         public static event MarshalObjectiveCExceptionHandler MarshalObjectiveCException;
 
-        /// <summary>
-        /// Hands an Objective-C exception to the handlers, as the runtime does before marshalling it;
-        /// gives the ObjCException to throw when a handler asks for a managed exception.
-        /// </summary>
-        public static ObjCException RaiseObjectiveCException(NSException exception)
-        {
-            var args = new MarshalObjectiveCExceptionEventArgs { Exception = exception, ExceptionMode = MarshalObjectiveCExceptionMode.Default };
-            MarshalObjectiveCException?.Invoke(null, args);
-            return args.ExceptionMode == MarshalObjectiveCExceptionMode.ThrowManagedException ? new ObjCException(exception) : null;
-        }
-
         /// <summary>The public or non-public instance method of the target's class exported with this selector, or null.</summary>
         public static MethodInfo FindExport(object target, string selector)
         {

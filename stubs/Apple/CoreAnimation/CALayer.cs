@@ -2,7 +2,6 @@
 // An added animation runs out at once: its "to" value is not applied (as in CoreAnimation, the
 // model layer keeps its value) and AnimationStopped reports it finished.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using Foundation;
 

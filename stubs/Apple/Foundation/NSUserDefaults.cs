@@ -3,7 +3,6 @@
 // every change, so values outlive the run.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text.Json;

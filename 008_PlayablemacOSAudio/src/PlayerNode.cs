@@ -13,8 +13,8 @@ namespace Playable.macOS.Audio
     {
         private readonly AVAudioFile _file;
         private double _segmentStartTime;
-        // Null until a position is read; false once the node had no render time, until reset.
-        private bool? _isValid;
+        // Set once the node had no render time, until the next Play or ResetIsValid.
+        private bool _isInvalid;
 
         public PlayerNode(AVAudioFile file)
         {
@@ -47,7 +47,7 @@ namespace Playable.macOS.Audio
                 }
 
                 _segmentStartTime = AudioConversion.FrameIndexToTime(startFrameIndex, sampleRate);
-                _isValid = null;
+                _isInvalid = false;
 
                 Node.Play();
             }
@@ -64,7 +64,7 @@ namespace Playable.macOS.Audio
 
         public double GetPosition()
         {
-            if (_isValid == false)
+            if (_isInvalid)
             {
                 throw new InvalidPlayerNodeException("The player node has no valid render time.");
             }
@@ -74,17 +74,16 @@ namespace Playable.macOS.Audio
 
             if (playerTime == null || !playerTime.SampleTimeValid)
             {
-                _isValid = false;
+                _isInvalid = true;
                 throw new InvalidPlayerNodeException("The player node has no valid render time.");
             }
 
-            _isValid = true;
             return _segmentStartTime + AudioConversion.FrameIndexToTime(playerTime.SampleTime, playerTime.SampleRate);
         }
 
         public void ResetIsValid()
         {
-            _isValid = null;
+            _isInvalid = false;
         }
 
         public void Dispose()

@@ -338,7 +338,7 @@ namespace AVFoundation
                 {
                     _stopwatch = Stopwatch.StartNew();
                     _clockStartSampleTime = SampleTime;
-                    _clock = new Timer(_ => Tick(), null, 10, 10);
+                    _clock = new Timer(_ => Tick(), null, 10, Timeout.Infinite);
                 }
             }
             return true;
@@ -413,6 +413,7 @@ namespace AVFoundation
             }
         }
 
+        /// <summary>One tick at a time: the next is set when this one has rendered.</summary>
         void Tick()
         {
             try
@@ -423,6 +424,7 @@ namespace AVFoundation
             {
                 Console.Error.WriteLine($"AVAudioEngine render: {ex}");
             }
+            lock (RenderLock) _clock?.Change(10, Timeout.Infinite);
         }
 
         protected override void Dispose(bool disposing)

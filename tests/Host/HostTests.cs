@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using AppKit;
 using Foundation;
 using Playable.Application;
@@ -43,7 +42,7 @@ namespace Playable.Tests.Host
                 }
                 Assert.Contains(Submenu("File").Items, item => item.Title == ApplicationViewModel.RecordSessionCommand.Title);
             });
-            Assert.True(SpinWait.SpinUntil(() => files.All(file => ApplicationViewModel.ProjectViewModel.Project.Tracks.Any(track => track.AbsolutePath == file)), TimeSpan.FromSeconds(10)));
+            TestInput.WaitUntil(() => files.All(file => ApplicationViewModel.ProjectViewModel.Project.Tracks.Any(track => track.AbsolutePath == file)), "the files are in the project", 10000);
         }
 
         [Fact]
@@ -62,7 +61,7 @@ namespace Playable.Tests.Host
                 menu.PerformActionForItemAt(Array.IndexOf(menu.Items, menu.ItemWithTitle("Licence Details…")));
             });
 
-            Assert.True(SpinWait.SpinUntil(() => HeadlessAnswers.Count == 0 && string.IsNullOrEmpty(licenseDetails.Email), TimeSpan.FromSeconds(10)));
+            TestInput.WaitUntil(() => HeadlessAnswers.Count == 0 && string.IsNullOrEmpty(licenseDetails.Email), "the dialogs are answered", 10000);
         }
     }
 }

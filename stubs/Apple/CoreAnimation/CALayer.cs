@@ -2,7 +2,6 @@
 // An added animation runs out at once: its "to" value is not applied (as in CoreAnimation, the
 // model layer keeps its value) and AnimationStopped reports it finished.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using Foundation;
 
@@ -10,19 +9,10 @@ namespace CoreAnimation
 {
     public partial class CALayer : NSObject
     {
-        readonly Dictionary<string, CAAnimation> _animations = new Dictionary<string, CAAnimation>();
         public float Opacity { get; set; } = 1;
         public CALayer PresentationLayer => this;
-        public string[] AnimationKeys => new List<string>(_animations.Keys).ToArray();
 
-        public void AddAnimation(CAAnimation animation, string key)
-        {
-            if (key != null) _animations[key] = animation;
-            animation.Stop(true);
-            if (key != null) _animations.Remove(key);
-        }
-
-        public void RemoveAllAnimations() => _animations.Clear();
+        public void AddAnimation(CAAnimation animation, string key) => animation.Stop(true);
     }
 
     public partial class CAAnimationStateEventArgs : EventArgs
@@ -40,7 +30,6 @@ namespace CoreAnimation
         public double Duration { get; set; }
         public bool AutoReverses { get; set; }
         public float RepeatCount { get; set; }
-        public bool RemovedOnCompletion { get; set; } = true;
         public event EventHandler<CAAnimationStateEventArgs> AnimationStarted;
         public event EventHandler<CAAnimationStateEventArgs> AnimationStopped;
         internal void Stop(bool finished) { AnimationStarted?.Invoke(this, new CAAnimationStateEventArgs(false)); AnimationStopped?.Invoke(this, new CAAnimationStateEventArgs(finished)); }
@@ -60,9 +49,7 @@ namespace CoreAnimation
 
     public static partial class CAFillMode
     {
-        public static string Forwards => "forwards";
         public static string Backwards => "backwards";
         public static string Both => "both";
-        public static string Removed => "removed";
     }
 }

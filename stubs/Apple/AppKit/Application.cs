@@ -1,9 +1,11 @@
 // Stands in for AppKit's NSApplication (its state: windows, key and main window, action sending,
 // termination), NSApplicationDelegate, NSAppearance, NSWorkspace and NSDocumentController.
-// NSWorkspace prints what it would open or reveal. Starting the application is in
+// NSWorkspace prints what it would open or reveal. NSDocumentController keeps the recent documents
+// in user defaults and lists them in the Open Recent menu. Starting the application is in
 // NSApplication.cs.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Foundation;
 using ObjCRuntime;
@@ -62,7 +64,8 @@ namespace AppKit
         /// <summary>
         /// Sends the action to the target, or with a null target along the responder chain: the key
         /// window's first responder up to the window and its controller, then the main window's, then
-        /// the application and its delegate. False when nothing implements the selector.
+        /// the application, its delegate and the shared document controller. False when nothing
+        /// implements the selector.
         /// </summary>
         public bool SendAction(Selector theAction, NSObject theTarget, NSObject sender)
         {
@@ -85,6 +88,7 @@ namespace AppKit
             }
             if (seen.Add(this)) yield return this;
             if (Delegate != null && seen.Add(Delegate)) yield return Delegate;
+            yield return NSDocumentController.SharedDocumentController;
         }
     }
 
@@ -115,9 +119,46 @@ namespace AppKit
         public void ActivateFileViewer(NSUrl[] fileUrls) => Console.WriteLine($"[NSWorkspace] reveal in Finder: {string.Join(", ", fileUrls.Select(u => u.Path))}");
     }
 
+    /// <summary>
+    /// Keeps the recent documents' paths (most recent first, at most ten) in user defaults, and lists
+    /// them in the menu the storyboard marks systemMenu="recentDocuments", above that menu's own items
+    /// (Clear Menu). Choosing one sends its path to the application delegate's OpenFile.
+    /// </summary>
     public partial class NSDocumentController : NSObject
     {
+        const string RecentDocumentsKey = "NSRecentDocuments";
+        NSMenu _recentDocumentsMenu;
+        NSMenuItem[] _recentDocumentsMenuItems;
+
         public static NSDocumentController SharedDocumentController { get; } = new NSDocumentController();
-        public void NoteNewRecentDocumentURL(NSUrl url) { }
+
+        internal NSMenu RecentDocumentsMenu
+        {
+            set { _recentDocumentsMenu = value; _recentDocumentsMenuItems = value.Items; UpdateRecentDocumentsMenu(); }
+        }
+
+        string[] RecentDocumentPaths => NSUserDefaults.StandardUserDefaults.StringArrayForKey(RecentDocumentsKey) ?? new string[0];
+
+        public void NoteNewRecentDocumentURL(NSUrl url) =>
+            SetRecentDocumentPaths(RecentDocumentPaths.Where(path => path != url.Path).Prepend(url.Path).Take(10).ToArray());
+
+        [Export("clearRecentDocuments:")]
+        public void ClearRecentDocuments(NSObject sender) => SetRecentDocumentPaths(new string[0]);
+
+        void SetRecentDocumentPaths(string[] paths)
+        {
+            NSUserDefaults.StandardUserDefaults.SetStringArray(paths, RecentDocumentsKey);
+            UpdateRecentDocumentsMenu();
+        }
+
+        void UpdateRecentDocumentsMenu()
+        {
+            if (_recentDocumentsMenu == null) return;
+            var app = NSApplication.SharedApplication;
+            _recentDocumentsMenu.RemoveAllItems();
+            foreach (var path in RecentDocumentPaths) _recentDocumentsMenu.AddItem(new NSMenuItem(Path.GetFileName(path), (sender, e) => app.Delegate?.OpenFile(app, path)));
+            if (_recentDocumentsMenu.Count > 0) _recentDocumentsMenu.AddItem(NSMenuItem.SeparatorItem);
+            foreach (var item in _recentDocumentsMenuItems) _recentDocumentsMenu.AddItem(item);
+        }
     }
 }

@@ -54,8 +54,13 @@ namespace Foundation
             }
         }
 
+        public string[] StringArrayForKey(string defaultName)
+        {
+            lock (_values) return _values.TryGetValue(defaultName, out var value) && value.ValueKind == JsonValueKind.Array ? value.Deserialize<string[]>() : null;
+        }
 
         public void SetString(string value, string defaultName) => Set(defaultName, value);
+        internal void SetStringArray(string[] value, string defaultName) => Set(defaultName, value);
         public void SetBool(bool value, string defaultName) => Set(defaultName, value);
         public void SetInt(nint value, string defaultName) => Set(defaultName, (long)value);
         public void RemoveObject(string defaultName) { lock (_values) { if (_values.Remove(defaultName)) Save(); } }

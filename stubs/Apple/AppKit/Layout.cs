@@ -36,6 +36,12 @@ namespace AppKit
         public string[] Types => _items.Keys.ToArray();
         public NSObject GetPropertyListForType(string dataType) => _items.TryGetValue(dataType, out var value) ? value : null;
         public bool SetPropertyListForType(NSObject plist, string dataType) { _items[dataType] = plist; return true; }
+
+        /// <summary>Clears the pasteboard and declares the types that will be written.</summary>
+        public nint DeclareTypes(string[] newTypes, NSObject newOwner) { _items.Clear(); foreach (var type in newTypes) _items[type] = null; return 0; }
+
+        public bool SetStringForType(string str, string dataType) => SetPropertyListForType(new NSString(str), dataType);
+        public string GetStringForType(string dataType) => GetPropertyListForType(dataType)?.ToString();
     }
 
     public partial class NSDraggingInfo : NSObject

@@ -1,6 +1,11 @@
 // Stands in for AppKit's table and collection views. A table asks its data source for the rows and
-// its delegate for each cell view (GetView, ReloadData); a collection view makes one item per row
-// of its data source and stacks the items' views in one column.
+// its delegate for each cell view (GetView, ReloadData); its rows are RowHeight high from the top
+// (it is flipped). A click selects the row under the pointer (one row at a time) and tells the
+// delegate (SelectionDidChange), as selecting a row in code does. Dragging the clicked row puts on
+// a drag pasteboard what the data source writes of it (WriteRows); releasing it over a table
+// registered for the pasteboard's type proposes a drop above the nearest row boundary, which the
+// data source validates (ValidateDrop) and then accepts (AcceptDrop). A collection view makes one
+// item per row of its data source and stacks the items' views in one column.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +21,9 @@ namespace AppKit
         readonly Dictionary<string, NSNib> _nibs = new Dictionary<string, NSNib>();
         NSTableViewDataSource _dataSource;
         NSTableViewDelegate _delegate;
+        nint _selectedRow = -1;
+        string[] _draggedTypes = new string[0];
+        NSPasteboard _dragPasteboard;
 
         public NSTableView() { }
         public NSTableView(IntPtr handle) : base(handle) { }
@@ -55,7 +63,53 @@ namespace AppKit
         }
 
         public void NoteHeightOfRowsWithIndexesChanged(NSIndexSet indexSet) { }
+
+        public override bool IsFlipped => true;
+        public override bool AcceptsFirstResponder() => true;
+        public nint SelectedRow => _selectedRow;
+        public void SelectRow(nint row, bool byExtendingSelection) => SetSelectedRow(row);
+        public void DeselectAll(NSObject sender) => SetSelectedRow(-1);
+
+        /// <summary>NSView's; the table is the only view here that takes drops.</summary>
+        public void RegisterForDraggedTypes(string[] newTypes) => _draggedTypes = _draggedTypes.Union(newTypes).ToArray();
+
+        void SetSelectedRow(nint row)
+        {
+            if (_selectedRow == row) return;
+            _selectedRow = row;
+            _delegate?.SelectionDidChange(new NSNotification("NSTableViewSelectionDidChangeNotification", this));
+        }
+
+        /// <summary>Selects the row under the pointer; below the last row, none.</summary>
+        public override void MouseDown(NSEvent theEvent)
+        {
+            _dragPasteboard = null;
+            var row = (nint)Math.Floor((double)(ConvertPointFromView(theEvent.LocationInWindow, null).Y / RowHeight));
+            SetSelectedRow(row >= 0 && row < RowCount ? row : -1);
+        }
+
+        /// <summary>The first drag from a row starts a drag of what the data source writes of it.</summary>
+        public override void MouseDragged(NSEvent theEvent)
+        {
+            if (_dragPasteboard != null || _selectedRow < 0 || _dataSource == null) return;
+            var pasteboard = new NSPasteboard();
+            if (_dataSource.WriteRows(this, new NSIndexSet(new[] { (nuint)_selectedRow }), pasteboard)) _dragPasteboard = pasteboard;
+        }
+
+        /// <summary>Ends a drag: dropped over the table, above the row boundary nearest the pointer.</summary>
+        public override void MouseUp(NSEvent theEvent)
+        {
+            var pasteboard = _dragPasteboard;
+            _dragPasteboard = null;
+            var point = ConvertPointFromView(theEvent.LocationInWindow, null);
+            if (pasteboard == null || !Bounds.Contains(point) || !pasteboard.Types.Intersect(_draggedTypes).Any()) return;
+            var row = (nint)Math.Min(RowCount, Math.Round((double)(point.Y / RowHeight)));
+            var info = new NSDraggingInfo(pasteboard);
+            if (_dataSource.ValidateDrop(this, info, row, NSTableViewDropOperation.Above) != NSDragOperation.None) _dataSource.AcceptDrop(this, info, row, NSTableViewDropOperation.Above);
+        }
     }
+
+    public enum NSTableViewDropOperation : ulong { On = 0, Above = 1 }
 
     public partial class NSTableColumn : NSObject
     {
@@ -69,11 +123,15 @@ namespace AppKit
     public partial class NSTableViewDataSource : NSObject
     {
         public virtual nint GetRowCount(NSTableView tableView) => 0;
+        public virtual bool WriteRows(NSTableView tableView, NSIndexSet rowIndexes, NSPasteboard pboard) => false;
+        public virtual NSDragOperation ValidateDrop(NSTableView tableView, NSDraggingInfo info, nint row, NSTableViewDropOperation dropOperation) => NSDragOperation.None;
+        public virtual bool AcceptDrop(NSTableView tableView, NSDraggingInfo info, nint row, NSTableViewDropOperation dropOperation) => false;
     }
 
     public partial class NSTableViewDelegate : NSObject
     {
         public virtual NSView GetViewForItem(NSTableView tableView, NSTableColumn tableColumn, nint row) => null;
+        public virtual void SelectionDidChange(NSNotification notification) { }
     }
 
     public partial class NSCollectionView : NSView

@@ -99,6 +99,7 @@ namespace Foundation
         public NSIndexSet(IEnumerable<nuint> indexes) { Indexes = indexes.Distinct().OrderBy(x => x).ToArray(); }
         public nuint[] Indexes { get; }
         public nuint Count => (nuint)Indexes.Length;
+        public nuint FirstIndex => Indexes.Length > 0 ? Indexes[0] : (nuint)nint.MaxValue;
         public static NSIndexSet FromNSRange(NSRange indexRange) => new NSIndexSet(Enumerable.Range((int)indexRange.Location, (int)indexRange.Length).Select(x => (nuint)x));
     }
 

@@ -2,7 +2,7 @@
 // NSScreen. Windows keep their frame, content, child windows and first responder; showing a window
 // makes it key (and main, unless it is a panel), telling the delegates and observers as AppKit
 // does. The content view's superview is the window's frame view, whose Subviews list is empty
-// (the stand-in has no title bar views).
+// (the stand-in has no title bar views) and whose next responder is the window.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +28,7 @@ namespace AppKit
         NSView _mouseDownView;
 
         public NSWindow() : this(IntPtr.Zero) { }
-        public NSWindow(IntPtr handle) : base(handle) { WindowNumber = ++_lastWindowNumber; ContentView = new NSView(); }
+        public NSWindow(IntPtr handle) : base(handle) { WindowNumber = ++_lastWindowNumber; _frameView.NextResponder = this; ContentView = new NSView(); }
         public NSWindow(CGRect contentRect, NSWindowStyle aStyle, NSBackingStore bufferingType, bool deferCreation) : this(IntPtr.Zero) { StyleMask = aStyle; SetFrame(contentRect, false); }
 
         public nint WindowNumber { get; }

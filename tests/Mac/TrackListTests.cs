@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using AppKit;
+using CoreGraphics;
+using Newtonsoft.Json;
+using Playable.Application;
+using Playable.Domain;
+using Playable.Mac;
+using Playable.Mac.Views.Tracks;
+using Xunit;
+using static Playable.Tests.TestInput;
+
+namespace Playable.Tests.Mac
+{
+    /// <summary>
+    /// The track list beside the wave area, used with the mouse and keys on a saved project opened
+    /// through File ▸ Open….
+    /// </summary>
+    public class TrackListTests
+    {
+        private static IApplicationViewModel App => Program.App;
+
+        private static NSWindow MainWindow => NSApplication.SharedApplication.Windows.OfType<Window>().First();
+
+        private static T Find<T>(NSView view) where T : NSView =>
+            view as T ?? view.Subviews.Select(Find<T>).FirstOrDefault(found => found != null);
+
+        /// <summary>The point in the window at the height of the row (0 its top, 1 its bottom).</summary>
+        private static CGPoint RowPoint(int row, double height = 0.5)
+        {
+            var table = Find<TracksTableView>(MainWindow.ContentView);
+            CGPoint zero = table.ConvertPointFromView(new CGPoint(0, 0), null), one = table.ConvertPointFromView(new CGPoint(1, 1), null);
+            var y = (row + height) * (double)table.RowHeight;
+            return new CGPoint((10 - zero.X) / (one.X - zero.X), (y - zero.Y) / (one.Y - zero.Y));
+        }
+
+        private static void Mouse(NSEventType type, CGPoint point) =>
+            Program.OnMain(() => MainWindow.SendEvent(NSEvent.MouseEvent(type, point, 0, 0, MainWindow.WindowNumber, null, 0, 1, 1)));
+
+        private static void Choose(string menu, string item) => Program.OnMain(() =>
+        {
+            var submenu = NSApplication.SharedApplication.MainMenu.ItemWithTitle(menu).Submenu;
+            submenu.PerformActionForItemAt(Array.IndexOf(submenu.Items, submenu.ItemWithTitle(item)));
+        });
+
+        /// <summary>Three new WAVs in a saved project, opened with File ▸ Open….</summary>
+        private static string[] OpenProjectOfThreeTracks(out string projectPath)
+        {
+            var project = new Project();
+            var wavs = new[] { WriteWav(1), WriteWav(1), WriteWav(1) };
+            foreach (var wav in wavs) project.Tracks.Add(new Track { AbsolutePath = wav });
+            var path = projectPath = Path.ChangeExtension(wavs[0], "playable");
+            File.WriteAllText(path, JsonConvert.SerializeObject(project));
+            HeadlessAnswers.Enqueue(path);
+            if (App.ProjectViewModel?.ProjectChanged == true) HeadlessAnswers.Enqueue("Don't Save");
+            Choose("File", "Open…");
+            WaitUntil(() => App.ProjectViewModel?.Project.FilePath == path, "the project is open");
+            return wavs;
+        }
+
+        private static string[] SavedTracks(string projectPath) =>
+            JsonConvert.DeserializeObject<Project>(File.ReadAllText(projectPath)).Tracks.Select(track => track.AbsolutePath).ToArray();
+
+        [Fact]
+        public void Clicking_the_second_row_loads_its_track()
+        {
+            var wavs = OpenProjectOfThreeTracks(out _);
+            Assert.Null(App.SelectedTrackViewModel);
+
+            Mouse(NSEventType.LeftMouseDown, RowPoint(1));
+            Mouse(NSEventType.LeftMouseUp, RowPoint(1));
+
+            WaitUntil(() => App.SelectedTrackViewModel?.FilePath == wavs[1] && App.SelectedTrackViewModel.IsLoaded, "the second track is loaded");
+            Program.OnMain(() => MainWindow.MakeFirstResponder(null));
+        }
+
+        [Fact]
+        public void Dragging_the_last_row_to_the_top_and_Delete_change_the_saved_project()
+        {
+            var wavs = OpenProjectOfThreeTracks(out var projectPath);
+
+            Mouse(NSEventType.LeftMouseDown, RowPoint(2));
+            Mouse(NSEventType.LeftMouseDragged, RowPoint(1));
+            Mouse(NSEventType.LeftMouseUp, RowPoint(0, 0.1));
+            Choose("File", "Save");
+            Assert.Equal(new[] { wavs[2], wavs[0], wavs[1] }, SavedTracks(projectPath));
+
+            // Delete (⌫) removes the selected, now first, track; the next one is selected.
+            Program.OnMain(() => MainWindow.SendEvent(NSEvent.KeyEvent(NSEventType.KeyDown, CGPoint.Empty, 0, 0, MainWindow.WindowNumber, null, "", "", false, 51)));
+            Choose("File", "Save");
+            Assert.Equal(new[] { wavs[0], wavs[1] }, SavedTracks(projectPath));
+            Assert.Equal(wavs[0], App.SelectedTrackViewModel?.FilePath);
+            Program.OnMain(() => MainWindow.MakeFirstResponder(null));
+        }
+    }
+}

@@ -1,7 +1,8 @@
-// Stands in for AppKit's menus and toolbar items: they keep their items and state. A menu item is
-// used with PerformActionForItemAt (validation, then Activated or its action); a context menu
-// waits for a person, so PopUpContextMenu takes the title of the item to choose from
-// HeadlessAnswers (none: the menu is dismissed).
+// Stands in for AppKit's menus, toolbars and toolbar items: they keep their items and state (a
+// window's toolbar, the items its storyboard shows). A menu item is used with
+// PerformActionForItemAt (validation, then Activated or its action); a context menu waits for a
+// person, so PopUpContextMenu takes the title of the item to choose from HeadlessAnswers (none:
+// the menu is dismissed).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,6 +65,11 @@ namespace AppKit
             if (Activated != null) Activated(this, EventArgs.Empty);
             else if (Action != null) NSApplication.SharedApplication.SendAction(Action, Target, this);
         }
+    }
+
+    public partial class NSToolbar : NSObject
+    {
+        public NSToolbarItem[] Items { get; internal set; } = new NSToolbarItem[0];
     }
 
     public partial class NSToolbarItem : NSObject

@@ -40,6 +40,7 @@ namespace AppKit
         public NSWindowStyle StyleMask { get; set; } = NSWindowStyle.Titled | NSWindowStyle.Closable | NSWindowStyle.Miniaturizable | NSWindowStyle.Resizable;
         public NSWindowDelegate Delegate { get; set; }
         public NSWindowController WindowController { get; set; }
+        public NSToolbar Toolbar { get; set; }
         public NSResponder FirstResponder { get; private set; }
         public CGRect Frame { get; private set; } = new CGRect(0, 0, 480, 270);
         public NSScreen Screen => NSScreen.MainScreen;

@@ -32,5 +32,14 @@ namespace Playable.Mac.Views.Preferences
                 PerformSegue(value.ToString(), this);
             }
         }
+
+        /// <summary>
+        /// The toolbar's items are named after the tabs, so a click selects the item's tab.
+        /// </summary>
+        [Export("selectTab:")]
+        private void SelectTab(NSToolbarItem sender)
+        {
+            SelectedTab = Enum.Parse<PreferencesWindowTab>(sender.Identifier);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using BrivoTro.Licensing;
+using Newtonsoft.Json;
 using Playable.Domain;
 
 namespace Playable.Application.Settings
@@ -11,6 +12,11 @@ namespace Playable.Application.Settings
         /// values.
         /// </summary>
         public decimal MasterVolume { get; set; } = UserSettingsDefaults.MasterVolume;
+        /// <summary>
+        /// Replaced when read: Json.NET would otherwise fill the default colour already here,
+        /// whose components are read-only, and the saved colour would be lost.
+        /// </summary>
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public Domain.Color DefaultWaveColor { get; set; } = UserSettingsDefaults.DefaultWaveColor;
         public string SkipApplicationUpdateVersion { get; set; }
         public string LastAccessedProjectFilePath { get; set; }

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Linq;
+using AppKit;
+using Playable.Application.Settings;
+using Xunit;
+
+namespace Playable.Tests.Mac
+{
+    /// <summary>
+    /// The Preferences window, opened from its menu item.
+    /// </summary>
+    public class PreferencesTests
+    {
+        private static T Find<T>(NSView view, Func<T, bool> match) where T : NSView =>
+            view is T found && match(found) ? found : view.Subviews.Select(subview => Find(subview, match)).FirstOrDefault(found => found != null);
+
+        [Fact]
+        public void Unticking_automatic_saving_in_the_general_pane_saves_it_in_the_settings()
+        {
+            var settingsPath = Path.Combine(Program.Resolve<IFolderPathProvider>().ApplicationSupportAppFolder, ApplicationSettings.UserSettingsFileName);
+            string settings = null;
+
+            Program.OnMain(() =>
+            {
+                var menu = NSApplication.SharedApplication.MainMenu.ItemWithTitle("Playable").Submenu;
+                menu.PerformActionForItemAt(Array.IndexOf(menu.Items, menu.ItemWithTitle("Preferences…")));
+                var window = NSApplication.SharedApplication.KeyWindow;
+                // The window may show the pane it showed last, as the shortcuts list leaves it.
+                window.Toolbar.Items.Single(item => item.Label == "General").PerformClick();
+                var checkbox = Find<NSButton>(window.ContentView, button => button.Title == "Save changes automatically");
+                checkbox.PerformClick(null);
+                settings = File.ReadAllText(settingsPath);
+                // The person ticks it again and closes the window.
+                checkbox.PerformClick(null);
+                window.PerformClose(null);
+            });
+
+            Assert.Contains("\"AutomaticallySaveChanges\": false", settings);
+        }
+    }
+}

@@ -2,7 +2,7 @@
 // NSScreen. Windows keep their frame, content, child windows and first responder; showing a window
 // makes it key (and main, unless it is a panel), telling the delegates and observers as AppKit
 // does. The content view's superview is the window's frame view, whose Subviews list is empty
-// (the stand-in has no title bar views).
+// (the stand-in has no title bar views). A view controller is its view's next responder.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -286,11 +286,14 @@ namespace AppKit
         {
             get
             {
-                if (_view == null) { LoadView(); if (_view == null) _view = new NSView(); ViewDidLoad(); }
+                if (_view == null) { LoadView(); if (_view == null) View = new NSView(); ViewDidLoad(); }
                 return _view;
             }
-            set => _view = value;
+            set { _view = value; if (value != null) value.NextResponder = this; }
         }
+
+        /// <summary>The controller is in the responder chain between its view and the view's superview.</summary>
+        public override NSResponder NextResponder { get => base.NextResponder ?? _view?.Superview; set => base.NextResponder = value; }
 
         /// <summary>Loads the view from the storyboard scene the controller came from, else from the nib named at construction, if any (see NSNib).</summary>
         public virtual void LoadView()

@@ -1,8 +1,9 @@
 // Stands in for starting an AppKit application (NSApplicationMain), headless: Main reads Info.plist
 // and the main storyboard, makes the application's delegate and the initial window controller,
-// shows its window (key and main), sends DidFinishLaunching and DidBecomeActive, hands file
-// arguments to the delegate's OpenFiles as Finder would, then runs the main queue on the calling
-// thread until Terminate. SIGINT (Ctrl-C) and SIGTERM call Terminate.
+// shows its window (key and main), hands file arguments to the delegate's OpenFiles as Finder
+// would (before launching ends, as for documents that launch an application), sends
+// DidFinishLaunching and DidBecomeActive, then runs the main queue on the calling thread until
+// Terminate. SIGINT (Ctrl-C) and SIGTERM call Terminate.
 using System;
 using System.IO;
 using System.Linq;
@@ -49,9 +50,9 @@ namespace AppKit
                     var steps = new Action[]
                     {
                         () => (storyboard.InstantiateInitialController() as NSWindowController)?.ShowWindow(app),
+                        () => { if (files.Length > 0) app.Delegate?.OpenFiles(app, files); },
                         () => app.Delegate?.DidFinishLaunching(new NSNotification(DidFinishLaunchingNotification, app)),
                         () => app.Delegate?.DidBecomeActive(new NSNotification(DidBecomeActiveNotification, app)),
-                        () => { if (files.Length > 0) app.Delegate?.OpenFiles(app, files); },
                     };
                     foreach (var step in steps.TakeWhile(_ => app.Running)) step();
                 }

@@ -1,7 +1,8 @@
 // Stands in for AppKit's controls and simple views (NSControl, NSTextField with its field editor,
 // NSButton, NSPopUpButton, NSSlider, cells, NSStepper, NSColorWell, NSBox, NSImageView,
 // NSProgressIndicator, NSScrollView, NSStackView, NSText/NSTextView). Controls keep their values;
-// editing a text field goes through a field editor that sends the delegate's selectors
+// editing a text field (when it becomes first responder, is clicked or right-clicked, or gets
+// selectText:) goes through a field editor that sends the delegate's selectors
 // (controlTextDidBeginEditing:, controlTextDidChange:, controlTextDidEndEditing:,
 // control:textView:doCommandBySelector:) as AppKit does.
 using System;
@@ -93,20 +94,40 @@ namespace AppKit
         public override bool BecomeFirstResponder()
         {
             if (!Editable && !Selectable) return false;
-            var editor = new NSTextView { Value = StringValue, EditedControl = this, NextResponder = this };
-            AddSubview(editor);
-            CurrentEditor = editor;
+            AddEditor();
             return true;
         }
 
-        /// <summary>Makes the field first responder, so its text is selected for editing.</summary>
-        public void SelectText(NSObject sender) => Window?.MakeFirstResponder(this);
+        /// <summary>Makes the field first responder and edits its text in the field editor.</summary>
+        public void SelectText(NSObject sender) { if (Window?.MakeFirstResponder(this) == true) Edit(); }
 
-        internal void EditorChanged(bool first)
+        /// <summary>A click on an editable or selectable field edits it and goes no further.</summary>
+        public override void MouseDown(NSEvent theEvent) { if (Editable || Selectable) Edit(); else base.MouseDown(theEvent); }
+
+        /// <summary>A right click edits the field too and shows the field editor's menu.</summary>
+        public override void RightMouseDown(NSEvent theEvent) { if (Editable || Selectable) { Edit(); CurrentEditor?.RightMouseDown(theEvent); } else base.RightMouseDown(theEvent); }
+
+        /// <summary>Unless the field is being edited, a field editor takes over as first responder (the field resigns, as in AppKit).</summary>
+        void Edit() { if (CurrentEditor == null) Window?.MakeFirstResponder(AddEditor()); }
+
+        NSTextView AddEditor()
         {
-            var notification = new NSNotification("NSControlTextDidChangeNotification", this);
-            if (first) { Runtime.TrySend(Delegate, "controlTextDidBeginEditing:", out _, new NSNotification("NSControlTextDidBeginEditingNotification", this)); EditingBegan?.Invoke(this, EventArgs.Empty); }
-            Runtime.TrySend(Delegate, "controlTextDidChange:", out _, notification);
+            var editor = new NSTextView { Value = StringValue, EditedControl = this, NextResponder = this };
+            AddSubview(editor);
+            CurrentEditor = editor;
+            return editor;
+        }
+
+        /// <summary>The editor's first change is about to be made: editing begins while the text is still the old one, as in AppKit.</summary>
+        internal void EditorBegan()
+        {
+            Runtime.TrySend(Delegate, "controlTextDidBeginEditing:", out _, new NSNotification("NSControlTextDidBeginEditingNotification", this));
+            EditingBegan?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal void EditorChanged()
+        {
+            Runtime.TrySend(Delegate, "controlTextDidChange:", out _, new NSNotification("NSControlTextDidChangeNotification", this));
             Changed?.Invoke(this, EventArgs.Empty);
         }
 
@@ -178,7 +199,7 @@ namespace AppKit
                 if (EditedControl != null && EditedControl.EditorCommand(this, command)) return;
                 switch (command)
                 {
-                    case "deleteBackward:": if (Value.Length > 0 && EditedControl?.Editable != false) { Value = Value.Substring(0, Value.Length - 1); Changed(); } break;
+                    case "deleteBackward:": if (Value.Length > 0 && EditedControl?.Editable != false) Change(Value.Substring(0, Value.Length - 1)); break;
                     case "insertNewline:":
                     case "insertTab:":
                     case "insertBacktab:": Window?.MakeFirstResponder(null); break;
@@ -187,15 +208,15 @@ namespace AppKit
             }
             if (string.IsNullOrEmpty(theEvent.Characters) || (theEvent.ModifierFlags & (NSEventModifierMask.CommandKeyMask | NSEventModifierMask.ControlKeyMask)) != 0) { base.KeyDown(theEvent); return; }
             if (EditedControl != null && !EditedControl.Editable) return;
-            Value += theEvent.Characters;
-            Changed();
+            Change(Value + theEvent.Characters);
         }
 
-        void Changed()
+        void Change(string value)
         {
-            var first = !_changed;
+            if (!_changed) EditedControl?.EditorBegan();
             _changed = true;
-            EditedControl?.EditorChanged(first);
+            Value = value;
+            EditedControl?.EditorChanged();
         }
 
         static string CommandFor(NSEvent e)

@@ -76,7 +76,6 @@ namespace Playable.Tests.ApplicationTests
             var track = OpenWav(4);
             Program.OnMain(() =>
             {
-                _app.TransportViewModel.ElementWidth = 400;
                 Message<TransportViewHitMessage, TransportViewHitMessageArgs>.Instance.Send(new TransportViewHitMessageArgs(100));
                 Message<TransportViewDraggedMessage, TransportViewDraggedMessageArgs>.Instance.Send(new TransportViewDraggedMessageArgs(200));
             });

@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using AppKit;
+using CoreGraphics;
+using Playable.Mac.Views.TimePoints.TimePointLabels;
+using Playable.Mac.Views.WaveArea.PlayPosition;
+using Xunit;
+using static Playable.Tests.TestInput;
+
+namespace Playable.Tests.Mac
+{
+    /// <summary>
+    /// The wave area and the marker labels used with the mouse and keys, as events sent to the main window.
+    /// </summary>
+    public class WaveAreaTests
+    {
+        private static NSWindow Window => NSApplication.SharedApplication.MainWindow;
+
+        private static T Find<T>(NSView view) where T : NSView =>
+            view as T ?? view.Subviews.Select(Find<T>).FirstOrDefault(found => found != null);
+
+        /// <summary>The window point of a point in the view, at a fraction of its width and height.</summary>
+        private static CGPoint At(NSView view, double x, double y)
+        {
+            var origin = view.ConvertPointFromView(CGPoint.Empty, null);
+            return new CGPoint(view.Bounds.Width * x - origin.X, view.Bounds.Height * y - origin.Y);
+        }
+
+        private static CGPoint InWaves(double x)
+        {
+            var point = CGPoint.Empty;
+            Program.OnMain(() => point = At(Find<PlayPositionView>(Window.ContentView), x, 0.5));
+            return point;
+        }
+
+        private static void Send(NSEvent theEvent) => Program.OnMain(() => Window.SendEvent(theEvent));
+
+        private static void Click(CGPoint point)
+        {
+            foreach (var type in new[] { NSEventType.LeftMouseDown, NSEventType.LeftMouseUp })
+            {
+                Send(NSEvent.MouseEvent(type, point, 0, 0, Window.WindowNumber, null, 0, 1, 1));
+            }
+        }
+
+        private static void Type(ushort keyCode, string characters) =>
+            Send(NSEvent.KeyEvent(NSEventType.KeyDown, CGPoint.Empty, 0, 0, Window.WindowNumber, null, characters, characters, false, keyCode));
+
+        [Fact]
+        public void Scrolling_up_over_the_waves_zooms_in_around_the_pointer_and_down_zooms_back_out()
+        {
+            var track = OpenWav(20);
+            var quarter = InWaves(0.25);
+
+            Send(NSEvent.ScrollWheelEvent(quarter, 0, Window.WindowNumber, 0, 1));
+
+            WaitUntil(() => track.ViewTimeRange.Length < 20, "the view has zoomed in");
+            Assert.Equal(0.25, (5 - track.ViewTimeRange.Start) / track.ViewTimeRange.Length, 3);
+
+            Send(NSEvent.ScrollWheelEvent(quarter, 0, Window.WindowNumber, 0, -1));
+
+            WaitUntil(() => track.ViewTimeRange.Length == 20, "the view has zoomed back out");
+        }
+
+        [Fact]
+        public void A_marker_is_named_by_clicking_its_label_and_typing()
+        {
+            var track = OpenWav(20);
+            Program.OnMain(() => track.PlayPosition = 10);
+            Program.Execute(Program.App.MarkCommand);
+            var marker = track.TimePointsViewModel.TimePointViewModels.Single();
+            var label = CGPoint.Empty;
+            Program.OnMain(() => label = At(Find<TimePointTextView>(Window.ContentView), 0.5, 0.5));
+
+            Click(label);
+            foreach (var character in "Verse") Type(0, character.ToString());
+            Type(36, "\r");
+
+            Assert.Equal("Verse", marker.Text);
+        }
+
+        [Fact]
+        public void A_click_in_the_waves_moves_the_play_position_there()
+        {
+            var track = OpenWav(20);
+
+            Click(InWaves(0.5));
+
+            WaitUntil(() => Math.Abs(track.PlayPosition - 10) < 0.05, "the play position is at 10 s");
+        }
+    }
+}

@@ -21,7 +21,7 @@ namespace AppKit
 
     public partial class NSControl : NSView
     {
-        string _value = "";
+        private protected string _value = "";
 
         public NSControl() { }
         public NSControl(CGRect frameRect) : base(frameRect) { }
@@ -143,7 +143,8 @@ namespace AppKit
             var text = editor.Value;
             editor.RemoveFromSuperview();
             CurrentEditor = null;
-            StringValue = text;
+            // The cell takes the text, as validateEditing does; the control's StringValue setter is not called.
+            _value = text;
             Runtime.TrySend(Delegate, "controlTextDidEndEditing:", out _, new NSNotification("NSControlTextDidEndEditingNotification", this));
             EditingEnded?.Invoke(this, EventArgs.Empty);
             if (Action != null) SendAction(Action, Target);

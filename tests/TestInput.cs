@@ -81,6 +81,13 @@ namespace Playable.Tests
             return loaded;
         }
 
+        /// <summary>
+        /// Waits until the file's track is selected and the program has taken it as loaded (the
+        /// track-is-loaded condition follows LoadedTrackChanged), so no load is left running.
+        /// </summary>
+        public static void WaitUntilLoaded(string path, int timeoutMilliseconds = 5000) =>
+            WaitUntil(() => Program.App.SelectedTrackViewModel?.FilePath == path && Program.App.TrackIsLoadedCondition.IsSatisfied, $"{Path.GetFileName(path)} is loaded", timeoutMilliseconds);
+
         /// <summary>Opens a new WAV of that length.</summary>
         public static ITrackViewModel OpenWav(double seconds) => Open(WriteWav(seconds));
     }

@@ -43,6 +43,7 @@ namespace Playable.Tests.Host
                 Assert.Contains(Submenu("File").Items, item => item.Title == ApplicationViewModel.RecordSessionCommand.Title);
             });
             TestInput.WaitUntil(() => files.All(file => ApplicationViewModel.ProjectViewModel.Project.Tracks.Any(track => track.AbsolutePath == file)), "the files are in the project", 10000);
+            TestInput.WaitUntilLoaded(files[1], 10000);
         }
 
         [Fact]

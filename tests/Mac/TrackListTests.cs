@@ -71,7 +71,7 @@ namespace Playable.Tests.Mac
             Mouse(NSEventType.LeftMouseDown, RowPoint(1));
             Mouse(NSEventType.LeftMouseUp, RowPoint(1));
 
-            WaitUntil(() => App.SelectedTrackViewModel?.FilePath == wavs[1] && App.SelectedTrackViewModel.IsLoaded, "the second track is loaded");
+            WaitUntilLoaded(wavs[1]);
             Program.OnMain(() => MainWindow.MakeFirstResponder(null));
         }
 
@@ -81,6 +81,7 @@ namespace Playable.Tests.Mac
             var wavs = OpenProjectOfThreeTracks(out var projectPath);
 
             Mouse(NSEventType.LeftMouseDown, RowPoint(2));
+            WaitUntilLoaded(wavs[2]);
             Mouse(NSEventType.LeftMouseDragged, RowPoint(1));
             Mouse(NSEventType.LeftMouseUp, RowPoint(0, 0.1));
             Choose("File", "Save");
@@ -90,7 +91,7 @@ namespace Playable.Tests.Mac
             Program.OnMain(() => MainWindow.SendEvent(NSEvent.KeyEvent(NSEventType.KeyDown, CGPoint.Empty, 0, 0, MainWindow.WindowNumber, null, "", "", false, 51)));
             Choose("File", "Save");
             Assert.Equal(new[] { wavs[0], wavs[1] }, SavedTracks(projectPath));
-            Assert.Equal(wavs[0], App.SelectedTrackViewModel?.FilePath);
+            WaitUntilLoaded(wavs[0]);
             Program.OnMain(() => MainWindow.MakeFirstResponder(null));
         }
     }

@@ -4,16 +4,21 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using AppKit;
+using CoreGraphics;
 using NAudio.Wave;
+using Newtonsoft.Json;
 using Playable.Application.Events;
 using Playable.Application.Track;
+using Playable.Domain;
 using Xunit;
 
 namespace Playable.Tests
 {
     /// <summary>
-    /// What a person brings and does: small WAV files to open, reading a written WAV back, opening a
-    /// file in the program and waiting (with a timeout) for what they would see.
+    /// What a person brings and does: small WAV files and projects to open, reading a written WAV
+    /// back, opening a file in the program, choosing menu items, pointing at views, and waiting (with
+    /// a timeout) for what they would see.
     /// </summary>
     internal static class TestInput
     {
@@ -31,6 +36,16 @@ namespace Playable.Tests
             var samples = Enumerable.Range(0, frameCount)
                 .SelectMany(i => i < soundCount ? new[] { (short)(i - 16000), (short)(-i / 2) } : new short[2]).ToArray();
             writer.WriteSamples(samples, 0, samples.Length);
+            return path;
+        }
+
+        /// <summary>A new project file of these tracks, beside the first of them.</summary>
+        public static string WriteProject(params string[] trackPaths)
+        {
+            var project = new Project();
+            foreach (var trackPath in trackPaths) project.Tracks.Add(new Domain.Track { AbsolutePath = trackPath });
+            var path = Path.ChangeExtension(trackPaths[0], "playable");
+            File.WriteAllText(path, JsonConvert.SerializeObject(project));
             return path;
         }
 
@@ -87,6 +102,25 @@ namespace Playable.Tests
         /// </summary>
         public static void WaitUntilLoaded(string path, int timeoutMilliseconds = 5000) =>
             WaitUntil(() => Program.App.SelectedTrackViewModel?.FilePath == path && Program.App.TrackIsLoadedCondition.IsSatisfied, $"{Path.GetFileName(path)} is loaded", timeoutMilliseconds);
+
+        /// <summary>Chooses a menu item as a person would, by its menu titles from the menu bar down.</summary>
+        public static void Choose(params string[] titles) => Program.OnMain(() =>
+        {
+            var menu = NSApplication.SharedApplication.MainMenu;
+            foreach (var title in titles.SkipLast(1)) menu = menu.ItemWithTitle(title).Submenu;
+            menu.PerformActionForItemAt(Array.IndexOf(menu.Items, menu.ItemWithTitle(titles.Last())));
+        });
+
+        /// <summary>The first view of that class in the view's tree (that matches, if a match is given).</summary>
+        public static T Find<T>(NSView view, Func<T, bool> match = null) where T : NSView =>
+            view is T found && (match == null || match(found)) ? found : view.Subviews.Select(subview => Find(subview, match)).FirstOrDefault(found => found != null);
+
+        /// <summary>The window point of a point in the view's own coordinates (flipped or not).</summary>
+        public static CGPoint InWindow(NSView view, CGPoint point)
+        {
+            CGPoint zero = view.ConvertPointFromView(new CGPoint(0, 0), null), one = view.ConvertPointFromView(new CGPoint(1, 1), null);
+            return new CGPoint((point.X - zero.X) / (one.X - zero.X), (point.Y - zero.Y) / (one.Y - zero.Y));
+        }
 
         /// <summary>Opens a new WAV of that length.</summary>
         public static ITrackViewModel OpenWav(double seconds) => Open(WriteWav(seconds));

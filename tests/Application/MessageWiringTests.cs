@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using Newtonsoft.Json;
 using Playable.Application;
 using Playable.Application.Messages;
 using Playable.Domain;
@@ -23,10 +21,7 @@ namespace Playable.Tests.ApplicationTests
         public void OpenProjectFile_LoadsItsTracksAndAnnouncesTheOpenedProject()
         {
             var wavPath = WriteWav(1);
-            var project = new Project();
-            project.Tracks.Add(new Track { AbsolutePath = wavPath });
-            var projectPath = Path.ChangeExtension(wavPath, "playable");
-            File.WriteAllText(projectPath, JsonConvert.SerializeObject(project));
+            var projectPath = WriteProject(wavPath);
             var announcedAfterSwitch = new List<bool>();
             var receiver = new object();
             MessageService.Instance.Subscribe<Project>(receiver, "ProjectOpened",

@@ -56,11 +56,7 @@ namespace Playable.Tests.Host
             HeadlessAnswers.Enqueue("enterLicense:");
             HeadlessAnswers.Enqueue("cancelAction:");
 
-            MainQueue.Invoke(() =>
-            {
-                var menu = Submenu("Playable");
-                menu.PerformActionForItemAt(Array.IndexOf(menu.Items, menu.ItemWithTitle("Licence Details…")));
-            });
+            TestInput.Choose("Playable", "Licence Details…");
 
             TestInput.WaitUntil(() => HeadlessAnswers.Count == 0 && string.IsNullOrEmpty(licenseDetails.Email), "the dialogs are answered", 10000);
         }

@@ -77,9 +77,6 @@ namespace Playable.Tests.Mac
             }
         }
 
-        private static T Find<T>(NSView view) where T : NSView =>
-            view as T ?? view.Subviews.Select(Find<T>).FirstOrDefault(found => found != null);
-
         [Fact]
         public void The_shortcuts_window_lists_every_command_that_has_a_shortcut()
         {
@@ -93,7 +90,7 @@ namespace Playable.Tests.Mac
                 Assert.IsNotType<Window>(window);
                 try
                 {
-                    var table = Find<NSTableView>(window.ContentView);
+                    var table = TestInput.Find<NSTableView>(window.ContentView);
                     string Cell(int column, int row) => ((NSTextField)table.GetView(column, row, true)).StringValue;
                     Assert.Equal(commands.Length, (int)table.RowCount);
                     for (var row = 0; row < commands.Length; row++)

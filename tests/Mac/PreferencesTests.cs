@@ -4,6 +4,7 @@ using System.Linq;
 using AppKit;
 using Playable.Application.Settings;
 using Xunit;
+using static Playable.Tests.TestInput;
 
 namespace Playable.Tests.Mac
 {
@@ -12,9 +13,6 @@ namespace Playable.Tests.Mac
     /// </summary>
     public class PreferencesTests
     {
-        private static T Find<T>(NSView view, Func<T, bool> match) where T : NSView =>
-            view is T found && match(found) ? found : view.Subviews.Select(subview => Find(subview, match)).FirstOrDefault(found => found != null);
-
         [Fact]
         public void Unticking_automatic_saving_in_the_general_pane_saves_it_in_the_settings()
         {
@@ -23,8 +21,7 @@ namespace Playable.Tests.Mac
 
             Program.OnMain(() =>
             {
-                var menu = NSApplication.SharedApplication.MainMenu.ItemWithTitle("Playable").Submenu;
-                menu.PerformActionForItemAt(Array.IndexOf(menu.Items, menu.ItemWithTitle("Preferences…")));
+                Choose("Playable", "Preferences…");
                 var window = NSApplication.SharedApplication.KeyWindow;
                 // The window may show the pane it showed last, as the shortcuts list leaves it.
                 window.Toolbar.Items.Single(item => item.Label == "General").PerformClick();

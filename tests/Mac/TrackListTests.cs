@@ -23,35 +23,21 @@ namespace Playable.Tests.Mac
 
         private static NSWindow MainWindow => NSApplication.SharedApplication.Windows.OfType<Window>().First();
 
-        private static T Find<T>(NSView view) where T : NSView =>
-            view as T ?? view.Subviews.Select(Find<T>).FirstOrDefault(found => found != null);
-
         /// <summary>The point in the window at the height of the row (0 its top, 1 its bottom).</summary>
         private static CGPoint RowPoint(int row, double height = 0.5)
         {
             var table = Find<TracksTableView>(MainWindow.ContentView);
-            CGPoint zero = table.ConvertPointFromView(new CGPoint(0, 0), null), one = table.ConvertPointFromView(new CGPoint(1, 1), null);
-            var y = (row + height) * (double)table.RowHeight;
-            return new CGPoint((10 - zero.X) / (one.X - zero.X), (y - zero.Y) / (one.Y - zero.Y));
+            return InWindow(table, new CGPoint(10, (row + height) * (double)table.RowHeight));
         }
 
         private static void Mouse(NSEventType type, CGPoint point) =>
             Program.OnMain(() => MainWindow.SendEvent(NSEvent.MouseEvent(type, point, 0, 0, MainWindow.WindowNumber, null, 0, 1, 1)));
 
-        private static void Choose(string menu, string item) => Program.OnMain(() =>
-        {
-            var submenu = NSApplication.SharedApplication.MainMenu.ItemWithTitle(menu).Submenu;
-            submenu.PerformActionForItemAt(Array.IndexOf(submenu.Items, submenu.ItemWithTitle(item)));
-        });
-
         /// <summary>Three new WAVs in a saved project, opened with File ▸ Open….</summary>
         private static string[] OpenProjectOfThreeTracks(out string projectPath)
         {
-            var project = new Project();
             var wavs = new[] { WriteWav(1), WriteWav(1), WriteWav(1) };
-            foreach (var wav in wavs) project.Tracks.Add(new Track { AbsolutePath = wav });
-            var path = projectPath = Path.ChangeExtension(wavs[0], "playable");
-            File.WriteAllText(path, JsonConvert.SerializeObject(project));
+            var path = projectPath = WriteProject(wavs);
             HeadlessAnswers.Enqueue(path);
             if (App.ProjectViewModel?.ProjectChanged == true) HeadlessAnswers.Enqueue("Don't Save");
             Choose("File", "Open…");

@@ -16,15 +16,8 @@ namespace Playable.Tests.Mac
     {
         private static NSWindow Window => NSApplication.SharedApplication.MainWindow;
 
-        private static T Find<T>(NSView view) where T : NSView =>
-            view as T ?? view.Subviews.Select(Find<T>).FirstOrDefault(found => found != null);
-
         /// <summary>The window point of a point in the view, at a fraction of its width and height.</summary>
-        private static CGPoint At(NSView view, double x, double y)
-        {
-            var origin = view.ConvertPointFromView(CGPoint.Empty, null);
-            return new CGPoint(view.Bounds.Width * x - origin.X, view.Bounds.Height * y - origin.Y);
-        }
+        private static CGPoint At(NSView view, double x, double y) => InWindow(view, new CGPoint(view.Bounds.Width * x, view.Bounds.Height * y));
 
         private static CGPoint InWaves(double x)
         {

@@ -91,6 +91,35 @@ namespace Playable.Tests.Audio
             Assert.Equal(errorsBefore, AudioErrorsShown().Length);
         }
 
+        /// <summary>
+        /// Position ticks queued on the main thread while it was busy run after the Pause that
+        /// followed them; they read nothing from the stopped player.
+        /// </summary>
+        [Fact]
+        public void ATickQueuedBeforePauseShowsNoErrorAndKeepsThePosition()
+        {
+            using var audio = Program.Resolve<IAudioPlayerFactory>().GetAudioSystem(WriteWav(2));
+            // As the track view model loads a track.
+            audio.LoadFile();
+            audio.EqBands = Enumerable.Range(0, 15).Select(_ => new Playable.Domain.EqBand()).ToArray();
+            var errorsBefore = AudioErrorsShown().Length;
+            var pausedAt = 0d;
+
+            Program.OnMain(audio.Play);
+            WaitUntil(() => audio.PlayPosition > 0.1, "the audio plays");
+            Program.OnMain(() =>
+            {
+                // The 20 ms timer queues its work behind this.
+                Thread.Sleep(100);
+                audio.Pause();
+                pausedAt = audio.PlayPosition;
+            });
+            Program.OnMain(() => { });
+
+            Assert.Equal(errorsBefore, AudioErrorsShown().Length);
+            Assert.Equal(pausedAt, audio.PlayPosition);
+        }
+
         [Fact]
         public void RecordingASessionSavesWhatPlays()
         {

@@ -316,6 +316,12 @@ namespace Playable.Application.Audio
 
         try
         {
+          // A tick queued before a Pause or Stop runs after it; the stopped player has no position.
+          if (PlayState != PlayState.Playing)
+          {
+            return;
+          }
+
           double nativePlayerPosition;
           try
           {

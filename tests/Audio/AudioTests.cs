@@ -19,6 +19,15 @@ namespace Playable.Tests.Audio
         private static string[] AudioErrorsShown() =>
             HeadlessAnswers.Questions.Where(q => q.Contains("An audio error occurred")).ToArray();
 
+        /// <summary>An audio system of a new WAV, built and loaded as the track view model loads a track.</summary>
+        private static IAudioSystem LoadAudio(double seconds)
+        {
+            var audio = Program.Resolve<IAudioPlayerFactory>().GetAudioSystem(WriteWav(seconds));
+            audio.LoadFile();
+            audio.EqBands = Enumerable.Range(0, 15).Select(_ => new Playable.Domain.EqBand()).ToArray();
+            return audio;
+        }
+
         [Fact]
         public void OpeningAWavShowsItsLengthChannelsAndWaveform()
         {
@@ -98,10 +107,7 @@ namespace Playable.Tests.Audio
         [Fact]
         public void ATickQueuedBeforePauseShowsNoErrorAndKeepsThePosition()
         {
-            using var audio = Program.Resolve<IAudioPlayerFactory>().GetAudioSystem(WriteWav(2));
-            // As the track view model loads a track.
-            audio.LoadFile();
-            audio.EqBands = Enumerable.Range(0, 15).Select(_ => new Playable.Domain.EqBand()).ToArray();
+            using var audio = LoadAudio(2);
             var errorsBefore = AudioErrorsShown().Length;
             var pausedAt = 0d;
 
@@ -166,10 +172,7 @@ namespace Playable.Tests.Audio
         [Fact]
         public void CancelExportEndsItAfterTheBlockBeingRendered()
         {
-            using var audio = Program.Resolve<IAudioPlayerFactory>().GetAudioSystem(WriteWav(2));
-            // As the track view model loads a track.
-            audio.LoadFile();
-            audio.EqBands = Enumerable.Range(0, 15).Select(_ => new Playable.Domain.EqBand()).ToArray();
+            using var audio = LoadAudio(2);
             var exportPath = Path.Combine(Program.Input, $"{Guid.NewGuid():N} cancelled.wav");
             using var complete = new ManualResetEventSlim();
             audio.ExportComplete += (s, e) => complete.Set();

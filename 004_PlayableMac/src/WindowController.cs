@@ -136,16 +136,16 @@ namespace Playable.Mac
         /// </summary>
         private void SetWindowPosition()
         {
-            // Centers inside the visible frame of the main screen. On a 1440x900 visible frame the
-            // origin is (300, 180); a screen smaller than 840x540 gives a negative origin.
+            // Centers inside the visible frame of the main screen. On a 1440x900 visible frame at
+            // (0, 0) the origin is (300, 180); a screen smaller than 840x540 puts it outside.
             nfloat screenWidth = NSScreen.MainScreen.VisibleFrame.Width;
             nfloat screenHeight = NSScreen.MainScreen.VisibleFrame.Height;
 
             nfloat windowWidth = 840;
             nfloat windowHeight = 540;
 
-            nfloat windowX = (screenWidth - windowWidth) / 2;
-            nfloat windowY = (screenHeight - windowHeight) / 2;
+            nfloat windowX = NSScreen.MainScreen.VisibleFrame.X + (screenWidth - windowWidth) / 2;
+            nfloat windowY = NSScreen.MainScreen.VisibleFrame.Y + (screenHeight - windowHeight) / 2;
 
             var windowRect = new CGRect(windowX, windowY, windowWidth, windowHeight);
             Window.SetFrame(windowRect, true);

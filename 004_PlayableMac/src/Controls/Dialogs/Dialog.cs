@@ -14,6 +14,7 @@ namespace Playable.Mac.Controls.Dialogs
     {
         private TViewController _viewController;
         private bool _isClosed;
+        private EventHandler<Application.Events.EventArgs<UserDialogResponse>> _responseHandler;
 
         protected Dialog()
         {
@@ -41,6 +42,7 @@ namespace Playable.Mac.Controls.Dialogs
                 Close();
             }
 
+            _responseHandler = handler;
             _viewController.UserResponded += handler;
             _viewController.PresentViewControllerAsModalWindow(_viewController);
             _isClosed = false;
@@ -67,8 +69,8 @@ namespace Playable.Mac.Controls.Dialogs
         private void CenterScreen(TViewController viewController)
         {
             var window = viewController.View.Window;
-            var newWidth = (window.Screen.Frame.Size.Width - window.Frame.Size.Width) / 2;
-            var newHeight = (window.Screen.Frame.Size.Height - window.Frame.Size.Height) / 2;
+            var newWidth = window.Screen.Frame.X + (window.Screen.Frame.Size.Width - window.Frame.Size.Width) / 2;
+            var newHeight = window.Screen.Frame.Y + (window.Screen.Frame.Size.Height - window.Frame.Size.Height) / 2;
             var screenCenteringRect = new CoreGraphics.CGRect(newWidth, newHeight, window.Frame.Size.Width, window.Frame.Size.Height);
             // The frame is centred on the screen's full frame, menu bar and Dock included.
             window.SetFrame(screenCenteringRect, true, false);
@@ -84,6 +86,9 @@ namespace Playable.Mac.Controls.Dialogs
             }
 
             _isClosed = true;
+            // A Close before any response removes that showing's handler, so a later showing gets
+            // only its own callback.
+            _viewController.UserResponded -= _responseHandler;
             _viewController.DismissViewController(_viewController);
         }
 

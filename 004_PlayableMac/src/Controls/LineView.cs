@@ -771,7 +771,7 @@ namespace Playable.Mac.Controls
 		{
 			var locationInView = ConvertPointFromView(locationInWindow, null);
 			// The line area excludes the handle so the two hover states never both match.
-			return GetMouseRect().Contains(locationInView) && !IsMouseInHandleArea(locationInWindow);
+			return GetMouseRect().Contains(locationInView) && !IsInHandleArea(locationInWindow);
 		}
 
         CGPoint? GetLocationOrNull(AppKit.NSEvent nativeEvent)

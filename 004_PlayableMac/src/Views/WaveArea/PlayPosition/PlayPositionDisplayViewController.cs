@@ -156,17 +156,16 @@ namespace Playable.Mac.Views.WaveArea.PlayPosition
         }
 
         /// <summary>
-        /// With no selected track this returns early, so the line keeps its last visibility and
-        /// position.
+        /// With no selected track the line is hidden and keeps its last position.
         /// </summary>
         private void UpdateFromIsLoaded(bool isLoaded)
         {            
             var selectedTrackViewModel = SelectedTrackViewModel;
-            if (selectedTrackViewModel == null)
-                 return;
-
             if (_playLineView != null)
                 _playLineView.Hidden = !isLoaded;
+
+            if (selectedTrackViewModel == null)
+                 return;
 
             UpdatePlayProportion(selectedTrackViewModel.PlayPosition);
         }

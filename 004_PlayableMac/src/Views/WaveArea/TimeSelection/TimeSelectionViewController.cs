@@ -258,7 +258,7 @@ namespace Playable.Mac.Views.WaveArea.TimeSelection
                 return;
             }
 
-            ElementsHidden = false;
+            ElementsHidden = !SelectedTrackViewModel.IsLoaded;
             // Both the view range and the selection are cached together, because their pixel
             // positions depend on both. A change to either one produces a new value, and that
             // triggers a redraw.
@@ -566,6 +566,15 @@ namespace Playable.Mac.Views.WaveArea.TimeSelection
             });
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            // Removing the handlers and the frame observer stops the application view model, the
+            // track and the notification centre from keeping this controller alive.
+            _applicationViewModel.SelectedTrackChanged -= HandleSelectedTrackViewModelChanged;
+            RemoveEventHandlers(_selectedTrackViewModel);
+            _superviewFrameChangedNotificationObserver?.Dispose();
+        }
 
         /// <summary>
         ///     Releases the designer outlets.

@@ -53,7 +53,7 @@ namespace Playable.Mac.Controls
         public HandleView(LineView lineView)
         {
             _lineView = lineView;
-            // The observer is held for the life of this view and is never removed.
+            // The observer is held for the life of this view and removed in Dispose.
             _lineViewFrameChangedNotificationObserver = NSNotificationCenter.DefaultCenter.AddObserver(NSView.FrameChangedNotification, HandleLineViewFrameChanged, _lineView);
 
             UpdateFrame();
@@ -100,6 +100,12 @@ namespace Playable.Mac.Controls
         private void HandleLineViewFrameChanged(NSNotification obj)
         {
             UpdateFrame();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            _lineViewFrameChangedNotificationObserver?.Dispose();
         }
 
         private void UpdateFrame()

@@ -286,6 +286,13 @@ namespace Playable.Mac.Controls
             }
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            // Removing the app-wide monitor stops it from keeping this field alive.
+            NSEvent.RemoveMonitor(_keyDownMonitor);
+        }
+
         private NSEvent HandleKeyDown(NSEvent theEvent)
         {
             // The monitor is app-wide, so key events are only intercepted while this field or its

@@ -56,8 +56,7 @@ namespace Playable.Mac.Controls
 
         private void Initialize()
         {
-            // Subscriptions made here are never removed, so the message service and view model
-            // keep a reference to every item created.
+            // Subscriptions made here are removed in Dispose.
             MessageService.Instance.Subscribe(this, "WindowAppearanceChanged", UpdateImage);
 
             _applicationViewModel = DependencyContainer.Instance.Resolve<IApplicationViewModel>();
@@ -73,6 +72,13 @@ namespace Playable.Mac.Controls
         private void ApplicationViewModelOnDefaultWaveColorChanged(object sender, Application.Events.EventArgs<Color> e)
         {
             UpdateImage();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            MessageService.Instance.Unsubscribe(this, "WindowAppearanceChanged");
+            _applicationViewModel.DefaultWaveColorChanged -= ApplicationViewModelOnDefaultWaveColorChanged;
         }
 
         private void Configure()

@@ -47,6 +47,14 @@ namespace Playable.Mac.Views.LicenseDetails
             UpdateControls();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            // Removing the handlers stops the shared view model from keeping this controller alive.
+            _viewModel.IsLicenseValidChanged -= ViewModelOnIsLicenseValidChanged;
+            _viewModel.ValidationResultTextChanged -= ViewModelOnValidationResultTextChanged;
+            _viewModel.LicenseKeyTextChanged -= ViewModelOnLicenseKeyTextChanged;
+        }
 
         private void UpdateControls()
         {

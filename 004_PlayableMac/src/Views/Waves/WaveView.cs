@@ -63,6 +63,13 @@ namespace Playable.Mac.Views.Waves
       InvokeOnMainThread(() => NeedsDisplay = true);
     }
 
+    protected override void Dispose(bool disposing)
+    {
+      base.Dispose(disposing);
+      // Removing the handler stops the application view model from keeping this view alive.
+      _applicationViewModel.DefaultWaveColorChanged -= ApplicationViewModelOnDefaultWaveColorChanged;
+    }
+
     private void UpdateColors(Domain.Color color)
     {
       // Reads the view model's current default colour rather than the argument.

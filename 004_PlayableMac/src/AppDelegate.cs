@@ -322,7 +322,7 @@ namespace Playable.Mac
             if (theme == null)
             {
                 var directoryExists = new System.IO.DirectoryInfo(path).Exists;
-                var contents = string.Join(", ", System.IO.Directory.EnumerateFileSystemEntries(path));
+                var contents = directoryExists ? string.Join(", ", System.IO.Directory.EnumerateFileSystemEntries(path)) : "";
                 Log.Instance.Error($"No theme found at {path}{System.Environment.NewLine}{System.Environment.NewLine}Directory exists: {directoryExists}{System.Environment.NewLine}{System.Environment.NewLine}Executing assembly location is {System.Reflection.Assembly.GetExecutingAssembly().Location}{System.Environment.NewLine}{System.Environment.NewLine}Resource path contents are: {contents}.");
                 _userDialogService.CriticalModal($"Playable can't access some app files needed to run. {System.Environment.NewLine}{System.Environment.NewLine}Try copying the Playable.app file to the Applications folder.");
                 NSApplication.SharedApplication.Terminate(this);

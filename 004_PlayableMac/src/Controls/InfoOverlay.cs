@@ -13,6 +13,7 @@ namespace Playable.Mac.Controls {
         private readonly WaveOverlayViewController _overlayContainer;
 
         private NSObject _overlaySizeObserver;
+        private bool _isClosing;
 
         private protected InfoOverlay() {
             _overlayContainer = ControllerRegistry.Instance.GetController<WaveOverlayViewController>();
@@ -23,11 +24,15 @@ namespace Playable.Mac.Controls {
 
         /// <summary>
         /// Runs on the main thread, so it can be called from any thread. Calling it again while the
-        /// view is already attached does nothing.
+        /// view is already attached does nothing, except during a Close's fade-out, which it undoes.
         /// </summary>
         public void Show() {
             ViewController.InvokeOnMainThread(() => {
                 if(_overlayContainer.ChildViewControllers.Contains(ViewController)) {
+                    if(_isClosing) {
+                        _isClosing = false;
+                        ViewController.View.Animator.AlphaValue = 1;
+                    }
                     return;
                 }
 
@@ -65,17 +70,22 @@ namespace Playable.Mac.Controls {
         }
 
         /// <summary>
-        /// Removal and observer disposal wait until the fade-out completes. Until then, the view
-        /// stays in the hierarchy.
+        /// Removal and observer disposal wait until the fade-out completes, and are skipped when Show
+        /// is called before then. Until then, the view stays in the hierarchy.
         /// </summary>
         public void Close() {
             ViewController.InvokeOnMainThread(() => {
+                _isClosing = true;
                 NSAnimationContext.RunAnimation(
                     context => {
                         context.Duration = 0.5f;
                         ViewController.View.Animator.AlphaValue = 0;
                     },
                     () => {
+                        if(!_isClosing) {
+                            return;
+                        }
+                        _isClosing = false;
                         ViewController.View.RemoveFromSuperview();
                         ViewController.RemoveFromParentViewController();
                         _overlaySizeObserver?.Dispose();

@@ -464,7 +464,18 @@ namespace Playable.macOS.Audio
                     return;
                 }
 
-                ResetOutput();
+                try
+                {
+                    ResetOutput();
+                }
+                catch (AudioException ex)
+                {
+                    // The engine could not be restarted on the new device; the next Play rebuilds
+                    // the graph.
+                    Log.Instance.Error(ex);
+                    _isAudioInitialized = false;
+                    return;
+                }
 
                 // Recorded again after the restart so a repeated notification for the same device
                 // returns early.
@@ -477,7 +488,7 @@ namespace Playable.macOS.Audio
                         // Resumes from the saved position with no end time.
                         Play(playerNodePosition);
                     }
-                    catch (InvalidPlayerNodeException ex)
+                    catch (AudioException ex)
                     {
                         Log.Instance.Error(ex);
                         _isAudioInitialized = false;

@@ -826,9 +826,8 @@ namespace Playable.macOS.Audio
             for (var bandIndex = 0; bandIndex < eqUnit.Bands.Length; bandIndex++)
             {
                 var band = eqUnit.Bands[bandIndex];
-                // Indexes EqBands by band position, so a non-null array with fewer than 15 entries
-                // throws.
-                band.Gain = EqBands?[bandIndex].Gain ?? 0;
+                // A band with no entry in EqBands (none assigned yet, or fewer than 15) gets 0 dB.
+                band.Gain = EqBands.ElementAtOrDefault(bandIndex)?.Gain ?? 0;
             }
         }
 

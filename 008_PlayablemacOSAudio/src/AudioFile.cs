@@ -99,14 +99,11 @@ namespace Playable.macOS.Audio
 
         private AVAudioFile GetFile(string filePath)
         {
-            // An error reported through the out parameter is only logged; the state still becomes
-            // Successful.
+            // An error reported through the out parameter is thrown, so LoadFile reports the file as
+            // not loadable.
             var file = new AVAudioFile(NSUrl.FromFilename(filePath), out var error);
 
-            if (error != null)
-            {
-                Log.Instance.Error(error);
-            }
+            AudioError.Throw(error);
 
             return file;
         }

@@ -663,7 +663,7 @@ namespace Playable.macOS.Audio
             const float lowFrequency = 20f;
             const float highFrequency = 20000f;
 
-            // About 0.712 × 0.023 ≈ 0.0164 octaves.
+            // About 0.712 octaves, the distance from one band to the next.
             var bandwidth = GetBandwidthOctaves(bandCount, lowFrequency, highFrequency);
 
             for (var bandIndex = 0; bandIndex < bandCount; bandIndex++)
@@ -682,7 +682,7 @@ namespace Playable.macOS.Audio
         {
             // Documentation says set bandwidth in octaves, but the property type is float instead of int.
             // Hence, it is possible to use a value for bandwidth that matches the distance from one band to the next.
-            return GetOctavesIntervalBetweenBands(bandCount, lowFrequency, highFrequency) * 0.023f;
+            return GetOctavesIntervalBetweenBands(bandCount, lowFrequency, highFrequency);
         }
 
         private float GetBandFrequency(int bandIndex, int bandCount, float lowFrequency, float highFrequency)
@@ -983,6 +983,8 @@ namespace Playable.macOS.Audio
 
         public void Dispose()
         {
+            // Removes the observer, detaches and disposes the nodes and the engine of a built graph.
+            DeinitializeAudio();
             _audioFile.Dispose();
             _audioEngine?.Dispose();
             _timePitchUnit?.Dispose();

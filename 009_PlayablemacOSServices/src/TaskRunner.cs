@@ -17,9 +17,9 @@ public class TaskRunner : NSObject, ITaskRunner
 	public void Invoke(Action action)
 	{
 		var task = new Task(action);
-		// Runs the action on the calling thread; exceptions are captured in the task rather than
-		// rethrown here.
+		// Runs the action on the calling thread; an exception captured in the task is rethrown here.
 		task.RunSynchronously();
+		task.GetAwaiter().GetResult();
 	}
 
 	public void InvokeOnMain(Action action)

@@ -17,10 +17,10 @@ public class UserDialogService : IUserDialogService
 	public void WarnNonModal(string message)
 	{
 		// Runs on the main thread because AppKit alerts must be created there; BeginSheet does not
-		// wait for the user.
+		// wait for the user, so the alert is not disposed while its sheet is shown.
 		_taskRunner.InvokeOnMain(() =>
 		{
-			using var alert = GetNewAlert();
+			var alert = GetNewAlert();
 			alert.MessageText = message;
 			alert.AlertStyle = NSAlertStyle.Warning;
 			alert.BeginSheet(NSApplication.SharedApplication.MainWindow);

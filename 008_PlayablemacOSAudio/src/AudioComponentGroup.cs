@@ -464,7 +464,18 @@ namespace Playable.macOS.Audio
                     return;
                 }
 
-                ResetOutput();
+                try
+                {
+                    ResetOutput();
+                }
+                catch (AudioException ex)
+                {
+                    // The engine could not be restarted on the new device; the next Play rebuilds
+                    // the graph.
+                    Log.Instance.Error(ex);
+                    _isAudioInitialized = false;
+                    return;
+                }
 
                 // Recorded again after the restart so a repeated notification for the same device
                 // returns early.
@@ -477,7 +488,7 @@ namespace Playable.macOS.Audio
                         // Resumes from the saved position with no end time.
                         Play(playerNodePosition);
                     }
-                    catch (InvalidPlayerNodeException ex)
+                    catch (AudioException ex)
                     {
                         Log.Instance.Error(ex);
                         _isAudioInitialized = false;
@@ -652,7 +663,7 @@ namespace Playable.macOS.Audio
             const float lowFrequency = 20f;
             const float highFrequency = 20000f;
 
-            // About 0.712 × 0.023 ≈ 0.0164 octaves.
+            // About 0.712 octaves, the distance from one band to the next.
             var bandwidth = GetBandwidthOctaves(bandCount, lowFrequency, highFrequency);
 
             for (var bandIndex = 0; bandIndex < bandCount; bandIndex++)
@@ -671,7 +682,7 @@ namespace Playable.macOS.Audio
         {
             // Documentation says set bandwidth in octaves, but the property type is float instead of int.
             // Hence, it is possible to use a value for bandwidth that matches the distance from one band to the next.
-            return GetOctavesIntervalBetweenBands(bandCount, lowFrequency, highFrequency) * 0.023f;
+            return GetOctavesIntervalBetweenBands(bandCount, lowFrequency, highFrequency);
         }
 
         private float GetBandFrequency(int bandIndex, int bandCount, float lowFrequency, float highFrequency)
@@ -815,9 +826,8 @@ namespace Playable.macOS.Audio
             for (var bandIndex = 0; bandIndex < eqUnit.Bands.Length; bandIndex++)
             {
                 var band = eqUnit.Bands[bandIndex];
-                // Indexes EqBands by band position, so a non-null array with fewer than 15 entries
-                // throws.
-                band.Gain = EqBands?[bandIndex].Gain ?? 0;
+                // A band with no entry in EqBands (none assigned yet, or fewer than 15) gets 0 dB.
+                band.Gain = EqBands.ElementAtOrDefault(bandIndex)?.Gain ?? 0;
             }
         }
 
@@ -973,6 +983,8 @@ namespace Playable.macOS.Audio
 
         public void Dispose()
         {
+            // Removes the observer, detaches and disposes the nodes and the engine of a built graph.
+            DeinitializeAudio();
             _audioFile.Dispose();
             _audioEngine?.Dispose();
             _timePitchUnit?.Dispose();

@@ -827,7 +827,7 @@ namespace Playable.macOS.Audio
             {
                 var band = eqUnit.Bands[bandIndex];
                 // A band with no entry in EqBands (none assigned yet, or fewer than 15) gets 0 dB.
-                band.Gain = EqBands.ElementAtOrDefault(bandIndex)?.Gain ?? 0;
+                band.Gain = EqBands?.ElementAtOrDefault(bandIndex)?.Gain ?? 0;
             }
         }
 

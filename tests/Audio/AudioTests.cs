@@ -126,6 +126,19 @@ namespace Playable.Tests.Audio
             Assert.Equal(pausedAt, audio.PlayPosition);
         }
 
+        /// <summary>An audio system plays before the track has given it its EQ bands: its EQ unit's bands stay at 0 dB.</summary>
+        [Fact]
+        public void AnAudioSystemPlaysBeforeItsEqBandsAreAssigned()
+        {
+            using var audio = Program.Resolve<IAudioPlayerFactory>().GetAudioSystem(WriteWav(1));
+            audio.LoadFile();
+
+            Program.OnMain(audio.Play);
+
+            Assert.Equal(PlayState.Playing, audio.PlayState);
+            Program.OnMain(audio.Pause);
+        }
+
         [Fact]
         public void RecordingASessionSavesWhatPlays()
         {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using AppKit;
+using Playable.Application.Files;
 using Playable.Application.Settings;
 using Xunit;
 using static Playable.Tests.TestInput;
@@ -34,6 +35,32 @@ namespace Playable.Tests.Mac
             });
 
             Assert.Contains("\"AutomaticallySaveChanges\": false", settings);
+        }
+
+        /// <summary>
+        /// A settings file left empty, as an interrupted write leaves it, is read at start as the
+        /// default settings, through the program's settings provider made as its container makes it.
+        /// </summary>
+        [Fact]
+        public void An_empty_settings_file_is_read_at_start_as_the_default_settings()
+        {
+            var folders = Program.Resolve<IFolderPathProvider>();
+            var settingsPath = Path.Combine(Directory.CreateDirectory(folders.ApplicationSupportAppFolder).FullName, ApplicationSettings.UserSettingsFileName);
+            var saved = File.Exists(settingsPath) ? File.ReadAllText(settingsPath) : null;
+            File.WriteAllText(settingsPath, "");
+            try
+            {
+                var providerType = typeof(IUserSettingsProvider).Assembly.GetType("Playable.Application.Settings.UserSettingsProvider");
+                var provider = (IUserSettingsProvider)Activator.CreateInstance(providerType, Program.Resolve<IFileService>(), folders);
+
+                Assert.Equal(0, provider.Settings.Latency);
+                Assert.True(provider.Settings.AutomaticallySaveChanges);
+            }
+            finally
+            {
+                if (saved == null) File.Delete(settingsPath);
+                else File.WriteAllText(settingsPath, saved);
+            }
         }
     }
 }

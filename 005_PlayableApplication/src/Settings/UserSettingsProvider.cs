@@ -51,9 +51,9 @@ namespace Playable.Application.Settings
 
             try
             {
-                // If the text holds the JSON literal null, the deserializer returns null and
-                // Settings ends up null.
-                Settings = JsonConvert.DeserializeObject<UserSettings>(text);
+                // Empty text or the JSON literal null deserializes to null, which falls back to
+                // defaults.
+                Settings = JsonConvert.DeserializeObject<UserSettings>(text) ?? new UserSettings();
             }
             catch (Exception e)
             {

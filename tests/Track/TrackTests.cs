@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Playable.Application;
 using Playable.Application.Audio;
+using Playable.Application.Settings;
 using Playable.Application.TimePoint;
 using Playable.Application.Track;
 using Playable.Common;
@@ -301,6 +303,21 @@ namespace Playable.Tests.TrackTests
 
             WaitUntil(() => reloaded, "the track is reloaded");
             Assert.Equal(2, track.TimeLength, 6);
+        }
+
+        [Fact]
+        public void OpeningAFileThatCannotBeRead_ShowsTheAccessAdvice()
+        {
+            // A file that even the super-user may not read: the write-only uevent file of the platform bus.
+            var path = Path.Combine(Program.Input, $"{Guid.NewGuid():N}.wav");
+            File.CreateSymbolicLink(path, "/sys/bus/platform/uevent");
+
+            Program.OnMain(() => _app.OpenFiles(new[] { path }));
+
+            WaitUntil(() => _app.SelectedTrackViewModel?.FilePath == path && _app.SelectedTrackViewModel.TrackLoadViewModel.ImageName == "AlertCircle", "the load has failed");
+            var trackLoad = _app.SelectedTrackViewModel.TrackLoadViewModel;
+            Assert.False(trackLoad.IsLoaded);
+            Assert.Equal($"Cannot access {path}{Environment.NewLine}{Environment.NewLine}{UserStrings.FileLocationAccessAdviceSentence}", trackLoad.Message);
         }
     }
 }

@@ -349,9 +349,15 @@ namespace Playable.Application.Files
 
         #region State: LoadFailed
 
-        private void EnterLoadFailed()
+        /// <summary>
+        /// A file that cannot be read keeps the access advice that CheckingAccess set.
+        /// </summary>
+        private void EnterLoadFailed(StateMachine<FileLoaderState, FileLoadTrigger>.Transition transition)
         {
-            Message = $"{_localFilePath} cannot be loaded.{Environment.NewLine}It may have an unsupported format.";
+            if (transition.Trigger != FileLoadTrigger.Inaccessible)
+            {
+                Message = $"{_localFilePath} cannot be loaded.{Environment.NewLine}It may have an unsupported format.";
+            }
             VisibleState = FileLoaderVisibleState.Alert;
             
             LoadAttemptComplete?.Invoke(this, 
@@ -376,25 +382,27 @@ namespace Playable.Application.Files
             // We don't want to display the message and indicator for a very brief time in circumstances when the load 
             // is successful and fast.
 
+            // Cancels any earlier pending indicator, so at most one delay is in flight. The source
+            // is stored before the task starts, so an ExitProcessing that comes first cancels it.
+            CancelLoadingIndicator();
+            var cts = new CancellationTokenSource();
+            var token = cts.Token;
+            _loadingIndicatorCancellationTokenSource = cts;
+
             Task.Run(async () =>
             {
-                // Cancels any earlier pending indicator, so at most one delay is in flight.
-                CancelLoadingIndicator();
-
-                using (var cts = new CancellationTokenSource())
+                using (cts)
                 {
-                    _loadingIndicatorCancellationTokenSource = cts;
-
                     try
                     {
-                        await Task.Delay(_loadingIndicatorDisplayPause, _loadingIndicatorCancellationTokenSource.Token);
+                        await Task.Delay(_loadingIndicatorDisplayPause, token);
                     }
                     catch (TaskCanceledException)
                     {
                         return;
                     }
 
-                    if (_loadingIndicatorCancellationTokenSource.IsCancellationRequested) // Check, in case it was cancelled from the delay then suppressed
+                    if (token.IsCancellationRequested) // Check, in case it was cancelled from the delay then suppressed
                     {
                         return;
                     }
@@ -414,7 +422,8 @@ namespace Playable.Application.Files
         }
 
         /// <summary>
-        /// Runs from both the state machine and the indicator task; the field is not locked.
+        /// Runs from the state machine; the indicator task only clears the field when it is done
+        /// with it. The field is not locked.
         /// </summary>
         void CancelLoadingIndicator()
         {

@@ -126,6 +126,29 @@ namespace Playable.Tests.Audio
             Assert.Equal(pausedAt, audio.PlayPosition);
         }
 
+        /// <summary>
+        /// The length is that of the file as loaded: a read before the load fails and is not kept,
+        /// and a file changed on disk, invalidated and loaded again gives its new length.
+        /// </summary>
+        [Fact]
+        public void TheLengthIsReadAgainAfterAFailedReadAndAfterTheFileIsInvalidated()
+        {
+            var path = WriteWav(1);
+            using var audio = Program.Resolve<IAudioPlayerFactory>().GetAudioSystem(path);
+
+            Assert.Equal(0, audio.TimeLength);
+            audio.LoadFile();
+            Assert.Equal(1, audio.TimeLength, 9);
+
+            WriteWav(2, path: path);
+            audio.InvalidateFile();
+            audio.LoadFile();
+            audio.PlayPosition = 1.5;
+
+            Assert.Equal(2, audio.TimeLength, 9);
+            Assert.Equal(1.5, audio.PlayPosition);
+        }
+
         [Fact]
         public void RecordingASessionSavesWhatPlays()
         {

@@ -109,16 +109,15 @@ namespace Playable.Application.Audio
     {
       get
       {
-        // Cached after the first successful read; an audio error caches default(double), which is
-        // zero.
+        // Cached after the first successful read; an audio error gives zero and caches nothing.
         if (_timeLength != null)
         {
           return _timeLength.GetValueOrDefault();
         }
 
-        var timeLength = HandleAudioException(() => _platformAudioSystem.TimeLength);
+        var timeLength = HandleAudioException<double?>(() => _platformAudioSystem.TimeLength, null);
         _timeLength = timeLength;
-        return timeLength;
+        return timeLength.GetValueOrDefault();
       }
     }
 
@@ -197,6 +196,8 @@ namespace Playable.Application.Audio
       // Stopped before invalidating so polling does not query a file being unloaded.
       Stop();
       _platformAudioSystem.InvalidateFile();
+      // The file may have changed, so its length is read again after the next load.
+      _timeLength = null;
     }
 
     public bool IsLoaded => _platformAudioSystem.IsFileLoaded;
@@ -239,11 +240,7 @@ namespace Playable.Application.Audio
         return;
       }
 
-      try
-      {
-        PlatformPlayAudio();
-      }
-      catch (AudioException)
+      if (!PlatformPlayAudio())
       {
         Stop();
         return;
@@ -255,12 +252,16 @@ namespace Playable.Application.Audio
       _loopRestartCount = 0;
     }
 
-    private void PlatformPlayAudio()
+    private bool PlatformPlayAudio()
     {
-      // Records where native playback started, as the floor for corrected positions.
+      // Records where native playback started, as the floor for corrected positions. Gives false
+      // when the player raised an audio error, which has been shown.
       _lastSetNativePlayPosition = _playPosition;
-      HandleAudioException(() => _platformAudioSystem.PlayAudioFromPosition(_playPosition)
-      );
+      return HandleAudioException(() =>
+      {
+        _platformAudioSystem.PlayAudioFromPosition(_playPosition);
+        return true;
+      }, false);
     }
 
     private void PauseInternal()

@@ -46,13 +46,20 @@ namespace Playable.Application.ApplicationUpdates
         }
 
         /// <summary>
-        /// This is async void, so a failed web call throws on the background context and cannot be
-        /// caught here.
+        /// This is async void, so nothing awaits it; a failure is caught and logged here, as it
+        /// would otherwise end the application.
         /// </summary>
         private async void CheckForAvailableUpdate()
         {
-            var latestUpdateVersion = await _playableWebApi.GetLatestUpdateVersion(_versionProvider.Version);
-            LatestUpdateVersion = latestUpdateVersion;
+            try
+            {
+                var latestUpdateVersion = await _playableWebApi.GetLatestUpdateVersion(_versionProvider.Version);
+                LatestUpdateVersion = latestUpdateVersion;
+            }
+            catch (Exception exception)
+            {
+                Log.Instance.Error(exception);
+            }
         }
 
         private Version _latestUpdateVersion;

@@ -97,6 +97,9 @@ namespace Playable.Application.ApplicationUpdates
 
         private void Close()
         {
+            // A choice made before the timeout ends the timer, so the prompt closes only once.
+            _timer?.Dispose();
+            _timer = null;
             Closed?.Invoke(this, EventArgs.Empty);
         }
     }

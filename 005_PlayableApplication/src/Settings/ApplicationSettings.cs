@@ -68,6 +68,7 @@ namespace Playable.Application.Settings
         {
             _runtimeContext = runtimeContext;
             _operatingSystem = operatingSystem;
+            SetIsDebug();
         }
 
         /// <summary>

@@ -37,6 +37,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
             base.ViewDidLoad();
 
             Panel.FillColor = CurrentTheme.PanelBackgroundColor;
+            AddTimePointTextViews();
         }
 
         private void HandleTimePointsViewModelChanged(object sender, EventArgs<ITimePointsViewModel> e)
@@ -65,7 +66,10 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
                     AddHandlers(_timePointsViewModel);
                 }
 
-                CreateNewTimePointLabels();
+                // Until the view loads there is no TimePointLabelsView; ViewDidLoad adds the labels.
+                if (ViewLoaded) {
+                    CreateNewTimePointLabels();
+                }
             }
         }
 
@@ -88,23 +92,30 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
         }
 
         /// <summary>
-        /// Items are added before removed; a Replace or Move event therefore briefly holds two
-        /// views for the same model, and the removal path expects exactly one match per model.
+        /// Items are removed before added, so a Replace or Move event with the same model on both
+        /// sides never holds two views for it, and the removal path finds exactly one match.
         /// </summary>
         private void TimePointViewModels_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.OldItems != null) {
+                foreach (TimePointViewModel timePointViewModel in e.OldItems) {
+                    RemoveTimePointLabelView(timePointViewModel);
+                }
+            }
+
             if (e.NewItems != null) {
                 foreach (TimePointViewModel timePointViewModel in e.NewItems) {
                     AddTimePointTextView(timePointViewModel);
                 }
             }
 
-            if (e.OldItems != null) {
-                // Removal keeps the model's own handlers attached; only the view's handlers are
-                // detached in Remove.
-                foreach (TimePointViewModel timePointViewModel in e.OldItems) {
-                    RemoveTimePointLabelView(timePointViewModel);
+            if (e.Action == NotifyCollectionChangedAction.Reset) {
+                // A cleared collection names no old items, so every label goes with its model's
+                // handlers, and the labels are made again from the collection.
+                foreach (TimePointTextView timePointTextView in AllTimePointTextViews.ToArray()) {
+                    RemoveHandlers((ITimePointViewModel)timePointTextView.AssociatedObject);
                 }
+                CreateNewTimePointLabels();
             }
         }
 
@@ -177,6 +188,8 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
             // Single throws when no view or more than one view belongs to the model.
             var timePointTextView = AllTimePointTextViews.Single(x => x.AssociatedObject == timePointViewModel);
 
+            // The model's own handlers go with its view, so a model added again has them once.
+            RemoveHandlers(timePointViewModel);
             Remove(timePointTextView);
         }
 
@@ -184,6 +197,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
         {
             RemoveHandlers(timePointTextView);
             timePointTextView.RemoveFromSuperview();
+            timePointTextView.Dispose();
         }
 
         private void AddHandlers(TimePointTextView timePointTextView)

@@ -141,7 +141,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
 			// This snapshot is taken again at begin-editing so that Escape always reverts to the
 			// text from before this edit.
 			_preEditStringValue = this.StringValue;
-			return true;
+			return base.BecomeFirstResponder();
 		}
 		
 		public override bool ResignFirstResponder()
@@ -286,5 +286,12 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
         }
 
         bool IsEditing => this.CurrentEditor != null;
+
+        protected override void Dispose(bool disposing)
+        {
+	        base.Dispose(disposing);
+	        // The centre holds the observer, and through it this label, until it is removed.
+	        NSNotificationCenter.DefaultCenter.RemoveObserver(_observer_NSViewFrameDidChangeNotification);
+        }
     }
 }

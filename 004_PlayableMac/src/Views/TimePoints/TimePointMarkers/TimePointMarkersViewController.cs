@@ -44,9 +44,15 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
         {
             var applicationViewModel = DependencyContainer.Instance.Resolve<IApplicationViewModel>();
             applicationViewModel.TimePointsViewModelChanged += HandleTimePointsViewModelChanged;
-            // Assigning through the property subscribes to the view model and builds the markers
-            // for it. At this point ContentView may not be connected yet.
+            // Assigning through the property keeps the view model. ContentView is not connected
+            // until the view loads, so the subscription and the markers wait for ViewDidLoad.
             TimePointsViewModel = applicationViewModel.TimePointsViewModel;
+        }
+
+        public override void ViewDidLoad()
+        {
+            base.ViewDidLoad();
+            Add(TimePointsViewModel);
         }
 
         private void HandleTimePointsViewModelChanged(object sender,
@@ -82,7 +88,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
 
         private void Remove(ITimePointsViewModel timePointsViewModel)
         {
-            if (timePointsViewModel is null)
+            if (timePointsViewModel is null || !ViewLoaded)
             {
                 return;
             }
@@ -93,7 +99,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
         
         private void Add(ITimePointsViewModel timePointsViewModel)
         {
-            if (timePointsViewModel is null)
+            if (timePointsViewModel is null || !ViewLoaded)
             {
                 return;
             }
@@ -134,10 +140,8 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
 
             timePointsViewModel.TimePointViewModels.CollectionChanged += TimePointViewModels_CollectionChanged;
             timePointsViewModel.TrackViewModel.ViewTimeRangeChanged += TrackViewModel_ViewTimeRangeChanged;
-            // Item handlers are attached here and again by Add(ITimePointViewModel) in
-            // AddTimePointMarkers. Each item therefore gets each handler twice, while a single
-            // Remove call takes off only one copy.
-            AddHandlers(timePointsViewModel.TimePointViewModels);
+            // Item handlers are attached once, by Add(ITimePointViewModel) in AddTimePointMarkers,
+            // so the Remove call for an item takes them all off.
         }
 
         private void AddHandlers(IEnumerable<ITimePointViewModel> timePointViewModels)
@@ -150,8 +154,16 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
         
         private void TimePointViewModels_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // New items are added before old items are removed. A Replace event therefore builds
-            // the new line first, then drops the old one.
+            // Old items are removed before new items are added. A Move, or a Replace by the same
+            // item, therefore drops its line before building it again.
+            if (e.OldItems != null)
+            {
+                foreach (TimePointViewModel timePointViewModel in e.OldItems)
+                {
+                    Remove((ITimePointViewModel) timePointViewModel);
+                }    
+            }
+
             if (e.NewItems != null)
             {
                 // The loop casts to the concrete TimePointViewModel, so an item of any other
@@ -162,12 +174,15 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
                 }    
             }
 
-            if (e.OldItems != null)
+            if (e.Action == NotifyCollectionChangedAction.Reset)
             {
-                foreach (TimePointViewModel timePointViewModel in e.OldItems)
+                // A cleared collection names no old items, so every line still shown goes, and
+                // the lines are built again from the collection.
+                foreach (var timePointViewModel in _viewModelViews.Keys.ToArray())
                 {
-                    Remove((ITimePointViewModel) timePointViewModel);
-                }    
+                    Remove(timePointViewModel);
+                }
+                AddTimePointMarkers(TimePointsViewModel);
             }
         }
         

@@ -3,11 +3,13 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using AppKit;
 using Playable.Application;
 using Playable.Application.Audio;
 using Playable.Application.TimePoint;
 using Playable.Application.Track;
 using Playable.Common;
+using Playable.Mac.Views.TrackControl.TempoControl;
 using Xunit;
 using static Playable.Tests.TestInput;
 
@@ -232,6 +234,32 @@ namespace Playable.Tests.TrackTests
 
             Assert.Equal(new[] { 498m, 499m, 500m }, tempos);
             Assert.Equal(500m, track.Tempo.Percentage);
+        }
+
+        [Fact]
+        public void TempoRamp_TheTempoPanelsBarShowsTheSelectedTracksRemainingLoops()
+        {
+            var ramped = OpenWav(2);
+            var bar = -1;
+            void ReadBar() => Program.OnMain(() => bar = Find<TempoView>(NSApplication.SharedApplication.MainWindow.ContentView).IncrementBarValue);
+            Program.OnMain(() =>
+            {
+                ramped.TimeSelection = new DoubleRange(0, 1.5);
+                ramped.TempoIncrementLoopCount = 3;
+            });
+            Run(x => x.ToggleTempoRampCommand);
+            Run(x => x.PlayCommand);
+            WaitUntil(() => ramped.TempoRemainingIncrementLoopCount == 3, "the ramp counts down its loops");
+            Run(x => x.PauseCommand);
+            Run(x => x.ToggleTempoRampCommand);
+            ReadBar();
+            Assert.Equal(3, bar);
+
+            // A track opened after it has counted no loops.
+            OpenWav(1);
+
+            ReadBar();
+            Assert.Equal(0, bar);
         }
 
         [Fact]

@@ -132,15 +132,22 @@ namespace Playable.Mac.Views.TrackControl.TempoControl
 
         /// <summary>
         /// Refreshes every control from the current model. With a null model it shows the defaults:
-        /// 100% tempo, increment 1, 1 loop, and the bar hidden.
+        /// 100% tempo, increment 1, 1 loop, and the bar at 0 and hidden. Until the view loads there
+        /// is nothing to refresh.
         /// </summary>
         private void UpdateTempoView()
         {
+            if (!ViewLoaded)
+            {
+                return;
+            }
+
             UpdateTempoViewEnabled();
             UpdateTempoViewTempoPercentage();
             UpdateTempoViewIncrementEnabled();
             UpdateTempoViewIncrementPercentage();
             UpdateTempoViewIncrementLoopCount();
+            UpdateIncrementBarValue();
             UpdateIncrementBarVisibility();
         }
 

@@ -27,8 +27,7 @@ namespace Playable.Mac.Views.TrackControl
         {
             var applicationViewModel = DependencyContainer.Instance.Resolve<IApplicationViewModel>();
             applicationViewModel.SelectedTrackChanged += HandleSelectedTrackViewModelChanged;
-            // Called before the outlets are connected. If the selection is non-null here,
-            // DisabledOverlay may still be null.
+            // Called before the outlets are connected, so ViewDidLoad sets the overlay.
             SelectedTrackViewModel = applicationViewModel.SelectedTrackViewModel;
         }
 
@@ -36,6 +35,7 @@ namespace Playable.Mac.Views.TrackControl
         {
             base.ViewDidLoad();
             Panel.FillColor = CurrentTheme.PanelBackgroundColor;
+            DisabledOverlay.Hidden = _selectedTrackViewModel != null;
         }
         
         private void HandleSelectedTrackViewModelChanged(object sender,
@@ -58,7 +58,10 @@ namespace Playable.Mac.Views.TrackControl
 
                 _selectedTrackViewModel = value;
                 // The overlay is shown only when the selection is null.
-                DisabledOverlay.Hidden = _selectedTrackViewModel != null;
+                if (ViewLoaded)
+                {
+                    DisabledOverlay.Hidden = _selectedTrackViewModel != null;
+                }
             }
         }
 

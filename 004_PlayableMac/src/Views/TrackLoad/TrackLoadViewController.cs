@@ -36,8 +36,8 @@ namespace Playable.Mac.Views.TrackLoad
             _applicationViewModel = DependencyContainer.Instance.Resolve<IApplicationViewModel>();
             _applicationViewModel.DefaultWaveColorChanged += HandleDefaultWaveColorChanged;
             _applicationViewModel.TrackLoadViewModelChanged += HandleTrackLoadViewModelChanged;
-            // Goes through the property setter so the first view model is subscribed and its state
-            // is copied straight away.
+            // Goes through the property setter so the first view model is subscribed; its state is
+            // copied once the view has loaded.
             TrackLoadViewModel = _applicationViewModel.TrackLoadViewModel;
         }
 
@@ -107,6 +107,12 @@ namespace Playable.Mac.Views.TrackLoad
 
         private void UpdateFromTrackLoadViewModel()
         {
+            // Until the view loads there are no controls; the overlay then starts hidden.
+            if (!ViewLoaded)
+            {
+                return;
+            }
+
             // With no view model, the controls are reset to an empty, idle state rather than
             // keeping stale values.
             if (TrackLoadViewModel == null)

@@ -47,6 +47,7 @@ namespace Playable.Mac.Views.WaveViewRange
       RangeView.MouseDownEvent += RangeViewMouseDownEvent;
       RangeView.MouseDraggedEvent += RangeViewMouseDraggedEvent;
       RangeView.MouseUpEvent += RangeViewMouseUpEvent;
+      UpdateFromViewModel(WaveViewRangeViewModel);
     }
 
     private void RangeViewMouseDownEvent(object sender, EventArgs<Point> e)
@@ -160,7 +161,8 @@ namespace Playable.Mac.Views.WaveViewRange
 
     private void UpdateFromViewModel(IWaveViewRangeViewModel viewModel)
     {
-      if (viewModel == null)
+      // Until the view loads there is no RangeView; ViewDidLoad makes the first update.
+      if (viewModel == null || !ViewLoaded)
         return;
 
       RangeView.Maximum = viewModel.TimeLength;

@@ -44,6 +44,10 @@ namespace Playable.Mac.Views.Waves
         if (_wavesViewModel != null)
           _wavesViewModel.IsLoadedOrCannotLoadChanged += WavesViewModelIsLoadedOrCannotLoadChanged;
 
+        // Until the view loads there is no data source; ViewDidLoad fills it.
+        if (!ViewLoaded)
+          return;
+
         // The data source gets the new model and reloads before width and visibility are updated.
         PopulateWithData();
         WavesViewModelChanged();
@@ -71,6 +75,8 @@ namespace Playable.Mac.Views.Waves
       ConfigureCollectionView();
       
       Datasource = new WaveCollectionViewDataSource(WavesCollectionView);
+      PopulateWithData();
+      WavesViewModelChanged();
     }
 
     public override void AwakeFromNib()

@@ -248,10 +248,16 @@ namespace Playable.Mac.Views.TrackControl.EqControl
         }
 
         /// <summary>
-        /// ResetView is the null-model path; the other helpers assume a track is selected.
+        /// ResetView is the null-model path; the other helpers assume a track is selected. Until
+        /// the view loads there are no sliders or outlets; ViewDidLoad makes the first update.
         /// </summary>
         private void UpdateView()
         {
+            if (!ViewLoaded)
+            {
+                return;
+            }
+
             if (SelectedTrackViewModel == null)
             {
                 ResetView();

@@ -61,10 +61,16 @@ namespace Playable.Mac.Views.TrackControl.PitchControl
         }
 
         /// <summary>
-        /// With no model the view is disabled and reset to its own default value.
+        /// With no model the view is disabled and reset to its own default value. Until the view
+        /// loads there is no PitchView; ViewDidLoad makes the first update.
         /// </summary>
         private void UpdatePitchView()
         {
+            if (!ViewLoaded)
+            {
+                return;
+            }
+
             PitchView.Enabled = _pitchViewModel != null;
             PitchView.PitchSemitones = _pitchViewModel?.Pitch ?? PitchView.DefaultValue;
         }

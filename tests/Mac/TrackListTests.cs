@@ -61,6 +61,28 @@ namespace Playable.Tests.Mac
             Program.OnMain(() => MainWindow.MakeFirstResponder(null));
         }
 
+        private static void Key(ushort keyCode) =>
+            Program.OnMain(() => MainWindow.SendEvent(NSEvent.KeyEvent(NSEventType.KeyDown, CGPoint.Empty, 0, 0, MainWindow.WindowNumber, null, "", "", false, keyCode)));
+
+        [Fact]
+        public void Up_and_Down_in_the_list_of_a_new_empty_project_select_no_track()
+        {
+            if (App.ProjectViewModel?.ProjectChanged == true) HeadlessAnswers.Enqueue("Don't Save");
+            Choose("File", "New Project");
+            WaitUntil(() => App.TracksViewModel?.TrackCount == 0 && App.SelectedTrackViewModel == null, "the new project is open");
+            Mouse(NSEventType.LeftMouseDown, RowPoint(0));
+            Mouse(NSEventType.LeftMouseUp, RowPoint(0));
+
+            // ↑ and ↓ (key codes 126 and 125) in the focused track list; the random pick (its
+            // command is off with fewer than two tracks) has nothing to pick either.
+            Key(126);
+            Key(125);
+            Program.OnMain(App.TracksViewModel.SelectRandomTrack);
+
+            Assert.Null(App.SelectedTrackViewModel);
+            Program.OnMain(() => MainWindow.MakeFirstResponder(null));
+        }
+
         [Fact]
         public void Dragging_the_last_row_to_the_top_and_Delete_change_the_saved_project()
         {
@@ -74,7 +96,7 @@ namespace Playable.Tests.Mac
             Assert.Equal(new[] { wavs[2], wavs[0], wavs[1] }, SavedTracks(projectPath));
 
             // Delete (⌫) removes the selected, now first, track; the next one is selected.
-            Program.OnMain(() => MainWindow.SendEvent(NSEvent.KeyEvent(NSEventType.KeyDown, CGPoint.Empty, 0, 0, MainWindow.WindowNumber, null, "", "", false, 51)));
+            Key(51);
             Choose("File", "Save");
             Assert.Equal(new[] { wavs[0], wavs[1] }, SavedTracks(projectPath));
             WaitUntilLoaded(wavs[0]);

@@ -123,20 +123,29 @@ namespace Playable.Application.Tracks
 
         private void SelectPreviousTrack()
         {
+            // An empty collection has no track to select, and the clamp below would give -1.
+            if (TrackViewModels.Count == 0)
+            {
+                return;
+            }
+
             // With nothing selected IndexOf gives -1, so this starts at -2 and the clamp below
             // lands on the first track.
             int index = TrackViewModels.IndexOf(SelectedTrackViewModel) - 1;
             // Clamping stops at the ends instead of wrapping; on the first track, previous keeps
             // the first track.
             index = Constrain.InRange(index, 0, TrackViewModels.Count - 1);
-            // An empty collection gives an upper bound of -1, so this indexer is reached with no
-            // valid index.
             var trackViewModel = TrackViewModels[index];
             SelectedTrackViewModel = trackViewModel;
         }
 
         private void SelectNextTrack()
         {
+            if (TrackViewModels.Count == 0)
+            {
+                return;
+            }
+
             // With nothing selected this gives 0, so next picks the first track.
             int index = TrackViewModels.IndexOf(SelectedTrackViewModel) + 1;
             index = Constrain.InRange(index, 0, TrackViewModels.Count - 1);
@@ -150,6 +159,12 @@ namespace Playable.Application.Tracks
         /// </summary>
         public void SelectRandomTrack()
         {
+            // With no tracks the draw below gives 0, which is no index.
+            if (TrackViewModels.Count == 0)
+            {
+                return;
+            }
+
             var selectedTrackViewModelIndex = TrackViewModels.IndexOf(SelectedTrackViewModel);
 
             int randomIndex;

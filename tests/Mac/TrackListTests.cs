@@ -61,6 +61,16 @@ namespace Playable.Tests.Mac
             Program.OnMain(() => MainWindow.MakeFirstResponder(null));
         }
 
+        [Fact]
+        public void Moving_a_track_in_the_project_moves_its_row()
+        {
+            var wavs = OpenProjectOfThreeTracks(out _);
+
+            Program.OnMain(() => App.ProjectViewModel.Project.Tracks.Move(2, 0));
+
+            Assert.Equal(new[] { wavs[2], wavs[0], wavs[1] }, App.TracksViewModel.TrackViewModels.Select(x => x.FilePath));
+        }
+
         private static void Key(ushort keyCode) =>
             Program.OnMain(() => MainWindow.SendEvent(NSEvent.KeyEvent(NSEventType.KeyDown, CGPoint.Empty, 0, 0, MainWindow.WindowNumber, null, "", "", false, keyCode)));
 

@@ -290,6 +290,21 @@ namespace Playable.Tests.TrackTests
         }
 
         [Fact]
+        public void TimePointViewModels_FollowTheTracksPointsClearedAndAddedAgain()
+        {
+            var track = OpenWav(2);
+            AddPoints(track, 0.5, 1.0);
+            var points = track.Track.TimePoints.ToArray();
+            var timePoints = track.TimePointsViewModel.TimePointViewModels;
+
+            Program.OnMain(() => track.Track.TimePoints.Clear());
+            Assert.Empty(timePoints);
+
+            Program.OnMain(() => track.Track.TimePoints.Add(points[1]));
+            Assert.Same(points[1], Assert.Single(timePoints).TimePoint);
+        }
+
+        [Fact]
         public void ReloadTrack_ReadsTheFileAgain()
         {
             var track = OpenWav(1);

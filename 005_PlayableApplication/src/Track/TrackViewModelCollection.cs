@@ -4,7 +4,7 @@ namespace Playable.Application.Track
 {
     /// <summary>
     /// The track view models, in the order of the project's tracks, which the wrapper keeps in
-    /// step as tracks are added and removed.
+    /// step as tracks are added, removed and moved.
     /// </summary>
     internal class TrackViewModelCollection : ReadOnlyObservableCollection<ITrackViewModel>, ITrackViewModelCollection
     {
@@ -20,7 +20,8 @@ namespace Playable.Application.Track
         }
 
         /// <summary>
-        /// The wrapper ignores moves, so both lists are moved here.
+        /// Both lists are moved here, the view models first, so the wrapper finds the moved
+        /// track's view model already in place when the tracks move.
         /// </summary>
         public void Move(int oldIndex, int newIndex)
         {

@@ -47,10 +47,15 @@ namespace Playable.Application.ViewModels {
                 System.Array.Empty<TModel>() :
                 e.NewItems.Cast<TModel>().ToArray();
 
+            // A Reset (as from Clear) carries no items, so every wrapped model is taken as old and
+            // every model now in the collection as new.
+            if (e.Action == NotifyCollectionChangedAction.Reset) {
+                oldItems = _modelWrappers.Keys.ToArray();
+                newItems = _modelCollection.ToArray();
+            }
 
-            // Items that appear on both sides, as in a Move or a Replace with the same item, are
-            // left alone. A Move therefore does not reorder the wrappers, and Reset leaves them
-            // unchanged.
+            // Items that appear on both sides, as in a Move or a Replace with the same item, keep
+            // their wrapper.
             var common = oldItems.Intersect(newItems);
             var removed = oldItems.Except(common);
             var added = newItems.Except(common);
@@ -58,6 +63,15 @@ namespace Playable.Application.ViewModels {
             // collection match the wrapped collection.
             RemoveWrappers(removed);
             InsertWrappers(added);
+
+            // A Move puts the model's wrapper at the model's new index, unless it is there already
+            // (TrackViewModelCollection.Move moves the wrappers first).
+            if (e.Action == NotifyCollectionChangedAction.Move) {
+                var index = WrappedCollection.IndexOf(_modelWrappers[newItems[0]]);
+                if (index != e.NewStartingIndex) {
+                    WrappedCollection.Move(index, e.NewStartingIndex);
+                }
+            }
         }
 
         private void AddWrappers(IEnumerable<TModel> items) {

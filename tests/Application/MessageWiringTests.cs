@@ -66,6 +66,20 @@ namespace Playable.Tests.ApplicationTests
         }
 
         [Fact]
+        public void TransportMark_PlacesAMarkerAtThePlayPosition()
+        {
+            var track = OpenWav(2);
+
+            Program.OnMain(() =>
+            {
+                track.JumpToPosition(0.5);
+                MessageService.Instance.Send("TransportMark");
+            });
+
+            Assert.Equal(0.5, Assert.Single(track.TimePoints).Position);
+        }
+
+        [Fact]
         public void ViewRelease_EndsTheHitSoALaterDragSelectsNothing()
         {
             var track = OpenWav(4);

@@ -114,6 +114,7 @@ namespace Playable.Application.Transport
             SubscribeToFocusingMessage("TransportSelectionEndToPreviousPoint", HandleTransportSelectionEndToPreviousPointMessage);
             SubscribeToFocusingMessage("TransportSelectionStartToNextPoint", HandleTransportSelectionStartToNextPointMessage);
             SubscribeToFocusingMessage("TransportSelectionStartToPreviousPoint", HandleTransportSelectionStartToPreviousPointMessage);
+            SubscribeToFocusingMessage("TransportMark", HandleTransportMarkMessage);
             SubscribeToFocusingMessage("TransportMarkPlayStart", HandleTransportMarkPlayStartMessage);
             SubscribeToFocusingMessage("TransportMarkSelectionStart", HandleTransportMarkSelectionStartMessage);
             SubscribeToFocusingMessage("TransportMarkSelectionEnd", HandleTransportMarkSelectionEndMessage);

@@ -9,16 +9,19 @@ using AppKit;
 using Playable.Application;
 using Playable.Application.ApplicationUpdates;
 using Playable.Application.Events;
+using Playable.Application.Settings;
 using Playable.Common;
 using Playable.Common.Logging;
+using Playable.Mac.Views.Export.RecordSession;
+using Playable.Mac.Views.RecordSession;
 using Xunit;
 using static Playable.Tests.TestInput;
 
 namespace Playable.Tests.ApplicationTests
 {
     /// <summary>
-    /// The export command through the program's export dialog (answered as a person would), and the
-    /// update check at start-up against the update server stand-in.
+    /// The export and record session commands through the program's dialogs and overlays (answered
+    /// as a person would), and the update check at start-up against the update server stand-in.
     /// </summary>
     public class ExportAndUpdateTests
     {
@@ -74,6 +77,56 @@ namespace Playable.Tests.ApplicationTests
             Assert.Contains(HeadlessAnswers.Questions.Skip(asked), q => q.Contains(nameof(Playable.Mac.Views.Export.ExportAudioViewController)));
             Assert.DoesNotContain(HeadlessAnswers.Questions.Skip(asked), q => q.Contains(nameof(Playable.Mac.Views.Export.ExportingAudioViewController)));
             Assert.False(File.Exists(ExportPathOf(track.FilePath)));
+        }
+
+        /// <summary>Whether the main window shows the view of a controller of that class.</summary>
+        private static bool Shows<TViewController>() where TViewController : NSViewController
+        {
+            var shown = false;
+            Program.OnMain(() => shown = Find<NSView>(NSApplication.SharedApplication.MainWindow.ContentView, view => view.NextResponder is TViewController) != null);
+            return shown;
+        }
+
+        /// <summary>Chooses File ▸ Record Session, answers its intro and format dialogs with OK and waits for the waiting overlay.</summary>
+        private static void StartRecordSession()
+        {
+            if (!Program.Resolve<IUserSettingsProvider>().Settings.SkipRecordSessionIntro) HeadlessAnswers.Enqueue("OkButtonAction:");
+            HeadlessAnswers.Enqueue("okButtonAction:");
+            Choose("File", "Record Session");
+            WaitUntil(Shows<AwaitingCaptureOverlayViewController>, "the overlay waiting for playback shows");
+        }
+
+        /// <summary>The capture files the program has open (deleted or not).</summary>
+        private static string[] OpenCaptureFiles() => Directory.GetFiles("/proc/self/fd")
+            .Select(fd => { try { return new FileInfo(fd).LinkTarget; } catch (IOException) { return null; } })
+            .Where(target => target?.Contains("PlayableCapture_") == true).ToArray();
+
+        [Fact]
+        public void RecordSession_LoadingAnotherTrackWhileWaitingForPlayback_ClosesTheWaitingOverlay()
+        {
+            OpenWav(1);
+            StartRecordSession();
+
+            OpenWav(1);
+
+            WaitUntil(() => !Shows<AwaitingCaptureOverlayViewController>(), "the waiting overlay has closed");
+        }
+
+        [Fact]
+        public void RecordSession_CancelledWhileCapturing_EndsTheCapture()
+        {
+            OpenWav(2);
+            StartRecordSession();
+            Program.Execute(_app.PlayCommand);
+            WaitUntil(Shows<CapturingOverlayViewController>, "the capturing overlay shows");
+            Assert.NotEmpty(OpenCaptureFiles());
+
+            Program.OnMain(() => Find<NSButton>(NSApplication.SharedApplication.MainWindow.ContentView,
+                button => button.Action?.Name == "cancelButtonAction:" && button.Window != null).PerformClick(null));
+            Program.Execute(_app.PauseCommand);
+
+            WaitUntil(() => !Shows<CapturingOverlayViewController>(), "the capturing overlay has closed");
+            Assert.Empty(OpenCaptureFiles());
         }
 
         /// <summary>

@@ -83,6 +83,8 @@ namespace Playable.Application.RecordSession
 
         private void HandleAwaitingCaptureStateExit()
         {
+            // Closed on every exit, so a cancel (as when the track changes) does not leave it up.
+            _awaitingCaptureOverlay?.Close();
         }
 
         private void HandleCapturingStateEntry()

@@ -55,11 +55,11 @@ namespace Playable.Application.RecordSession
                     return;
                 }
                 RemoveEventHandlers(_trackViewModel);
+                // Switching tracks cancels the session in progress. From Capturing this also
+                // ends the capture on the track being left and deletes the temporary capture file.
+                _stateMachine.ProcessEvent(Events.Cancel, null);
                 _trackViewModel = value;
                 AddEventHandlers(_trackViewModel);
-                // Switching tracks cancels the session in progress. From Capturing this also
-                // deletes the temporary capture file.
-                _stateMachine.ProcessEvent(Events.Cancel, null);
             }
         }
 
@@ -286,6 +286,8 @@ namespace Playable.Application.RecordSession
 
         private void CancelCaptureInstruction(object data)
         {
+            // Capture ends before the temporary file is deleted, so nothing goes on writing to it.
+            TrackViewModel.EndCapture();
             CleanupCapture();
         }
 

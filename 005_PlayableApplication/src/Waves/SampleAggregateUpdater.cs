@@ -36,9 +36,12 @@ namespace Playable.Application.Waves {
             SampleAggregate[][] sampleAggregates;
 
             try {
-                // Runs the potentially long aggregation off the calling thread. Any exception,
-                // including a cancellation exception, is reported as Failed instead of Canceled.
+                // Runs the potentially long aggregation off the calling thread. A cancellation
+                // exception is reported as Canceled, and any other exception as Failed.
                 sampleAggregates = await Task.Run(() => _sampleAggregateProvider.GetSampleAggregates(cancellationToken), cancellationToken);
+            }
+            catch (OperationCanceledException) {
+                return FileProcessingResult.Canceled();
             }
             catch (Exception ex) {
                 return FileProcessingResult.Failed(ex.Message);

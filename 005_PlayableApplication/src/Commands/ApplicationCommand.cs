@@ -50,8 +50,9 @@ namespace Playable.Application.Commands
 
         public void Execute()
         {
-            // Executing is refused when disabled or locked, even if a caller ignored CanExecute.
-            if (!EnabledCondition.IsSatisfied || _applicationViewModel.IsLocked)
+            // Executing is refused when disabled, when none of its states is satisfied, or when
+            // locked, even if a caller ignored CanExecute.
+            if (!EnabledCondition.IsSatisfied || (_stateConditions.Count > 0 && CurrentState == null) || _applicationViewModel.IsLocked)
                 return;
             Executed?.Invoke(this, EventArgs.Empty);
             if (Message != null)

@@ -34,13 +34,17 @@ namespace Playable.Application.Export
             _exportingAudioDialog.Cancelled += ExportingOverlayOnCancelled;
 
             // The modal is started asynchronously on the main thread, so ShowExporting returns
-            // while the dialog blocks.
+            // while the dialog blocks. An export that has ended, or given way to another, by the
+            // time this runs shows nothing.
+            var exportingAudioDialog = _exportingAudioDialog;
             _taskRunner.StartInvokeOnMain(() =>
             {
+                if (_exportingAudioDialog != exportingAudioDialog)
+                    return;
                 Log.Instance.Debug($"Calling _exportingAudioDialog.ShowModal\r\n" +
-                                   $"_exportingAudioDialog = {_exportingAudioDialog}\r\n" +
+                                   $"_exportingAudioDialog = {exportingAudioDialog}\r\n" +
                                    $"{new System.Diagnostics.StackTrace()}");
-                _exportingAudioDialog.ShowModal();
+                exportingAudioDialog.ShowModal();
             });
         }
 

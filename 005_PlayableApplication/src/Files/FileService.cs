@@ -146,7 +146,7 @@ namespace Playable.Application.Files
             {
                 // Even if we've been given many project paths, only open the last one. (If we do all, they will overlap
                 // one another to such an extent that they will be barely visible.)
-                _messageService.Send("ProjectOpenFile", paths.Last());
+                _messageService.Send("ProjectOpenFile", pathGroup.ProjectPaths.Last());
             }
             else
             {

@@ -55,13 +55,16 @@ namespace Playable.Application.Tempo
                 // the values are copied is still seen. Nothing here detaches them, so a second
                 // assignment would leave the first track's handlers attached.
                 SubscribeToTrackViewModelEvents();
-                // Each update goes through a public setter, so a value that differs from the field
-                // is written back to the track and raises its Changed event. On construction that
-                // happens for any value other than zero or false.
+                // The first four updates go through public setters, so a value that differs from
+                // the field is written back to the track and raises its Changed event. On
+                // construction that happens for any value other than zero or false. The last two
+                // only read the track's ramp progress.
                 UpdateTempoPercentage();
                 UpdateIncrementEnabled();
                 UpdateIncrementPercentage();
                 UpdateIncrementLoopCount();
+                UpdateRemainingIncrementLoopCount();
+                UpdateIncrementProgressIsVisible();
             }
         }
 
@@ -74,8 +77,6 @@ namespace Playable.Application.Tempo
             // named rather than a lambda.
             TrackViewModel.TempoIncrementLoopCountChanged += TrackViewModelOnTempoIncrementLoopCountChanged;
             TrackViewModel.TempoRemainingIncrementLoopCountChanged += (s, e) => UpdateRemainingIncrementLoopCount();
-            // Remaining loop count is only read from the track and is never initialised from it
-            // here, so it holds zero until the track first raises its changed event.
             TrackViewModel.IsTempoIncrementingChanged += (s, e) => UpdateIncrementProgressIsVisible();
         }
 

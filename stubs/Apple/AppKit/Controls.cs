@@ -1,6 +1,7 @@
 // Stands in for AppKit's controls and simple views (NSControl, NSTextField with its field editor,
 // NSButton, NSPopUpButton, NSSlider, cells, NSStepper, NSColorWell, NSBox, NSImageView,
 // NSProgressIndicator, NSScrollView, NSStackView, NSText/NSTextView). Controls keep their values;
+// a click on a stepper's arrow steps its value and sends its action;
 // editing a text field (when it becomes first responder, is clicked or right-clicked, or gets
 // selectText:) goes through a field editor that sends the delegate's selectors
 // (controlTextDidBeginEditing:, controlTextDidChange:, controlTextDidEndEditing:,
@@ -325,6 +326,15 @@ namespace AppKit
         public double MinValue { get; set; }
         public double MaxValue { get; set; } = 59;
         public double Increment { get; set; } = 1;
+
+        /// <summary>A click on the upper arrow steps the value up by Increment, on the lower arrow down (within MinValue and MaxValue), then the action is sent.</summary>
+        public override void MouseDown(NSEvent theEvent)
+        {
+            if (!Enabled) return;
+            var up = ConvertPointFromView(theEvent.LocationInWindow, null).Y >= Bounds.Height / 2;
+            DoubleValue = Math.Max(MinValue, Math.Min(MaxValue, DoubleValue + (up ? Increment : -Increment)));
+            SendAction(Action, Target);
+        }
     }
 
     public partial class NSColorWell : NSControl

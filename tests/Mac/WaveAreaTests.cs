@@ -10,7 +10,8 @@ using static Playable.Tests.TestInput;
 namespace Playable.Tests.Mac
 {
     /// <summary>
-    /// The wave area and the marker labels used with the mouse and keys, as events sent to the main window.
+    /// The wave area, the marker labels and the track controls below them used with the mouse and keys,
+    /// as events sent to the main window.
     /// </summary>
     public class WaveAreaTests
     {
@@ -19,25 +20,31 @@ namespace Playable.Tests.Mac
         /// <summary>The window point of a point in the view, at a fraction of its width and height.</summary>
         private static CGPoint At(NSView view, double x, double y) => InWindow(view, new CGPoint(view.Bounds.Width * x, view.Bounds.Height * y));
 
-        private static CGPoint InWaves(double x)
-        {
-            var point = CGPoint.Empty;
-            Program.OnMain(() => point = At(Find<PlayPositionView>(Window.ContentView), x, 0.5));
-            return point;
-        }
+        private static CGPoint InWaves(double x) => AtView<PlayPositionView>(x, 0.5);
 
         private static void Send(NSEvent theEvent) => Program.OnMain(() => Window.SendEvent(theEvent));
 
-        private static void Click(CGPoint point)
+        private static NSEvent Mouse(NSEventType type, CGPoint point, NSEventModifierMask modifiers = 0) =>
+            NSEvent.MouseEvent(type, point, modifiers, 0, Window.WindowNumber, null, 0, 1, 1);
+
+        private static void Click(CGPoint point, NSEventModifierMask modifiers = 0)
         {
             foreach (var type in new[] { NSEventType.LeftMouseDown, NSEventType.LeftMouseUp })
             {
-                Send(NSEvent.MouseEvent(type, point, 0, 0, Window.WindowNumber, null, 0, 1, 1));
+                Send(Mouse(type, point, modifiers));
             }
         }
 
         private static void Type(ushort keyCode, string characters) =>
             Send(NSEvent.KeyEvent(NSEventType.KeyDown, CGPoint.Empty, 0, 0, Window.WindowNumber, null, characters, characters, false, keyCode));
+
+        /// <summary>The window point at a fraction of the width and height of the first view of that class (that matches).</summary>
+        private static CGPoint AtView<T>(double x, double y, Func<T, bool> match = null) where T : NSView
+        {
+            var point = CGPoint.Empty;
+            Program.OnMain(() => point = At(Find(Window.ContentView, match), x, y));
+            return point;
+        }
 
         [Fact]
         public void Scrolling_up_over_the_waves_zooms_in_around_the_pointer_and_down_zooms_back_out()
@@ -80,6 +87,19 @@ namespace Playable.Tests.Mac
             Click(InWaves(0.5));
 
             WaitUntil(() => Math.Abs(track.PlayPosition - 10) < 0.05, "the play position is at 10 s");
+        }
+
+        [Fact]
+        public void A_shift_click_on_the_increment_stepper_goes_down_to_the_next_ten_below_zero()
+        {
+            var track = OpenWav(2);
+            var down = AtView<NSStepper>(0.5, 0.25, stepper => stepper.Action?.Name == "incrementStepperAction:");
+
+            // From the increment of 1: down to 0, then to -10.
+            Click(down, NSEventModifierMask.ShiftKeyMask);
+            Click(down, NSEventModifierMask.ShiftKeyMask);
+
+            Assert.Equal(-10m, track.TempoIncrement.Percentage);
         }
     }
 }

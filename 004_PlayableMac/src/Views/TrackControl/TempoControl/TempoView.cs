@@ -266,12 +266,12 @@ namespace Playable.Mac.Views.TrackControl.TempoControl
 
         /// <summary>
         /// Moves to the next multiple of the coarse step in the given direction via
-        /// Increment.NextValue. Adding 0.5 before the int cast rounds the decimal result to the
-        /// nearest integer.
+        /// Increment.NextValue, rounded to the nearest integer (halves away from zero), so -10
+        /// stays -10.
         /// </summary>
         private static int GetNextCoarseValue(int currentValue, int direction)
         {
-            return (int)(Increment.NextValue(currentValue, _coarseIncrement, direction) + 0.5m);
+            return Increment.NextValue(currentValue, _coarseIncrement, direction).RoundToInt();
         }
 
         /// <summary>

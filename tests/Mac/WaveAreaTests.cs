@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using AppKit;
 using CoreGraphics;
+using Playable.Mac.Controls;
 using Playable.Mac.Views.TimePoints.TimePointLabels;
 using Playable.Mac.Views.WaveArea.PlayPosition;
 using Xunit;
@@ -100,6 +102,35 @@ namespace Playable.Tests.Mac
             Click(down, NSEventModifierMask.ShiftKeyMask);
 
             Assert.Equal(-10m, track.TempoIncrement.Percentage);
+        }
+
+        [Fact]
+        public void The_up_arrow_in_the_pitch_field_adds_a_hundredth_of_a_semitone_where_the_decimal_separator_is_a_comma()
+        {
+            var track = OpenWav(2);
+            CultureInfo culture = null;
+            Program.OnMain(() =>
+            {
+                culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            });
+            try
+            {
+                Click(AtView<NumericTextField>(0.5, 0.5, field => field.DecimalPlaces == 2));
+                Type(126, "");
+                Type(126, "");
+
+                Assert.Equal(0.02m, track.Pitch);
+            }
+            finally
+            {
+                Program.OnMain(() =>
+                {
+                    Window.MakeFirstResponder(null);
+                    track.Pitch = 0;
+                    CultureInfo.CurrentCulture = culture;
+                });
+            }
         }
     }
 }

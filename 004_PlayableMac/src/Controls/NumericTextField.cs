@@ -26,9 +26,9 @@ namespace Playable.Mac.Controls
         private KeyActionMapper _keyActionMapper;
         private string _lastStringValue;
         /// <summary>
-        /// Falls back to DefaultValue as invariant text when nothing has been accepted yet.
+        /// Falls back to DefaultValue as current-culture text when nothing has been accepted yet.
         /// </summary>
-        private string LastStringValue => _lastStringValue ?? DefaultValue.ToString(CultureInfo.InvariantCulture);
+        private string LastStringValue => _lastStringValue ?? DefaultValue.ToString(CultureInfo.CurrentCulture);
         private CGPoint _mouseDownPoint;
         private decimal _mouseDownValue;
         private bool _hasIncrementedOnDrag;
@@ -44,8 +44,7 @@ namespace Playable.Mac.Controls
         {
             get
             {
-                // Parsing uses the current culture here, while the setter writes invariant-culture
-                // text.
+                // Parsing uses the current culture, as the setter writes and the user types.
                 if (decimal.TryParse(StringValue, out decimal value))
                 {
                     return value;
@@ -66,7 +65,7 @@ namespace Playable.Mac.Controls
                 // displays "100".
                 string text = value
                     .InRange(MinValue, MaxValue)
-                    .ToString(CultureInfo.InvariantCulture);
+                    .ToString(CultureInfo.CurrentCulture);
                 StringValue = text;
             }
         }

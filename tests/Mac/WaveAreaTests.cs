@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq;
 using AppKit;
 using CoreGraphics;
+using Foundation;
 using Playable.Mac.Controls;
 using Playable.Mac.Views.TimePoints.TimePointLabels;
 using Playable.Mac.Views.WaveArea.PlayPosition;
@@ -89,6 +91,33 @@ namespace Playable.Tests.Mac
             Click(InWaves(0.5));
 
             WaitUntil(() => Math.Abs(track.PlayPosition - 10) < 0.05, "the play position is at 10 s");
+        }
+
+        [Fact]
+        public void Dragging_past_the_right_edge_of_the_waves_slides_the_view_on_the_main_thread()
+        {
+            var track = OpenWav(20);
+            Send(NSEvent.ScrollWheelEvent(InWaves(0.25), 0, Window.WindowNumber, 0, 1));
+            WaitUntil(() => track.ViewTimeRange.Length < 20, "the view has zoomed in");
+            var onMainThread = new ConcurrentQueue<bool>();
+            EventHandler<Playable.Application.Events.EventArgs<Playable.Common.DoubleRange>> onSlide = (s, e) => onMainThread.Enqueue(MainQueue.IsMainThread);
+            track.ViewTimeRangeChanged += onSlide;
+            var pastTheEdge = InWaves(1.1);
+            try
+            {
+                Send(Mouse(NSEventType.LeftMouseDown, InWaves(0.5)));
+                Send(Mouse(NSEventType.LeftMouseDragged, pastTheEdge));
+
+                // While the pointer stays past the edge, the drag goes on by itself and the view keeps sliding.
+                WaitUntil(() => onMainThread.Count >= 3, "the view has slid on three times");
+            }
+            finally
+            {
+                Send(Mouse(NSEventType.LeftMouseUp, pastTheEdge));
+                track.ViewTimeRangeChanged -= onSlide;
+            }
+
+            Assert.All(onMainThread, Assert.True);
         }
 
         [Fact]

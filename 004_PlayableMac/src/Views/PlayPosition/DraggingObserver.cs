@@ -104,7 +104,13 @@ namespace Playable.Mac.Views.PlayPosition
       if (isMouseNearLeftEdge)
         mouselocationInView.X -= _edgeDragAmount;
 
-      MouseDraggedEvent?.Invoke(this, new LocationInViewEventArgs(mouselocationInView));
+      // Reported on the main thread, as the monitors report, and only while the drag lasts: a tick
+      // that fired before mouse-up stopped the timer reports nothing.
+      _view.InvokeOnMainThread(() =>
+      {
+        if (_draggingTimer.Enabled)
+          MouseDraggedEvent?.Invoke(this, new LocationInViewEventArgs(mouselocationInView));
+      });
     }
 
     private NSEvent HandleMonitorMouseDragged(NSEvent theEvent)

@@ -205,7 +205,7 @@ namespace Playable.Mac
         void HandleViewConsoleRequested(object sender, EventArgs e)
         {
             var controller = ControllerRegistry.Instance.GetController<ConsoleWindowController>();
-            MainWindow.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
+            MainWindow?.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
             controller.Window.MakeKeyAndOrderFront(this);
         }
 
@@ -448,7 +448,7 @@ namespace Playable.Mac
         public void OrderFrontCustomAboutPanel(NSObject sender)
         {
             var controller = ControllerRegistry.Instance.GetController<AboutWindowController>();
-            MainWindow.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
+            MainWindow?.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
             controller.Window.MakeKeyAndOrderFront(this);
         }
 
@@ -456,7 +456,7 @@ namespace Playable.Mac
         public void ShowPreferences(NSObject sender)
         {
             var controller = ControllerRegistry.Instance.GetController<PreferencesWindowController>();
-            MainWindow.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
+            MainWindow?.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
             controller.Window.MakeKeyAndOrderFront(this);
         }
 
@@ -482,14 +482,14 @@ namespace Playable.Mac
         {
             var controller = ControllerRegistry.Instance.GetController<PreferencesWindowController>();
             controller.SelectedTab = PreferencesWindowTab.Shortcuts;
-            NSApplication.SharedApplication.MainWindow.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
+            NSApplication.SharedApplication.MainWindow?.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
             controller.Window.MakeKeyAndOrderFront(this);
         }
 
         private void HandleWorkspaceShowConsoleMessage()
         {
             var controller = ControllerRegistry.Instance.GetController<ConsoleWindowController>();
-            MainWindow.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
+            MainWindow?.AddChildWindow(controller.Window, NSWindowOrderingMode.Above);
         }
 
         /// <summary>
@@ -530,7 +530,7 @@ namespace Playable.Mac
         }
 
         /// <summary>
-        /// Can be null when no window is main. The child-window calls below depend on it.
+        /// Can be null when no window is main; the child-window calls below are then skipped.
         /// </summary>
         NSWindow MainWindow => NSApplication.SharedApplication.MainWindow;
 

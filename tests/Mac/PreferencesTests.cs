@@ -9,7 +9,7 @@ using static Playable.Tests.TestInput;
 namespace Playable.Tests.Mac
 {
     /// <summary>
-    /// The Preferences window, opened from its menu item.
+    /// The Preferences window, opened from its menu item (and the About window, opened from its own).
     /// </summary>
     public class PreferencesTests
     {
@@ -34,6 +34,32 @@ namespace Playable.Tests.Mac
             });
 
             Assert.Contains("\"AutomaticallySaveChanges\": false", settings);
+        }
+
+        [Fact]
+        public void Preferences_and_About_show_while_no_window_is_main()
+        {
+            foreach (var title in new[] { "Preferences…", "About Playable" })
+            {
+                NSWindow shown = null;
+                Program.OnMain(() =>
+                {
+                    // The person has put the main window away (as when minimized), so no window is main.
+                    var main = NSApplication.SharedApplication.MainWindow;
+                    main.OrderOut(null);
+                    try
+                    {
+                        Choose("Playable", title);
+                        shown = NSApplication.SharedApplication.KeyWindow;
+                    }
+                    finally
+                    {
+                        main.MakeKeyAndOrderFront(null);
+                        shown?.PerformClose(null);
+                    }
+                });
+                Assert.True(shown != null, title);
+            }
         }
     }
 }

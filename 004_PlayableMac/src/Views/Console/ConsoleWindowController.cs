@@ -14,14 +14,15 @@ namespace Playable.Mac.Views.Console
 
         #region Overridden Methods
         /// <summary>
-        /// MainWindow is null when no main window is open, so this call would throw.
+        /// MainWindow is null when no main window is open; the console then loads as a window of
+        /// its own.
         /// </summary>
         public override void WindowDidLoad()
         {
             // Set the ConsoleWindow as a child of the MainWindow.
             // This will make the ConsoleWindow float above the
             // MainWindow, but without keeping it in focus.
-            NSApplication.SharedApplication.MainWindow.AddChildWindow(Window, NSWindowOrderingMode.Above);
+            NSApplication.SharedApplication.MainWindow?.AddChildWindow(Window, NSWindowOrderingMode.Above);
         }
         #endregion
     }

@@ -86,9 +86,10 @@ namespace Playable.Mac.Controls
 
             ImageName = configuration.IconName;
             Command = configuration.Command;
-            // The active state is only recorded here; IsActive is not recomputed until the command
-            // next raises StateChanged.
+            // IsActive follows the command's current state at once, and again each time the command
+            // raises StateChanged.
             SetActiveState(configuration.ActiveState);
+            InvokeOnMainThread(UpdateIsActive);
         }
 
         public bool IsEnabled
@@ -201,8 +202,15 @@ namespace Playable.Mac.Controls
 
         private void UpdateImage()
         {
+            // Until the source image has loaded there is nothing to draw; loading it updates the
+            // image.
+            if (_sourceImage == null)
+            {
+                return;
+            }
+
             // Redrawn as a new image on each change so the highlight and tint reflect current
-            // values; requires _sourceImage to be loaded.
+            // values.
             Image = NSImage.ImageWithSize(_sourceImage.Size, false, DrawImage);
         }
 

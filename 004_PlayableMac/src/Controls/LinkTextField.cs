@@ -39,8 +39,8 @@ namespace Playable.Mac.Controls
 
         public override void MouseExited(NSEvent theEvent)
         {
-            // Clearing the attributed value removes the underline again.
-            AttributedStringValue = null;
+            // The same text without attributes removes the underline again.
+            AttributedStringValue = new NSAttributedString(StringValue);
         }
 
         /// <summary>

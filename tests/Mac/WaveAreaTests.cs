@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using AppKit;
 using CoreGraphics;
+using Foundation;
 using Playable.Application.TimePoint;
 using Playable.Application.Track;
 using Playable.Mac.Controls;
@@ -14,7 +17,8 @@ using static Playable.Tests.TestInput;
 namespace Playable.Tests.Mac
 {
     /// <summary>
-    /// The wave area and the marker labels used with the mouse and keys, as events sent to the main window.
+    /// The wave area, the marker labels and the track controls below them used with the mouse and keys,
+    /// as events sent to the main window.
     /// </summary>
     public class WaveAreaTests
     {
@@ -23,20 +27,18 @@ namespace Playable.Tests.Mac
         /// <summary>The window point of a point in the view, at a fraction of its width and height.</summary>
         private static CGPoint At(NSView view, double x, double y) => InWindow(view, new CGPoint(view.Bounds.Width * x, view.Bounds.Height * y));
 
-        private static CGPoint InWaves(double x)
-        {
-            var point = CGPoint.Empty;
-            Program.OnMain(() => point = At(Find<PlayPositionView>(Window.ContentView), x, 0.5));
-            return point;
-        }
+        private static CGPoint InWaves(double x) => AtView<PlayPositionView>(x, 0.5);
 
         private static void Send(NSEvent theEvent) => Program.OnMain(() => Window.SendEvent(theEvent));
 
-        private static void Click(CGPoint point)
+        private static NSEvent Mouse(NSEventType type, CGPoint point, NSEventModifierMask modifiers = 0) =>
+            NSEvent.MouseEvent(type, point, modifiers, 0, Window.WindowNumber, null, 0, 1, 1);
+
+        private static void Click(CGPoint point, NSEventModifierMask modifiers = 0)
         {
             foreach (var type in new[] { NSEventType.LeftMouseDown, NSEventType.LeftMouseUp })
             {
-                Send(NSEvent.MouseEvent(type, point, 0, 0, Window.WindowNumber, null, 0, 1, 1));
+                Send(Mouse(type, point, modifiers));
             }
         }
 
@@ -67,6 +69,14 @@ namespace Playable.Tests.Mac
                     views.OfType<LineView>().Count(line => line.AssociatedObject == marker));
             });
             return shown;
+        }
+
+        /// <summary>The window point at a fraction of the width and height of the first view of that class (that matches).</summary>
+        private static CGPoint AtView<T>(double x, double y, Func<T, bool> match = null) where T : NSView
+        {
+            var point = CGPoint.Empty;
+            Program.OnMain(() => point = At(Find(Window.ContentView, match), x, y));
+            return point;
         }
 
         [Fact]
@@ -164,6 +174,75 @@ namespace Playable.Tests.Mac
             Assert.False(moved);
             Assert.Equal((0, 0), Shown(markers[0]));
             Assert.Equal((1, 1), Shown(markers[1]));
+        }
+
+        [Fact]
+        public void Dragging_past_the_right_edge_of_the_waves_slides_the_view_on_the_main_thread()
+        {
+            var track = OpenWav(20);
+            Send(NSEvent.ScrollWheelEvent(InWaves(0.25), 0, Window.WindowNumber, 0, 1));
+            WaitUntil(() => track.ViewTimeRange.Length < 20, "the view has zoomed in");
+            var onMainThread = new ConcurrentQueue<bool>();
+            EventHandler<Playable.Application.Events.EventArgs<Playable.Common.DoubleRange>> onSlide = (s, e) => onMainThread.Enqueue(MainQueue.IsMainThread);
+            track.ViewTimeRangeChanged += onSlide;
+            var pastTheEdge = InWaves(1.1);
+            try
+            {
+                Send(Mouse(NSEventType.LeftMouseDown, InWaves(0.5)));
+                Send(Mouse(NSEventType.LeftMouseDragged, pastTheEdge));
+
+                // While the pointer stays past the edge, the drag goes on by itself and the view keeps sliding.
+                WaitUntil(() => onMainThread.Count >= 3, "the view has slid on three times");
+            }
+            finally
+            {
+                Send(Mouse(NSEventType.LeftMouseUp, pastTheEdge));
+                track.ViewTimeRangeChanged -= onSlide;
+            }
+
+            Assert.All(onMainThread, Assert.True);
+        }
+
+        [Fact]
+        public void A_shift_click_on_the_increment_stepper_goes_down_to_the_next_ten_below_zero()
+        {
+            var track = OpenWav(2);
+            var down = AtView<NSStepper>(0.5, 0.25, stepper => stepper.Action?.Name == "incrementStepperAction:");
+
+            // From the increment of 1: down to 0, then to -10.
+            Click(down, NSEventModifierMask.ShiftKeyMask);
+            Click(down, NSEventModifierMask.ShiftKeyMask);
+
+            Assert.Equal(-10m, track.TempoIncrement.Percentage);
+        }
+
+        [Fact]
+        public void The_up_arrow_in_the_pitch_field_adds_a_hundredth_of_a_semitone_where_the_decimal_separator_is_a_comma()
+        {
+            var track = OpenWav(2);
+            CultureInfo culture = null;
+            Program.OnMain(() =>
+            {
+                culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            });
+            try
+            {
+                Click(AtView<NumericTextField>(0.5, 0.5, field => field.DecimalPlaces == 2));
+                Type(126, "");
+                Type(126, "");
+
+                Assert.Equal(0.02m, track.Pitch);
+            }
+            finally
+            {
+                Program.OnMain(() =>
+                {
+                    Window.MakeFirstResponder(null);
+                    track.Pitch = 0;
+                    CultureInfo.CurrentCulture = culture;
+                });
+            }
         }
     }
 }

@@ -209,9 +209,9 @@ namespace Playable.Tests.Mac
             var track = OpenWav(2);
             var down = AtView<NSStepper>(0.5, 0.25, stepper => stepper.Action?.Name == "incrementStepperAction:");
 
-            // From the increment of 1: down to 0, then to -10.
+            // From the increment of 1: down to 0, then (Caps Lock on makes no difference) to -10.
             Click(down, NSEventModifierMask.ShiftKeyMask);
-            Click(down, NSEventModifierMask.ShiftKeyMask);
+            Click(down, NSEventModifierMask.ShiftKeyMask | NSEventModifierMask.AlphaShiftKeyMask);
 
             Assert.Equal(-10m, track.TempoIncrement.Percentage);
         }

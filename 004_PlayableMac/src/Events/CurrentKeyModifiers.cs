@@ -11,9 +11,9 @@ namespace Playable.Mac.Events
             get
             {
                 // Keeps the device-independent modifier bits, 16 to 31, and drops the
-                // device-specific low bits so that equality checks work.
+                // device-specific low bits and Caps Lock so that equality checks work.
                 const ulong mask = 0x00000000ffff0000;
-                return NSEvent.CurrentModifierFlags & (NSEventModifierMask) mask;
+                return NSEvent.CurrentModifierFlags & (NSEventModifierMask) mask & ~NSEventModifierMask.AlphaShiftKeyMask;
             }
         }
 

@@ -10,7 +10,7 @@ namespace Playable.Mac.Extensions
         /// </summary>
         public static bool IsShiftOnly(this NSEvent @event)
         {
-            return (@event.ModifierFlags & (NSEventModifierMask) 0x00000000ffff0000 & ~NSEventModifierMask.AlphaShiftKeyMask) == NSEventModifierMask.ShiftKeyMask;
+            return (@event.ModifierFlags & NSEventModifierMask.DeviceIndependentModifierFlagsMask & ~NSEventModifierMask.AlphaShiftKeyMask) == NSEventModifierMask.ShiftKeyMask;
         }
     }
 }

@@ -149,27 +149,30 @@ namespace Playable.Tests.Mac
             WaitUntil(() => reloaded, "the track is reloaded");
             WaitUntilLoaded(track.FilePath);
             TimePointTextView label = null;
-            NSView labels = null;
-            CGRect strip = default, frame = default;
+            LineView line = null;
+            NSView labels = null, lines = null;
+            CGRect strip = default, frame = default, area = default, lineFrame = default;
             var moved = true;
             Program.OnMain(() =>
             {
                 label = Find<TimePointTextView>(Window.ContentView, view => view.AssociatedObject == markers[0]);
-                labels = label.Superview;
-                (strip, frame) = (labels.Frame, label.Frame);
+                line = Find<LineView>(Window.ContentView, view => view.AssociatedObject == markers[0]);
+                (labels, lines) = (label.Superview, line.Superview);
+                (strip, frame, area, lineFrame) = (labels.Frame, label.Frame, lines.Frame, line.Frame);
             });
 
             Program.OnMain(() => track.TimePointsViewModel.TimePointViewModels.Remove(markers[0]));
-            // What still holds the deleted marker selects and moves it; the label strip narrows.
+            // What still holds the deleted marker selects and moves it; the label strip and the marker area narrow.
             Program.OnMain(() =>
             {
                 markers[0].IsSelected = true;
                 markers[0].SetPosition(15, false);
                 labels.Frame = new CGRect(strip.X, strip.Y, strip.Width / 2, strip.Height);
+                lines.Frame = new CGRect(area.X, area.Y, area.Width / 2, area.Height);
             });
-            // The labels' frame updates posted by the narrowing have run before this.
-            Program.OnMain(() => moved = label.Frame != frame);
-            Program.OnMain(() => labels.Frame = strip);
+            // The frame updates posted by the narrowing have run before this.
+            Program.OnMain(() => moved = label.Frame != frame || line.Frame != lineFrame);
+            Program.OnMain(() => (labels.Frame, lines.Frame) = (strip, area));
 
             Assert.False(moved);
             Assert.Equal((0, 0), Shown(markers[0]));

@@ -426,6 +426,14 @@ namespace Playable.Mac.Controls
             UpdateFrame ();
         }
 
+        protected override void Dispose (bool disposing)
+        {
+            base.Dispose (disposing);
+            // The container's notifications no longer reach a line that is gone.
+            _observer_NSViewFrameDidChangeNotification?.Dispose ();
+            _observer_NSViewUpdatedTrackingAreasNotification?.Dispose ();
+        }
+
         void StartDraggingTimer ()
         {
             if (_draggingTimer == null) {

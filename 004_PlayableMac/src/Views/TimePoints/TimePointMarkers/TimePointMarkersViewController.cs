@@ -256,6 +256,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
             _viewModelViews.Remove(timePointViewModel);
             RemoveHandlers(timePointViewModel);
             lineView.RemoveFromSuperview();
+            lineView.Dispose();
         }
         
         private LineView NewLineView(ITimePointViewModel timePointViewModel)

@@ -15,7 +15,7 @@ namespace AppKit
         static readonly ConcurrentQueue<object> Answers = new ConcurrentQueue<object>();
         static readonly ConcurrentQueue<string> Asked = new ConcurrentQueue<string>();
 
-        /// <summary>The last questions answered (up to 100), oldest first, as printed: what a person would have seen.</summary>
+        /// <summary>The questions answered, oldest first, as printed: what a person would have seen.</summary>
         public static string[] Questions => Asked.ToArray();
 
         /// <summary>
@@ -32,7 +32,6 @@ namespace AppKit
         {
             var taken = Answers.TryDequeue(out answer);
             Asked.Enqueue(question);
-            while (Asked.Count > 100) Asked.TryDequeue(out _);
             Console.WriteLine($"[{question}] answered: {(taken ? Describe(answer) : "(none, closed)")}");
             return taken;
         }

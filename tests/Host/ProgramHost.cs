@@ -9,7 +9,7 @@ using Xunit;
 namespace Playable.Tests.Host
 {
     /// <summary>
-    /// Starts the program once per test process as `dotnet run --project 004_PlayableMac` does
+    /// Starts the program once per test process as `dotnet run --project Playable.Mac` does
     /// (MainClass.Main, so NSApplication.Init and NSApplication.Main), on a thread of its own that
     /// becomes the main thread, for the fresh user that Program (ProgramFixture.cs) sets up.
     /// </summary>

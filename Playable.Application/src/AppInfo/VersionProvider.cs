@@ -14,7 +14,7 @@ namespace Playable.Application.AppInfo
             _bundleInfoProvider = bundleInfoProvider;
         }
 
-        private string _versionString;
+        private string _versionAndBuildString;
         private string _versionNumber;
         private string _buildNumber;
         private Version _version;
@@ -32,6 +32,6 @@ namespace Playable.Application.AppInfo
         /// <summary>
         /// For example "1.2.3 (45)": the version, then the bundle build number in parentheses.
         /// </summary>
-        public string VersionAndBuildString => _versionString ?? (_versionString = VersionString + " (" + BuildNumber + ")");
+        public string VersionAndBuildString => _versionAndBuildString ?? (_versionAndBuildString = VersionString + " (" + BuildNumber + ")");
     }
 }

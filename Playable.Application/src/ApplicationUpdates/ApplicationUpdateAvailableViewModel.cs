@@ -20,11 +20,11 @@ namespace Playable.Application.ApplicationUpdates
         public event EventHandler Closed;
 
         public ApplicationUpdateAvailableViewModel(ITimerFactory timerFactory, IApplicationSettings applicationSettings,
-            Version availableAvailableVersion)
+            Version availableVersion)
         {
             _timerFactory = timerFactory;
             _applicationSettings = applicationSettings;
-            _availableVersion = availableAvailableVersion;
+            _availableVersion = availableVersion;
             // Runs before any handler can subscribe, so this first message raises no
             // MessageChanged event.
             UpdateMessage();

@@ -53,8 +53,7 @@ namespace Playable.Application.ApplicationUpdates
         {
             try
             {
-                var latestUpdateVersion = await _playableWebApi.GetLatestUpdateVersion(_versionProvider.Version);
-                LatestUpdateVersion = latestUpdateVersion;
+                LatestUpdateVersion = await _playableWebApi.GetLatestUpdateVersion(_versionProvider.Version);
             }
             catch (Exception exception)
             {

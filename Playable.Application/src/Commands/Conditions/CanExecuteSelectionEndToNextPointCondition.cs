@@ -16,11 +16,11 @@ namespace Playable.Application.Commands.Conditions
         {
             AddCondition(applicationViewModel.MainWindowIsKeyCondition);
             AddCondition(applicationViewModel.TrackIsLoadedCondition);
-            applicationViewModel.LoadedTrackTimeLengthChanged += HandleSelectedTrackTimeLengthChanged;
+            applicationViewModel.LoadedTrackTimeLengthChanged += HandleLoadedTrackTimeLengthChanged;
             applicationViewModel.SelectedTrackTimeSelectionChanged += HandleSelectedTrackTimeSelectionChanged;
         }
 
-        private void HandleSelectedTrackTimeLengthChanged(object sender, EventArgs<double> e)
+        private void HandleLoadedTrackTimeLengthChanged(object sender, EventArgs<double> e)
         {
             _timeLength = e.Value;
             Update();

@@ -15,17 +15,17 @@ namespace Playable.Application.Commands.Conditions
     {
       AddCondition(applicationViewModel.MainWindowIsKeyCondition);
       AddCondition(applicationViewModel.TrackIsLoadedCondition);
-      applicationViewModel.LoadedTrackTimeLengthChanged += HandleSelectedTrackTimeLengthChanged;
-      applicationViewModel.LoadedTrackViewTimeRangeChanged += HandleSelectedTrackViewModelViewTimeRangeChanged;
+      applicationViewModel.LoadedTrackTimeLengthChanged += HandleLoadedTrackTimeLengthChanged;
+      applicationViewModel.LoadedTrackViewTimeRangeChanged += HandleLoadedTrackViewTimeRangeChanged;
     }
 
-    private void HandleSelectedTrackTimeLengthChanged(object sender, Events.EventArgs<double> e)
+    private void HandleLoadedTrackTimeLengthChanged(object sender, Events.EventArgs<double> e)
     {
       _timeLength = e.Value;
       Update();
     }
 
-    private void HandleSelectedTrackViewModelViewTimeRangeChanged(object sender, Events.EventArgs<DoubleRange> e)
+    private void HandleLoadedTrackViewTimeRangeChanged(object sender, Events.EventArgs<DoubleRange> e)
     {
       _viewTimeRange = e.Value;
       Update();

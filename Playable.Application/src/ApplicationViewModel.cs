@@ -7,6 +7,7 @@ using Playable.Application.ApplicationUpdates;
 using Playable.Application.Audio;
 using Playable.Application.Commands;
 using Playable.Application.Commands.Conditions;
+using Playable.Application.Commands.States;
 using Playable.Application.Events;
 using Playable.Application.Files;
 using Playable.Application.Input;
@@ -1157,8 +1158,8 @@ namespace Playable.Application
             StartOrStopSelectionCommand = new ApplicationCommand(this, "Start or Stop Play Selection", "Start or stop play selection", "Start or end a selection when playing",
                     new KeyGesture(Key.S, ModifierKeys.None))
                 .WithMessage("TransportTogglePlayPositionSelecting")
-                .WithState("AwaitingStartSelection", CanStartSelectionCondition)
-                .WithState("AwaitingStopSelection", CanStopSelectionCondition);
+                .WithState(StateNames.AwaitingStartSelection, CanStartSelectionCondition)
+                .WithState(StateNames.AwaitingStopSelection, CanStopSelectionCondition);
             // Each gesture pairs a bare key with a Command-modified arrow key. Shift extends the
             // selection end, and Alt+Shift moves the selection start. Keep these chords distinct
             // when adding shortcuts.

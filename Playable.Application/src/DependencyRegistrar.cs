@@ -26,9 +26,7 @@ using Playable.Messaging;
 using Playable.Services.Audio;
 using BrivoTro.Licensing;
 using Playable.Application.Projects;
-using Playable.Application.TimePoints;
 using Playable.Application.Wave;
-using Playable.Application.Waves;
 
 namespace Playable.Application {
     /// <summary>

@@ -39,7 +39,7 @@ namespace Playable.Domain
             _tempoIncrement = Playable.Domain.Tempo.FromPercentage(1.0m).Factor;
             // The tempo increment applies once per loop by default.
             _tempoIncrementLoopCount = 1;
-            _gain = 1.0m;
+            _gain = DefaultGain;
         }
 
         public ObservableCollection<TimePoint> TimePoints { get; } = new ObservableCollection<TimePoint>();

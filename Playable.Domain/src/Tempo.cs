@@ -8,7 +8,7 @@ namespace Playable.Domain
     /// </summary>
     public struct Tempo
     {
-        public static Tempo FromPercentage(decimal percentage) =>  FromFactor(DoubleExtensions.PercentageToFactor(percentage));
+        public static Tempo FromPercentage(decimal percentage) =>  FromFactor(DecimalExtensions.PercentageToFactor(percentage));
 
         public static Tempo FromFactor(decimal factor) => new Tempo(factor);
 
@@ -18,7 +18,7 @@ namespace Playable.Domain
         }
 
         public decimal Factor { get; }
-        public decimal Percentage => DoubleExtensions.FactorToPercentage(Factor);
+        public decimal Percentage => DecimalExtensions.FactorToPercentage(Factor);
 
         /// <summary>
         /// Adds the two factors, so a percentage increment can be added to the current tempo

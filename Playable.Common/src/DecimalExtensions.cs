@@ -1,6 +1,6 @@
 namespace Playable.Common
 {
-    public static class DoubleExtensions
+    public static class DecimalExtensions
     {
         /// <summary>
         /// 100 percent is a factor of 1.

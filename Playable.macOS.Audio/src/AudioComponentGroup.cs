@@ -595,7 +595,7 @@ namespace Playable.macOS.Audio
             }
 
             Log.Instance.Debug($"Engine is running: {engine.Running}");
-            Log.Instance.Debug($"In manual rendering mode: {engine.InManualRenderingMode}");
+            Log.Instance.Debug($"In manual rendering mode: {engine.IsInManualRenderingMode}");
                 
 
             try

@@ -258,10 +258,10 @@ namespace AVFoundation
 
         public bool AutoShutdownEnabled { get; set; }
         public bool Running { get; private set; }
-        public bool InManualRenderingMode { get; private set; }
+        public bool IsInManualRenderingMode { get; private set; }
         public AVAudioFormat ManualRenderingFormat { get; private set; }
         public uint ManualRenderingMaximumFrameCount { get; private set; }
-        public long ManualRenderingSampleTime => InManualRenderingMode ? SampleTime : 0;
+        public long ManualRenderingSampleTime => IsInManualRenderingMode ? SampleTime : 0;
 
         internal long SampleTime { get; private set; }
         internal double SampleRate => OutputNode.GetBusOutputFormat(0).SampleRate;
@@ -334,7 +334,7 @@ namespace AVFoundation
             {
                 if (Running) return true;
                 Running = true;
-                if (!InManualRenderingMode)
+                if (!IsInManualRenderingMode)
                 {
                     _stopwatch = Stopwatch.StartNew();
                     _clockStartSampleTime = SampleTime;
@@ -365,7 +365,7 @@ namespace AVFoundation
                     outError = AVAudioFile.Error("The engine must be stopped to enable manual rendering mode.");
                     return false;
                 }
-                InManualRenderingMode = true;
+                IsInManualRenderingMode = true;
                 ManualRenderingFormat = pcmFormat;
                 ManualRenderingMaximumFrameCount = maximumFrameCount;
                 SampleTime = 0;
@@ -376,7 +376,7 @@ namespace AVFoundation
         public void DisableManualRenderingMode()
         {
             Stop();
-            lock (RenderLock) InManualRenderingMode = false;
+            lock (RenderLock) IsInManualRenderingMode = false;
         }
 
         public AVAudioEngineManualRenderingStatus RenderOffline(uint numberOfFrames, AVAudioPcmBuffer buffer, out NSError outError)
@@ -384,7 +384,7 @@ namespace AVFoundation
             outError = null;
             lock (RenderLock)
             {
-                if (!InManualRenderingMode || !Running || numberOfFrames > buffer.FrameCapacity || numberOfFrames > ManualRenderingMaximumFrameCount)
+                if (!IsInManualRenderingMode || !Running || numberOfFrames > buffer.FrameCapacity || numberOfFrames > ManualRenderingMaximumFrameCount)
                 {
                     outError = AVAudioFile.Error("The engine can't render offline now.");
                     return AVAudioEngineManualRenderingStatus.Error;
@@ -402,7 +402,7 @@ namespace AVFoundation
         {
             lock (RenderLock)
             {
-                if (!Running || InManualRenderingMode) return;
+                if (!Running || IsInManualRenderingMode) return;
                 var due = _clockStartSampleTime + (long)(_stopwatch.Elapsed.TotalSeconds * SampleRate);
                 while (SampleTime < due)
                 {

@@ -253,9 +253,7 @@ namespace Playable.macOS.Audio
 
                 // Out-of-range values are clamped, e.g. 1.5 is stored as 1. The comparison above
                 // uses the raw value, so repeating 1.5 clamps again.
-                var panLocal = (float)Constrain.InRange(value, -1d, 1d);
-
-                _pan = panLocal;
+                _pan = (float)Constrain.InRange(value, -1d, 1d);
 
                 if (_isAudioInitialized)
                 {
@@ -872,7 +870,7 @@ namespace Playable.macOS.Audio
         private float GetCompensatedGain()
         {
             var averageGainAsFraction =
-                _eqBands.Select(x => (float)x.Gain - (-96f)).Sum() / 96f / _eqBands.Length;
+                _eqBands.Select(x => x.Gain - (-96f)).Sum() / 96f / _eqBands.Length;
 
             return ((1 - averageGainAsFraction) * 24f * 0.5f) + (0 * 0.5f);
         }
@@ -978,7 +976,7 @@ namespace Playable.macOS.Audio
 
         public AVFoundation.AVAudioFormat GetOutputNodeFormat() 
         {
-            return EndNode.GetBusOutputFormat((nuint)0);
+            return EndNode.GetBusOutputFormat(0);
         }
 
         public void Dispose()

@@ -410,7 +410,7 @@ namespace Playable.macOS.Audio
         /// device id triggers recovery. The playback position is read before the output is reset,
         /// so playing resumes where it was.
         /// </summary>
-        private void HandleAudioEngineConfigurationChange(NSNotification obj)
+        private void HandleAudioEngineConfigurationChange(NSNotification notification)
         {
             lock (_audioLock)
             {

@@ -96,7 +96,7 @@ public class FileDialogService : IFileDialogService
 	private static Task<int> RunAsSheet(NSSavePanel savePanel)
 	{
 		var result = new TaskCompletionSource<int>();
-		savePanel.BeginSheet(NSApplication.SharedApplication.MainWindow, rspn => result.TrySetResult((int)rspn));
+		savePanel.BeginSheet(NSApplication.SharedApplication.MainWindow, response => result.TrySetResult((int)response));
 		return result.Task;
 	}
 

@@ -78,9 +78,9 @@ public class UserDialogService : IUserDialogService
 	/// </summary>
 	private void AddButtons(NSAlert alert, params UserDialogResponse[] responseSet)
 	{
-		foreach (UserDialogResponse responses in responseSet)
+		foreach (UserDialogResponse response in responseSet)
 		{
-			alert.AddButton(responses.Text);
+			alert.AddButton(response.Text);
 		}
 	}
 

@@ -89,7 +89,7 @@ public class UserDialogService : IUserDialogService
 	private UserDialogResponse GetResponse(nint dialogResult, UserDialogResponse[] responseSet)
 	{
 		// The first button returns 1000, the second 1001, and so on, so 1001 maps to responses[1].
-		nint arrayIndex = dialogResult - 1000;
+		nint arrayIndex = dialogResult - (int)NSAlertButtonReturn.First;
 		return responseSet[arrayIndex];
 	}
 }

@@ -61,7 +61,7 @@ namespace Playable.Application.Projects
                 // it.
                 project.FilePath = filePath;
 
-                UpdateAudioItemPathsOnReadAndRemoveNotFoundAudioItems(project);
+                UpdateAudioItemPathsOnRead(project);
 
                 NotifyProjectOpened(project);
                 return project;
@@ -128,7 +128,7 @@ namespace Playable.Application.Projects
         /// absolute path refreshes the relative one. Tracks found by neither are collected but stay
         /// in the project.
         /// </summary>
-        private void UpdateAudioItemPathsOnReadAndRemoveNotFoundAudioItems(Project project)
+        private void UpdateAudioItemPathsOnRead(Project project)
         {
             var projectDirectory = Path.GetDirectoryName(project.FilePath);
 

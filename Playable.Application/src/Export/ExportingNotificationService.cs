@@ -31,7 +31,7 @@ namespace Playable.Application.Export
 
             _exportingAudioDialog = _exportingViewFactory.CreateNewExportingAudioDialog();
             _exportingAudioDialog.TimeRangeOption = exportArguments.TimeRangeOption;
-            _exportingAudioDialog.Cancelled += ExportingOverlayOnCancelled;
+            _exportingAudioDialog.Cancelled += ExportingAudioDialogOnCancelled;
 
             // The modal is started asynchronously on the main thread, so ShowExporting returns
             // while the dialog blocks. An export that has ended, or given way to another, by the
@@ -75,7 +75,7 @@ namespace Playable.Application.Export
         /// The dialog reference is cleared before the event is raised, so later Progress updates
         /// are ignored.
         /// </summary>
-        private void ExportingOverlayOnCancelled(object sender, EventArgs e)
+        private void ExportingAudioDialogOnCancelled(object sender, EventArgs e)
         {
             Log.Instance.Debug($"Setting _exportingAudioDialog = null\r\n" +
                                $"{new System.Diagnostics.StackTrace()}");

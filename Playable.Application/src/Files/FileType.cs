@@ -19,11 +19,11 @@ namespace Playable.Application.Files
         {
         }
 
-        public FileType(string extension, string pluralPhrase, string singluarTitle)
+        public FileType(string extension, string pluralPhrase, string singularTitle)
         {
             Extension = extension;
             PluralPhrase = pluralPhrase;
-            SingularTitle = singluarTitle;
+            SingularTitle = singularTitle;
         }
 
         public string DottedExtension => "." + Extension;

@@ -90,7 +90,7 @@ public class ProjectViewModel : IProjectViewModel, IActivatable, IDeactivatable
         _fileService.OpenAudioFiles();
     }
 
-    private void ProjectOpenedMessageReceived(Project obj)
+    private void ProjectOpenedMessageReceived(Project project)
     {
         // A freshly opened project starts with no unsaved changes.
         ProjectChanged = false;
@@ -109,7 +109,7 @@ public class ProjectViewModel : IProjectViewModel, IActivatable, IDeactivatable
         }
     }
 
-    private void ProjectSavedMessageReceived(Project obj)
+    private void ProjectSavedMessageReceived(Project project)
     {
         ProjectChanged = false;
     }

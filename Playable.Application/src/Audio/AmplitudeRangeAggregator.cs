@@ -12,7 +12,7 @@ namespace Playable.Application.Audio
     {
       // Fractional bucket size, for example 1000 ranges at resolution 300 gives about 3.33 ranges
       // per bucket.
-      var bucketSize = (double)sampleAggregates.Length / (double)resolution;
+      var bucketSize = (double)sampleAggregates.Length / resolution;
       return Chunker.Chunk(sampleAggregates, bucketSize)
         .Select(SampleAggregate.FromRanges)
         .ToArray();

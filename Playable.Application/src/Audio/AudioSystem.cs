@@ -436,7 +436,7 @@ namespace Playable.Application.Audio
 
     public void Dispose()
     {
-      ((IDisposable)_positionPollingTimer).Dispose();
+      _positionPollingTimer.Dispose();
       _platformAudioSystem.Dispose();
     }
 

@@ -23,8 +23,7 @@ namespace Playable.Application.Audio
             var fraction = (double)elementCount / indexCount;
             for (var i = 0; i < indexCount; i++)
             {
-                var index = (int) (fraction * i + 0.5);
-                yield return index;
+                yield return (int) (fraction * i + 0.5);
             }
         }
     }

@@ -26,13 +26,12 @@ namespace Playable.Application.DataStructures
         public static DoubleRange ZoomedInRange(this DoubleRange doubleRange, double targetValue, double max,
             double minimumDuration)
         {
-            var currentDoubleRange = doubleRange;
-            var originalLength = currentDoubleRange.Length;
+            var originalLength = doubleRange.Length;
             // A zero-length range is returned as it is, to avoid dividing by zero.
-            if (currentDoubleRange.Length.Equals(0))
-                return currentDoubleRange;
+            if (doubleRange.Length.Equals(0))
+                return doubleRange;
 
-            var percentage = ((targetValue - currentDoubleRange.Start) / currentDoubleRange.Length);
+            var percentage = ((targetValue - doubleRange.Start) / doubleRange.Length);
             var zoomedInDuration = Math.Max(originalLength / _zoomDurationMultiple, minimumDuration);
             // For example, range 0–10 with target 5 gives a length of about 7.07 and start 5 −
             // 3.54 ≈ 1.46. The start is clamped at 0 and the end at max, so clamping can shorten
@@ -49,13 +48,12 @@ namespace Playable.Application.DataStructures
         /// </summary>
         public static DoubleRange ZoomedOutRange(this DoubleRange doubleRange, double targetValue, double max)
         {
-            var currentDoubleRange = doubleRange;
-            var originalLength = currentDoubleRange.Length;
-            if (currentDoubleRange.Length.Equals(0))
-                return currentDoubleRange;
+            var originalLength = doubleRange.Length;
+            if (doubleRange.Length.Equals(0))
+                return doubleRange;
 
             var zoomedOutDuration = originalLength * _zoomDurationMultiple;
-            var percentage = ((targetValue - currentDoubleRange.Start) / currentDoubleRange.Length);
+            var percentage = ((targetValue - doubleRange.Start) / doubleRange.Length);
             var start = Math.Max(targetValue - zoomedOutDuration * percentage, 0);
             var end = Math.Min(start + zoomedOutDuration, max);
 

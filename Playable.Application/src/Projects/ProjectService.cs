@@ -118,8 +118,7 @@ namespace Playable.Application.Projects
             var basePath = $"{Path.GetDirectoryName(projectFilePath)}{Path.DirectorySeparatorChar}";
             foreach (var track in project.Tracks)
             {
-                var relativePath = PathConverter.GetRelativePath(basePath, track.AbsolutePath);
-                track.RelativePath = relativePath;
+                track.RelativePath = PathConverter.GetRelativePath(basePath, track.AbsolutePath);
             }
         }
 

@@ -61,7 +61,7 @@ namespace Playable.Application.Projects
                 // it.
                 project.FilePath = filePath;
 
-                UpdateAudioItemPathsOnReadAndRemoveNotFoundAudioItems(project);
+                UpdateAudioItemPathsOnRead(project);
 
                 NotifyProjectOpened(project);
                 return project;
@@ -118,8 +118,7 @@ namespace Playable.Application.Projects
             var basePath = $"{Path.GetDirectoryName(projectFilePath)}{Path.DirectorySeparatorChar}";
             foreach (var track in project.Tracks)
             {
-                var relativePath = PathConverter.GetRelativePath(basePath, track.AbsolutePath);
-                track.RelativePath = relativePath;
+                track.RelativePath = PathConverter.GetRelativePath(basePath, track.AbsolutePath);
             }
         }
 
@@ -128,7 +127,7 @@ namespace Playable.Application.Projects
         /// absolute path refreshes the relative one. Tracks found by neither are collected but stay
         /// in the project.
         /// </summary>
-        private void UpdateAudioItemPathsOnReadAndRemoveNotFoundAudioItems(Project project)
+        private void UpdateAudioItemPathsOnRead(Project project)
         {
             var projectDirectory = Path.GetDirectoryName(project.FilePath);
 

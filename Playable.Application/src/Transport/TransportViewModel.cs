@@ -978,9 +978,8 @@ namespace Playable.Application.Transport
                 _trackViewModel = value;
 
                 AddEventHandlers(_trackViewModel);
-                // The cast converts the track's play state to this class's PlayState. With no
-                // track, the zero value is used.
-                PlayState = (PlayState)(_trackViewModel?.PlayState ?? 0);
+                // With no track, the zero value is used.
+                PlayState = _trackViewModel?.PlayState ?? 0;
                 IsAtHomePosition = _trackViewModel != null && PlayPosition <= 0;
                 IsAtEndPosition = _trackViewModel != null && PlayPosition >= TimeLength;
                 UpdateHasSelection();

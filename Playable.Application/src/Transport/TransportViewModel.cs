@@ -779,9 +779,8 @@ namespace Playable.Application.Transport
         {
             var selectionStart = Math.Min(startPosition, endPosition);
             var selectionEnd = Math.Max(startPosition, endPosition);
-            var timeSelection = new DoubleRange(selectionStart, selectionEnd);
 
-            return timeSelection;
+            return new DoubleRange(selectionStart, selectionEnd);
         }
 
         private void ClearSelection()
@@ -850,8 +849,7 @@ namespace Playable.Application.Transport
                 return;
             }
 
-            var timeSelection = new DoubleRange(selectionStart.Value, selectionEnd.Value);
-            TimeSelection = timeSelection;
+            TimeSelection = new DoubleRange(selectionStart.Value, selectionEnd.Value);
 
             // The view follows whichever edge moved. The start edge takes precedence when both
             // moved.
@@ -1055,9 +1053,7 @@ namespace Playable.Application.Transport
             selectionStart = selectionStart < 0 ? 0 : selectionStart > TimeLength ? TimeLength : selectionStart;
             selectionEnd = selectionEnd < 0 ? 0 : selectionEnd > TimeLength ? TimeLength : selectionEnd;
 
-            var timeSelection = new DoubleRange(selectionStart, selectionEnd);
-
-            return timeSelection;
+            return new DoubleRange(selectionStart, selectionEnd);
         }
 
         private void NotifyTransportCommandWillExecute()
@@ -1214,10 +1210,8 @@ namespace Playable.Application.Transport
             // gives start <= end.
             var timeSelection = CreateTimeSelection(_lastHitTimePositionInTrack.Value, positionWithSnapApplied);
 
-            var slideTo = timePositionInTrack;
-
             TimeSelection = timeSelection;
-            TrackViewModel.SlideViewTo(slideTo);
+            TrackViewModel.SlideViewTo(timePositionInTrack);
         }
 
         public void ZoomIn()
@@ -1234,17 +1228,13 @@ namespace Playable.Application.Transport
         {
             var timeSelection = TimeSelection;
 
-            var targetTime = TimePointsViewModel.TimePointViewModels.FirstOrDefault(x => x.IsSelected)?.Position
+            return TimePointsViewModel.TimePointViewModels.FirstOrDefault(x => x.IsSelected)?.Position
                       ?? (timeSelection != null ? timeSelection.Value.Start + timeSelection.Value.Length / 2 : PlayPosition);
-
-            return targetTime;
         }
 
         private void ZoomIn(double targetTime)
         {
-            var viewTimeRangeChange = DoubleRangeExtensions.ZoomedInRange(ViewTimeRange, targetTime, TimeLength, 1);
-
-            ViewTimeRange = viewTimeRangeChange;
+            ViewTimeRange = DoubleRangeExtensions.ZoomedInRange(ViewTimeRange, targetTime, TimeLength, 1);
             _lastAction = TransportAction.ZoomIn;
         }
 

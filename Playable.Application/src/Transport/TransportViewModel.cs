@@ -3,6 +3,7 @@ using Playable.Application.Commands;
 using Playable.Application.DataStructures;
 using Playable.Application.Events;
 using Playable.Application.Messages;
+using Playable.Application.Settings;
 using Playable.Application.TimePoint;
 using Playable.Application.TimePoints;
 using Playable.Application.Track;
@@ -60,9 +61,9 @@ namespace Playable.Application.Transport
             ZoomToSelection,
         }
 
-        private const double _minimumViewTimeRangeDuration = 1;
+        private const double _minimumViewTimeRangeDuration = ApplicationSettings.MinimumViewTimeRangeDuration;
         private const double _slideIncrementFactor = 0.05;
-        private const double _snapPixelLength = 7;
+        private const double _snapPixelLength = ApplicationSettings.SnapViewDistance;
 
         private readonly IMessageService _messageService;
         private readonly ITransportIncrementProvider _transportIncrementProvider;
@@ -1188,7 +1189,7 @@ namespace Playable.Application.Transport
             // Without a selection, movement under 2 pixels from the hit point counts as jitter and
             // does not start a selection. For example, a hit at 100 px and a drag to 101.5 px does
             // nothing.
-            if (!TimeSelection.HasValue && viewPositionDifference < 2)
+            if (!TimeSelection.HasValue && viewPositionDifference < ApplicationSettings.MinimumSelectionViewWidth)
             {
                 return;
             }
@@ -1199,7 +1200,7 @@ namespace Playable.Application.Transport
             var timePositionInTrack = GetTimePositionFromViewPosition(dragPosition);
 
             if (TimeSelection != null && TimeSelection.Value.Contains(rootPosition.Value) &&
-                TimeSelection.Value.Contains(timePositionInTrack) && viewPositionDifference < 2)
+                TimeSelection.Value.Contains(timePositionInTrack) && viewPositionDifference < ApplicationSettings.MinimumSelectionViewWidth)
             {
                 return;
             }
@@ -1234,7 +1235,7 @@ namespace Playable.Application.Transport
 
         private void ZoomIn(double targetTime)
         {
-            ViewTimeRange = DoubleRangeExtensions.ZoomedInRange(ViewTimeRange, targetTime, TimeLength, 1);
+            ViewTimeRange = DoubleRangeExtensions.ZoomedInRange(ViewTimeRange, targetTime, TimeLength, _minimumViewTimeRangeDuration);
             _lastAction = TransportAction.ZoomIn;
         }
 

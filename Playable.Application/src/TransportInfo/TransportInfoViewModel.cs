@@ -1,5 +1,6 @@
 using System;
 using Playable.Application.DataStructures;
+using Playable.Application.Settings;
 using Playable.Application.ViewModels;
 using Playable.Application.Events;
 using Playable.Application.Track;
@@ -89,14 +90,14 @@ namespace Playable.Application.TransportInfo
         {
             // An unloaded track shows an empty length rather than a formatted zero.
             TrackLengthValueText = TrackViewModel.IsLoaded
-                ? ValueToStringConverter.ConvertSecondsToDisplayTime(TrackViewModel.TimeLength, 2)
+                ? ValueToStringConverter.ConvertSecondsToDisplayTime(TrackViewModel.TimeLength, ApplicationSettings.TimeTextDecimalPlaces)
                 : "";
         }
 
         private void UpdatePlayPositionValueText()
         {
             // Unlike the other readouts, this one is formatted even when no track is loaded.
-            PlayPositionValueText = ValueToStringConverter.ConvertSecondsToDisplayTime(TrackViewModel.PlayPosition, 2);
+            PlayPositionValueText = ValueToStringConverter.ConvertSecondsToDisplayTime(TrackViewModel.PlayPosition, ApplicationSettings.TimeTextDecimalPlaces);
         }
 
         private void UpdateSelectionValueText()
@@ -104,13 +105,13 @@ namespace Playable.Application.TransportInfo
             // Without a selection the readout falls back to an empty string, so clearing the
             // selection clears the text.
             SelectionValueText = TrackViewModel
-                .TimeSelection?.ToDisplayString(2) ?? "";
+                .TimeSelection?.ToDisplayString(ApplicationSettings.TimeTextDecimalPlaces) ?? "";
         }
 
         private void UpdateViewValueText()
         {
             // The visible range is read only while a track is loaded; otherwise the text is empty.
-            ViewValueText = TrackViewModel.IsLoaded ? TrackViewModel.ViewTimeRange.ToDisplayString(2) : "";
+            ViewValueText = TrackViewModel.IsLoaded ? TrackViewModel.ViewTimeRange.ToDisplayString(ApplicationSettings.TimeTextDecimalPlaces) : "";
         }
     
         public string TrackLengthValueText

@@ -1252,10 +1252,10 @@ namespace Playable.Application.Transport
         /// </summary>
         private double GetZoomOutTargetPosition()
         {
-            var intermediateTarget = TimeSelection;
+            var timeSelection = TimeSelection;
 
             var targetTime = TimePointsViewModel.TimePointViewModels.FirstOrDefault(x => x.IsSelected)?.Position
-                             ?? (intermediateTarget != null ? intermediateTarget.Value.Start + intermediateTarget.Value.Length / 2 : PlayPosition);
+                             ?? (timeSelection != null ? timeSelection.Value.Start + timeSelection.Value.Length / 2 : PlayPosition);
 
             var viewRange = ViewTimeRange;
 

@@ -135,8 +135,7 @@ namespace Playable.Application.Tracks
             // Clamping stops at the ends instead of wrapping; on the first track, previous keeps
             // the first track.
             index = Constrain.InRange(index, 0, TrackViewModels.Count - 1);
-            var trackViewModel = TrackViewModels[index];
-            SelectedTrackViewModel = trackViewModel;
+            SelectedTrackViewModel = TrackViewModels[index];
         }
 
         private void SelectNextTrack()
@@ -149,8 +148,7 @@ namespace Playable.Application.Tracks
             // With nothing selected this gives 0, so next picks the first track.
             int index = TrackViewModels.IndexOf(SelectedTrackViewModel) + 1;
             index = Constrain.InRange(index, 0, TrackViewModels.Count - 1);
-            var trackViewModel = TrackViewModels[index];
-            SelectedTrackViewModel = trackViewModel;
+            SelectedTrackViewModel = TrackViewModels[index];
         }
 
         /// <summary>
@@ -173,16 +171,14 @@ namespace Playable.Application.Tracks
                 randomIndex = _random.Next(TrackViewModels.Count);
             } while (randomIndex == selectedTrackViewModelIndex && TrackViewModels.Count > 1);
 
-            var trackViewModel = TrackViewModels[randomIndex];
-            SelectedTrackViewModel = trackViewModel;
+            SelectedTrackViewModel = TrackViewModels[randomIndex];
         }
 
         private void SelectTrack(Domain.Track track)
         {
             // Tracks are matched with ==, and a track not in the list clears the selection to
             // null.
-            ITrackViewModel trackViewModel = TrackViewModels.FirstOrDefault(x => x.Track == track);
-            SelectedTrackViewModel = trackViewModel;
+            SelectedTrackViewModel = TrackViewModels.FirstOrDefault(x => x.Track == track);
         }
 
         private void HandleTrackTempoChangedMessage(int tempoPercentage)
@@ -194,8 +190,7 @@ namespace Playable.Application.Tracks
 
             // The message carries a whole percentage that is converted to a Tempo before being
             // applied.
-            Domain.Tempo tempo = Domain.Tempo.FromPercentage(tempoPercentage);
-            SelectedTrackViewModel.Tempo = tempo;
+            SelectedTrackViewModel.Tempo = Domain.Tempo.FromPercentage(tempoPercentage);
         }
 
         private void HandleTrackPitchChangedMessage(decimal pitchSemitones)

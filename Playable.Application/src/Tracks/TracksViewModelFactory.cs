@@ -31,8 +31,7 @@ namespace Playable.Application.Tracks
             // The view model collection is built from the domain tracks before the TracksViewModel
             // subscribes to its changes.
             var trackViewModels = _trackViewModelFactory.GetTrackViewModelCollection(tracks, applicationViewModel);
-            var tracksViewModel = new TracksViewModel(_messageService, _platformFileService, trackViewModels);
-            return tracksViewModel;
+            return new TracksViewModel(_messageService, _platformFileService, trackViewModels);
         }
     }
 }

@@ -145,10 +145,9 @@ namespace Playable.Application.RecordSession
                     return;
                 }
 
-                var selectedFileTypeExtension = _getAudioFormatDialog.SelectedFilenameExtension;
                 // Written back to the view model, which also records it as the last used export
                 // format.
-                _recordSessionViewModel.SelectedFileTypeExtension = selectedFileTypeExtension;
+                _recordSessionViewModel.SelectedFileTypeExtension = _getAudioFormatDialog.SelectedFilenameExtension;
 
                 _recordSessionViewModel.Continue();
             });

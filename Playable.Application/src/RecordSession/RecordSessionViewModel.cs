@@ -158,8 +158,7 @@ namespace Playable.Application.RecordSession
                 }
 
                 // The directory is remembered only after a move succeeds.
-                var lastUsedExportDirectory = Path.GetDirectoryName(savedFilePath);
-                _userSettingsProvider.Settings.LastUsedExportDirectory = lastUsedExportDirectory;
+                _userSettingsProvider.Settings.LastUsedExportDirectory = Path.GetDirectoryName(savedFilePath);
             }
             finally
             {

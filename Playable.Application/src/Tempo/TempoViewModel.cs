@@ -88,8 +88,7 @@ namespace Playable.Application.Tempo
 
         private void UpdateTempoPercentage()
         {
-            var percentage = TrackViewModel.Tempo.Percentage;
-            TempoPercentage = percentage;
+            TempoPercentage = TrackViewModel.Tempo.Percentage;
         }
 
         private void UpdateIncrementPercentage()

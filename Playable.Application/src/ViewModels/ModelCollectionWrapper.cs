@@ -76,8 +76,7 @@ namespace Playable.Application.ViewModels {
 
         private void AddWrappers(IEnumerable<TModel> items) {
             foreach (var item in items) {
-                var wrapped = _wrap(item);
-                WrappedCollection.Add(wrapped);
+                WrappedCollection.Add(_wrap(item));
             }
         }
 

@@ -56,9 +56,7 @@ namespace Playable.Application.Waves {
             // Assumes the provider returns at least as many channel arrays as there are view
             // models. If it returns fewer, this indexing throws.
             for (int channelIndex = 0; channelIndex < _waveViewModels.Length; channelIndex++) {
-                var waveViewModel = _waveViewModels[channelIndex];
-                var captured = channelIndex;
-                waveViewModel.SampleAggregates = sampleAggregates[captured];
+                _waveViewModels[channelIndex].SampleAggregates = sampleAggregates[channelIndex];
             }
 
             return FileProcessingResult.Succeeded();

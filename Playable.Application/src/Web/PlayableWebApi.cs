@@ -52,9 +52,7 @@ namespace Playable.Application.Web {
 
             // The body must be a plain version string such as "3.4.0". Surrounding text causes the
             // parse to fail.
-            var success = System.Version.TryParse(result, out var version);
-
-            if (success) {
+            if (System.Version.TryParse(result, out var version)) {
                 return version;
             }
 

@@ -18,12 +18,12 @@ namespace Playable.Application.Wave {
         public event EventHandler SampleAggregatesChanged;
 
         public DoubleRange ViewProportionRange {
-            get => _viewRange;
+            get => _viewProportionRange;
             set {
-                if (_viewRange.Equals(value)) {
+                if (_viewProportionRange.Equals(value)) {
                     return;
                 }
-                _viewRange = value;
+                _viewProportionRange = value;
                 ViewProportionRangeChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -41,6 +41,6 @@ namespace Playable.Application.Wave {
             }
         }
 
-        private DoubleRange _viewRange;
+        private DoubleRange _viewProportionRange;
     }
 }

@@ -94,12 +94,12 @@ namespace Playable.Application.Waves {
         /// </summary>
         private void UpdateViewProportions() {
 
-            var timeStart = TimeRange.Start / _trackViewModel.TimeLength;
-            var timeEnd = TimeRange.End / _trackViewModel.TimeLength;
-            var viewRange = new DoubleRange(timeStart, timeEnd);
+            var startProportion = TimeRange.Start / _trackViewModel.TimeLength;
+            var endProportion = TimeRange.End / _trackViewModel.TimeLength;
+            var viewProportionRange = new DoubleRange(startProportion, endProportion);
 
             foreach (var waveViewModel in WaveViewModels) {
-                waveViewModel.ViewProportionRange = viewRange;
+                waveViewModel.ViewProportionRange = viewProportionRange;
             }
         }
 

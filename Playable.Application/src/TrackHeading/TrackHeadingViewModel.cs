@@ -79,10 +79,10 @@ namespace Playable.Application.TrackHeading
 
         private static string GetFileSizeText(long fileSizeBytes)
         {
-            ByteSize loadedBytes = fileSizeBytes.Bytes();
+            ByteSize fileSize = fileSizeBytes.Bytes();
             // For 1536 bytes this gives "1.50 KB", using the largest unit in which the value is at
             // least one.
-            return $"{loadedBytes.LargestWholeNumberValue:0.00} {loadedBytes.LargestWholeNumberSymbol}";
+            return $"{fileSize.LargestWholeNumberValue:0.00} {fileSize.LargestWholeNumberSymbol}";
         }
     }
 }

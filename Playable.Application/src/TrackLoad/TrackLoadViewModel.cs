@@ -45,7 +45,7 @@ namespace Playable.Application.TrackLoad
                 async cancellationToken => await ProcessFileAsync(cancellationToken), 
                 _trackViewModel.Name);
             _fileLoader.LoadStarted += FileLoaderLoadStarted;
-            _fileLoader.LoadAttemptComplete += FileLoaderLoadComplete;
+            _fileLoader.LoadAttemptComplete += FileLoaderLoadAttemptComplete;
             _fileLoader.MessageChanged += FileLoaderMessageChanged;
             _fileLoader.IsBusyChanged += FileLoaderIsBusyChanged;
             _fileLoader.VisibleStateChanged += FileLoaderVisibleStateChanged;
@@ -101,7 +101,7 @@ namespace Playable.Application.TrackLoad
             FileLoadStarted?.Invoke(this, EventArgs.Empty);
         }
 
-        private void FileLoaderLoadComplete(object sender, EventArgs<FileLoadResult> e)
+        private void FileLoaderLoadAttemptComplete(object sender, EventArgs<FileLoadResult> e)
         {
             // IsLoaded follows only the last attempt, so a failed reload sets it back to false.
             IsLoaded = e.Value.Success;

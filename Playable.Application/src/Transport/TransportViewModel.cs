@@ -3,6 +3,7 @@ using Playable.Application.Commands;
 using Playable.Application.DataStructures;
 using Playable.Application.Events;
 using Playable.Application.Messages;
+using Playable.Application.Settings;
 using Playable.Application.TimePoint;
 using Playable.Application.TimePoints;
 using Playable.Application.Track;
@@ -60,9 +61,9 @@ namespace Playable.Application.Transport
             ZoomToSelection,
         }
 
-        private const double _minimumViewTimeRangeDuration = 1;
+        private const double _minimumViewTimeRangeDuration = ApplicationSettings.MinimumViewTimeRangeDuration;
         private const double _slideIncrementFactor = 0.05;
-        private const double _snapPixelLength = 7;
+        private const double _snapPixelLength = ApplicationSettings.SnapViewDistance;
 
         private readonly IMessageService _messageService;
         private readonly ITransportIncrementProvider _transportIncrementProvider;
@@ -779,9 +780,8 @@ namespace Playable.Application.Transport
         {
             var selectionStart = Math.Min(startPosition, endPosition);
             var selectionEnd = Math.Max(startPosition, endPosition);
-            var timeSelection = new DoubleRange(selectionStart, selectionEnd);
 
-            return timeSelection;
+            return new DoubleRange(selectionStart, selectionEnd);
         }
 
         private void ClearSelection()
@@ -850,8 +850,7 @@ namespace Playable.Application.Transport
                 return;
             }
 
-            var timeSelection = new DoubleRange(selectionStart.Value, selectionEnd.Value);
-            TimeSelection = timeSelection;
+            TimeSelection = new DoubleRange(selectionStart.Value, selectionEnd.Value);
 
             // The view follows whichever edge moved. The start edge takes precedence when both
             // moved.
@@ -978,9 +977,8 @@ namespace Playable.Application.Transport
                 _trackViewModel = value;
 
                 AddEventHandlers(_trackViewModel);
-                // The cast converts the track's play state to this class's PlayState. With no
-                // track, the zero value is used.
-                PlayState = (PlayState)(_trackViewModel?.PlayState ?? 0);
+                // With no track, the zero value is used.
+                PlayState = _trackViewModel?.PlayState ?? 0;
                 IsAtHomePosition = _trackViewModel != null && PlayPosition <= 0;
                 IsAtEndPosition = _trackViewModel != null && PlayPosition >= TimeLength;
                 UpdateHasSelection();
@@ -1056,9 +1054,7 @@ namespace Playable.Application.Transport
             selectionStart = selectionStart < 0 ? 0 : selectionStart > TimeLength ? TimeLength : selectionStart;
             selectionEnd = selectionEnd < 0 ? 0 : selectionEnd > TimeLength ? TimeLength : selectionEnd;
 
-            var timeSelection = new DoubleRange(selectionStart, selectionEnd);
-
-            return timeSelection;
+            return new DoubleRange(selectionStart, selectionEnd);
         }
 
         private void NotifyTransportCommandWillExecute()
@@ -1193,7 +1189,7 @@ namespace Playable.Application.Transport
             // Without a selection, movement under 2 pixels from the hit point counts as jitter and
             // does not start a selection. For example, a hit at 100 px and a drag to 101.5 px does
             // nothing.
-            if (!TimeSelection.HasValue && viewPositionDifference < 2)
+            if (!TimeSelection.HasValue && viewPositionDifference < ApplicationSettings.MinimumSelectionViewWidth)
             {
                 return;
             }
@@ -1204,7 +1200,7 @@ namespace Playable.Application.Transport
             var timePositionInTrack = GetTimePositionFromViewPosition(dragPosition);
 
             if (TimeSelection != null && TimeSelection.Value.Contains(rootPosition.Value) &&
-                TimeSelection.Value.Contains(timePositionInTrack) && viewPositionDifference < 2)
+                TimeSelection.Value.Contains(timePositionInTrack) && viewPositionDifference < ApplicationSettings.MinimumSelectionViewWidth)
             {
                 return;
             }
@@ -1215,10 +1211,8 @@ namespace Playable.Application.Transport
             // gives start <= end.
             var timeSelection = CreateTimeSelection(_lastHitTimePositionInTrack.Value, positionWithSnapApplied);
 
-            var slideTo = timePositionInTrack;
-
             TimeSelection = timeSelection;
-            TrackViewModel.SlideViewTo(slideTo);
+            TrackViewModel.SlideViewTo(timePositionInTrack);
         }
 
         public void ZoomIn()
@@ -1235,17 +1229,13 @@ namespace Playable.Application.Transport
         {
             var timeSelection = TimeSelection;
 
-            var targetTime = TimePointsViewModel.TimePointViewModels.FirstOrDefault(x => x.IsSelected)?.Position
+            return TimePointsViewModel.TimePointViewModels.FirstOrDefault(x => x.IsSelected)?.Position
                       ?? (timeSelection != null ? timeSelection.Value.Start + timeSelection.Value.Length / 2 : PlayPosition);
-
-            return targetTime;
         }
 
         private void ZoomIn(double targetTime)
         {
-            var viewTimeRangeChange = DoubleRangeExtensions.ZoomedInRange(ViewTimeRange, targetTime, TimeLength, 1);
-
-            ViewTimeRange = viewTimeRangeChange;
+            ViewTimeRange = DoubleRangeExtensions.ZoomedInRange(ViewTimeRange, targetTime, TimeLength, _minimumViewTimeRangeDuration);
             _lastAction = TransportAction.ZoomIn;
         }
 
@@ -1262,10 +1252,10 @@ namespace Playable.Application.Transport
         /// </summary>
         private double GetZoomOutTargetPosition()
         {
-            var intermediateTarget = TimeSelection;
+            var timeSelection = TimeSelection;
 
             var targetTime = TimePointsViewModel.TimePointViewModels.FirstOrDefault(x => x.IsSelected)?.Position
-                             ?? (intermediateTarget != null ? intermediateTarget.Value.Start + intermediateTarget.Value.Length / 2 : PlayPosition);
+                             ?? (timeSelection != null ? timeSelection.Value.Start + timeSelection.Value.Length / 2 : PlayPosition);
 
             var viewRange = ViewTimeRange;
 

@@ -10,8 +10,6 @@ using Playable.Application;
 using Playable.Application.Messages;
 using Playable.Mac.Events;
 
-using EventA = System.EventArgs;
-
 namespace Playable.Mac
 {
     using Application.Licensing;

@@ -1,7 +1,6 @@
 using System.Timers;
 using AppKit;
 using Foundation;
-using EventA = System.EventArgs;
 
 namespace Playable.Mac
 {

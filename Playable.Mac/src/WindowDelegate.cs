@@ -1,6 +1,5 @@
 using AppKit;
 using Foundation;
-using EventA = System.EventArgs;
 
 namespace Playable.Mac
 {
@@ -27,21 +26,21 @@ namespace Playable.Mac
 
         public override void WillClose(NSNotification notification)
         {
-            WindowWillClose?.Invoke(this, EventA.Empty);
+            WindowWillClose?.Invoke(this, EventArgs.Empty);
         }
 
         public event EventHandler WindowDidBecomeKey;
 
         public override void DidBecomeKey(NSNotification notification)
         {
-            WindowDidBecomeKey?.Invoke(this, EventA.Empty);
+            WindowDidBecomeKey?.Invoke(this, EventArgs.Empty);
         }
 
         public event EventHandler WindowDidResignKey;
 
         public override void DidResignKey(NSNotification notification)
         {
-            WindowDidResignKey?.Invoke(this, EventA.Empty);
+            WindowDidResignKey?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -20,8 +20,7 @@ namespace Playable.Mac
         public override bool WindowShouldClose(NSObject sender)
         {
             // With no callback set, the window may always close.
-            var result = GetWindowShouldClose?.Invoke() ?? true;
-            return result;
+            return GetWindowShouldClose?.Invoke() ?? true;
         }
 
         public override void WillClose(NSNotification notification)

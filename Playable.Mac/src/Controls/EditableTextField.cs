@@ -28,9 +28,6 @@ namespace Playable.Mac.Controls
             if (@event.Type != NSEventType.KeyDown)
                 return base.PerformKeyEquivalent(@event);
 
-            var flags = CurrentKeyModifiers.GetModifierMasks(@event);
-            var flags2 = CurrentKeyModifiers.IsCommandKeyOnly(@event);
-
             // Command alone, so Command+Option+C and similar combinations are left to the base
             // class.
             if (CurrentKeyModifiers.IsCommandKeyOnly(@event))

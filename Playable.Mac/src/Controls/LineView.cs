@@ -787,8 +787,7 @@ namespace Playable.Mac.Controls
             if (nativeEvent != null)
                 return nativeEvent.LocationInWindow;
 
-            var mouseLocationOutsideOfEventStream = Window?.MouseLocationOutsideOfEventStream;
-            return mouseLocationOutsideOfEventStream;
+            return Window?.MouseLocationOutsideOfEventStream;
         }
 
         /// <summary>

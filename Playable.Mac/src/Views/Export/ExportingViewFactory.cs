@@ -9,8 +9,7 @@ namespace Playable.Mac.Views.Export
     {
         public IExportingAudioDialog CreateNewExportingAudioDialog()
         {
-            var newDialog = new ExportingAudioDialog();
-            return newDialog;
+            return new ExportingAudioDialog();
         }
     }
 }

@@ -9,8 +9,7 @@ namespace Playable.Mac.Views.RecordSession
     {
         public IRecordSessionIntroDialog CreateNewIntroDialog()
         {
-            var newDialog = new RecordSessionIntroDialog();
-            return newDialog;
+            return new RecordSessionIntroDialog();
         }
 
         public IGetAudioFormatDialog CreateNewGetAudioFormatDialog(string[] filenameExtensions, string selectedFilenameExtension)

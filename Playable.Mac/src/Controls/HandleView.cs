@@ -177,7 +177,7 @@ namespace Playable.Mac.Controls
                 return 0.1f;
             }
 
-            return (float)Math.Abs(targetOpacity - currentOpacity) * 1.5f;
+            return Math.Abs(targetOpacity - currentOpacity) * 1.5f;
         }
 
         private NSColor Color

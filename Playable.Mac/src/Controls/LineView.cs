@@ -742,8 +742,8 @@ namespace Playable.Mac.Controls
             if (!_lastMouseDownLocationInWindow.HasValue)
                 return false;
 
-            var xDistance = (double)Math.Abs(locationInWindow.X - _lastMouseDownLocationInWindow.Value.X);
-            var yDistance = (double)Math.Abs(locationInWindow.Y - _lastMouseDownLocationInWindow.Value.Y);
+            var xDistance = Math.Abs(locationInWindow.X - _lastMouseDownLocationInWindow.Value.X);
+            var yDistance = Math.Abs(locationInWindow.Y - _lastMouseDownLocationInWindow.Value.Y);
 
             const int maxDistance = 0;
 

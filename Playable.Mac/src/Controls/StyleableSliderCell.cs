@@ -65,7 +65,7 @@ namespace Playable.Mac.Controls {
             double remaining = (DoubleValue - MinValue) / (MaxValue - MinValue);
             // The progress width is based on the control width less 8, not on aRect. For example,
             // 0.5 of a 208-wide control gives 100.
-            double x = remaining * (double)(ControlView.Frame.Width - 8);
+            double x = remaining * (ControlView.Frame.Width - 8);
             var progressFrame = frame;
             progressFrame.Width = (nfloat)x;
 

@@ -797,7 +797,7 @@ namespace Playable.Mac.Controls
         void InitializeStateMachine ()
         {
             _stateMachine = new StateMachine<AppKit.NSEvent>();
-            _stateMachine.Add(new State("Idle")
+            _stateMachine.Add(new State(States.Idle)
                 .AddEntryAction(IdleEntry)
                 .AddExitAction(IdleExit)
                 .AddTransition(Events.MouseEntered, IsMouseUpInHandleAreaAndIsClosest, States.HandleHover)

@@ -12,8 +12,7 @@ namespace Playable.Mac.Events
             {
                 // Keeps the device-independent modifier bits, 16 to 31, and drops the
                 // device-specific low bits and Caps Lock so that equality checks work.
-                const ulong mask = 0x00000000ffff0000;
-                return NSEvent.CurrentModifierFlags & (NSEventModifierMask) mask & ~NSEventModifierMask.AlphaShiftKeyMask;
+                return NSEvent.CurrentModifierFlags & NSEventModifierMask.DeviceIndependentModifierFlagsMask & ~NSEventModifierMask.AlphaShiftKeyMask;
             }
         }
 
@@ -42,12 +41,12 @@ namespace Playable.Mac.Events
         /// </summary>
         public static bool IsCommandKeyOnly(this NSEvent @event)
         {
-            return (@event.ModifierFlags & (NSEventModifierMask) 0x00000000ffff0000) == NSEventModifierMask.CommandKeyMask;
+            return (@event.ModifierFlags & NSEventModifierMask.DeviceIndependentModifierFlagsMask) == NSEventModifierMask.CommandKeyMask;
         }
         
         public static bool IsCommandShiftKeysOnly(this NSEvent @event)
         {
-            return (@event.ModifierFlags & (NSEventModifierMask) 0x00000000ffff0000) == (NSEventModifierMask.CommandKeyMask | NSEventModifierMask.ShiftKeyMask);
+            return (@event.ModifierFlags & NSEventModifierMask.DeviceIndependentModifierFlagsMask) == (NSEventModifierMask.CommandKeyMask | NSEventModifierMask.ShiftKeyMask);
         }
 
         /// <summary>

@@ -25,9 +25,9 @@ namespace Playable.Mac.Controls
             // afterwards, so the call has to be synchronous.
             taskRunner.InvokeOnMain(() =>
             {
-                var settingsStoryBoard = NSStoryboard.FromName("Main", null);
+                var storyboard = NSStoryboard.FromName("Main", null);
                 // The cast throws if the controller made is not of type T.
-                controller = (T) settingsStoryBoard.InstantiateControllerWithIdentifier(controllerIdentifier);
+                controller = (T) storyboard.InstantiateControllerWithIdentifier(controllerIdentifier);
             });
 
             return controller;

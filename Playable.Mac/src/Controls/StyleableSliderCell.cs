@@ -62,10 +62,10 @@ namespace Playable.Mac.Controls {
 
             // Fraction of the range covered, from 0 to 1. MaxValue equal to MinValue divides by
             // zero.
-            double remaining = (DoubleValue - MinValue) / (MaxValue - MinValue);
+            double progress = (DoubleValue - MinValue) / (MaxValue - MinValue);
             // The progress width is based on the control width less 8, not on aRect. For example,
             // 0.5 of a 208-wide control gives 100.
-            double x = remaining * (ControlView.Frame.Width - 8);
+            double x = progress * (ControlView.Frame.Width - 8);
             var progressFrame = frame;
             progressFrame.Width = (nfloat)x;
 

@@ -26,7 +26,7 @@ namespace Playable.Mac.Controls
         private readonly Dictionary<string, string> _stateImages = new Dictionary<string, string>();
         private string _defaultImageName;
         private NSImage _sourceImage;
-        private bool _active = true;
+        private bool _isEnabled = true;
         private ApplicationCommand _command;
         private string _firstStateImageName;
         private string _activeState;
@@ -100,16 +100,16 @@ namespace Playable.Mac.Controls
 
         public bool IsEnabled
         {
-            get { return _active; }
+            get { return _isEnabled; }
 
             set
             {
-                if (_active == value)
+                if (_isEnabled == value)
                 {
                     return;
                 }
 
-                _active = value;
+                _isEnabled = value;
                 Validate();
             }
         }

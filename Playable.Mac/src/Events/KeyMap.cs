@@ -65,9 +65,9 @@ namespace Playable.Mac.Events
         /// <summary>
         /// Null means the key has no shortcut meaning, and callers skip the event.
         /// </summary>
-        public static Key? GetKeyOrNull(ushort eKeyCode)
+        public static Key? GetKeyOrNull(ushort keyCode)
         {
-            if (!_keyMap.TryGetValue(eKeyCode, out var key))
+            if (!_keyMap.TryGetValue(keyCode, out var key))
             {
                 return null;
             }

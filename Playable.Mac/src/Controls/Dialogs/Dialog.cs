@@ -69,9 +69,9 @@ namespace Playable.Mac.Controls.Dialogs
         private void CenterScreen(TViewController viewController)
         {
             var window = viewController.View.Window;
-            var newWidth = window.Screen.Frame.X + (window.Screen.Frame.Size.Width - window.Frame.Size.Width) / 2;
-            var newHeight = window.Screen.Frame.Y + (window.Screen.Frame.Size.Height - window.Frame.Size.Height) / 2;
-            var screenCenteringRect = new CoreGraphics.CGRect(newWidth, newHeight, window.Frame.Size.Width, window.Frame.Size.Height);
+            var newX = window.Screen.Frame.X + (window.Screen.Frame.Size.Width - window.Frame.Size.Width) / 2;
+            var newY = window.Screen.Frame.Y + (window.Screen.Frame.Size.Height - window.Frame.Size.Height) / 2;
+            var screenCenteringRect = new CoreGraphics.CGRect(newX, newY, window.Frame.Size.Width, window.Frame.Size.Height);
             // The frame is centred on the screen's full frame, menu bar and Dock included.
             window.SetFrame(screenCenteringRect, true, false);
         }

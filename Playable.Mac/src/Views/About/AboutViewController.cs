@@ -48,7 +48,7 @@ namespace Playable.Mac.Views.About
             OpenSourceTable.DataSource = dataSource;
             // The delegate writes into _buttonData, which the button actions read to find the item
             // behind a clicked button.
-            OpenSourceTable.Delegate = new ShortcutsTableDelegate(dataSource, _buttonData);
+            OpenSourceTable.Delegate = new OpenSourceTableDelegate(dataSource, _buttonData);
 
             // The window exists only once the view is in one, so the title is set here rather than
             // in ViewDidLoad.
@@ -235,12 +235,12 @@ namespace Playable.Mac.Views.About
         /// Supplies the cell views for the third-party table by column identifier and records which
         /// item each button stands for.
         /// </summary>
-        public class ShortcutsTableDelegate : NSTableViewDelegate
+        public class OpenSourceTableDelegate : NSTableViewDelegate
         {
             private readonly Dictionary<NSButton, ThirdPartyItem> _buttonData;
             private readonly OpenSourceTableDataSource _dataSource;
 
-            public ShortcutsTableDelegate(OpenSourceTableDataSource datasource, Dictionary<NSButton, ThirdPartyItem> buttonData)
+            public OpenSourceTableDelegate(OpenSourceTableDataSource datasource, Dictionary<NSButton, ThirdPartyItem> buttonData)
             {
                 _dataSource = datasource;
                 _buttonData = buttonData;

@@ -20,9 +20,7 @@ namespace Playable.Mac.Events
             // A zero-width view gives infinity or NaN here.
             var xRatio = x / view.Frame.Width;
 
-            var time = viewTimeRange.Start + viewTimeRange.Length * xRatio;
-
-            return time;
+            return viewTimeRange.Start + viewTimeRange.Length * xRatio;
         }
     }
 }

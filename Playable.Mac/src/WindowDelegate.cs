@@ -1,6 +1,5 @@
 using AppKit;
 using Foundation;
-using EventA = System.EventArgs;
 
 namespace Playable.Mac
 {
@@ -21,27 +20,26 @@ namespace Playable.Mac
         public override bool WindowShouldClose(NSObject sender)
         {
             // With no callback set, the window may always close.
-            var result = GetWindowShouldClose?.Invoke() ?? true;
-            return result;
+            return GetWindowShouldClose?.Invoke() ?? true;
         }
 
         public override void WillClose(NSNotification notification)
         {
-            WindowWillClose?.Invoke(this, EventA.Empty);
+            WindowWillClose?.Invoke(this, EventArgs.Empty);
         }
 
         public event EventHandler WindowDidBecomeKey;
 
         public override void DidBecomeKey(NSNotification notification)
         {
-            WindowDidBecomeKey?.Invoke(this, EventA.Empty);
+            WindowDidBecomeKey?.Invoke(this, EventArgs.Empty);
         }
 
         public event EventHandler WindowDidResignKey;
 
         public override void DidResignKey(NSNotification notification)
         {
-            WindowDidResignKey?.Invoke(this, EventA.Empty);
+            WindowDidResignKey?.Invoke(this, EventArgs.Empty);
         }
     }
 }

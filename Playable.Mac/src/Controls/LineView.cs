@@ -742,8 +742,8 @@ namespace Playable.Mac.Controls
             if (!_lastMouseDownLocationInWindow.HasValue)
                 return false;
 
-            var xDistance = (double)Math.Abs(locationInWindow.X - _lastMouseDownLocationInWindow.Value.X);
-            var yDistance = (double)Math.Abs(locationInWindow.Y - _lastMouseDownLocationInWindow.Value.Y);
+            var xDistance = Math.Abs(locationInWindow.X - _lastMouseDownLocationInWindow.Value.X);
+            var yDistance = Math.Abs(locationInWindow.Y - _lastMouseDownLocationInWindow.Value.Y);
 
             const int maxDistance = 0;
 
@@ -787,8 +787,7 @@ namespace Playable.Mac.Controls
             if (nativeEvent != null)
                 return nativeEvent.LocationInWindow;
 
-            var mouseLocationOutsideOfEventStream = Window?.MouseLocationOutsideOfEventStream;
-            return mouseLocationOutsideOfEventStream;
+            return Window?.MouseLocationOutsideOfEventStream;
         }
 
         /// <summary>
@@ -798,7 +797,7 @@ namespace Playable.Mac.Controls
         void InitializeStateMachine ()
         {
             _stateMachine = new StateMachine<AppKit.NSEvent>();
-            _stateMachine.Add(new State("Idle")
+            _stateMachine.Add(new State(States.Idle)
                 .AddEntryAction(IdleEntry)
                 .AddExitAction(IdleExit)
                 .AddTransition(Events.MouseEntered, IsMouseUpInHandleAreaAndIsClosest, States.HandleHover)

@@ -16,11 +16,11 @@ namespace Playable.Mac.Views.WaveViewRange
 
         private DoubleRange _range;
 
-        public event EventHandler<global::Playable.Application.Events.EventArgs<Point>> MouseDownEvent;
+        public event EventHandler<EventArgs<Point>> MouseDownEvent;
 
-        public event EventHandler<global::Playable.Application.Events.EventArgs<Point>> MouseDraggedEvent;
+        public event EventHandler<EventArgs<Point>> MouseDraggedEvent;
 
-        public event EventHandler<global::Playable.Application.Events.EventArgs<Point>> MouseUpEvent;
+        public event EventHandler<EventArgs<Point>> MouseUpEvent;
 
         public RangeView(IntPtr handle) : base(handle)
         {
@@ -69,19 +69,19 @@ namespace Playable.Mac.Views.WaveViewRange
         public override void MouseDown(NSEvent theEvent)
         {
             var locationInTarget = ConvertPointFromView(theEvent.LocationInWindow, null);
-            MouseDownEvent?.Invoke(this, new global::Playable.Application.Events.EventArgs<Point>(new Point(locationInTarget.X, locationInTarget.Y)));
+            MouseDownEvent?.Invoke(this, new EventArgs<Point>(new Point(locationInTarget.X, locationInTarget.Y)));
         }
 
         public override void MouseDragged(NSEvent theEvent)
         {
             var locationInTarget = ConvertPointFromView(theEvent.LocationInWindow, null);
-            MouseDraggedEvent?.Invoke(this, new global::Playable.Application.Events.EventArgs<Point>(new Point(locationInTarget.X, locationInTarget.Y)));
+            MouseDraggedEvent?.Invoke(this, new EventArgs<Point>(new Point(locationInTarget.X, locationInTarget.Y)));
         }
 
         public override void MouseUp(NSEvent theEvent)
         {
             var locationInTarget = ConvertPointFromView(theEvent.LocationInWindow, null);
-            MouseUpEvent?.Invoke(this, new global::Playable.Application.Events.EventArgs<Point>(new Point(locationInTarget.X, locationInTarget.Y)));
+            MouseUpEvent?.Invoke(this, new EventArgs<Point>(new Point(locationInTarget.X, locationInTarget.Y)));
         }
 
         public override void DrawRect(CGRect dirtyRect)
@@ -102,13 +102,12 @@ namespace Playable.Mac.Views.WaveViewRange
         /// </summary>
         private void DrawThumb()
         {
-            var startX = Range.Start / Maximum;
-            var startEnd = Range.End / Maximum;
+            var startProportion = Range.Start / Maximum;
+            var endProportion = Range.End / Maximum;
 
-            var left = startX * Bounds.Width;
-            // Despite its name, this holds the width: the end position minus the left edge.
-            var rightX = startEnd * Bounds.Width - left;
-            var rect = new CGRect(left + 2, 2, rightX - 4, Bounds.Height - 4);
+            var left = startProportion * Bounds.Width;
+            var width = endProportion * Bounds.Width - left;
+            var rect = new CGRect(left + 2, 2, width - 4, Bounds.Height - 4);
             var context = NSGraphicsContext.CurrentContext.CGContext;
             context.SetFillColor(CurrentTheme.PanelBackgroundColor.CGColor.MultiplyAwayFromMidPoint(0.9f));
             context.FillRect(rect);

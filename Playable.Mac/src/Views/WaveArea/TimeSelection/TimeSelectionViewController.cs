@@ -463,20 +463,18 @@ namespace Playable.Mac.Views.WaveArea.TimeSelection
         {
             // If no value is given, the play position is used.
             var currentValue = currentValueOrNull ?? _selectedTrackViewModel.PlayPosition;
-            var changeAmountMs = _transportIncrementProvider.GetNextPixelChange(multiplier);
+            var pixelChange = _transportIncrementProvider.GetNextPixelChange(multiplier);
             // A pixel step becomes a fraction of the visible width, then a time span. For example,
             // 2 px on a 400 px view over 10 s gives 0.005 × 10 = 0.05 s.
-            var changeAmount = changeAmountMs / View.Bounds.Width;
+            var changeAmount = pixelChange / View.Bounds.Width;
 
             var range = _selectedTrackViewModel.ViewTimeRange;
 
             // The result is clamped to the track, between 0 and TimeLength.
-            var newTimeValue = Constrain.InRange(
+            return Constrain.InRange(
                 currentValue + (changeAmount * range.Length),
                 0d,
                 _selectedTrackViewModel.TimeLength);
-
-            return newTimeValue;
         }
 
 

@@ -160,7 +160,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
             {
                 foreach (TimePointViewModel timePointViewModel in e.OldItems)
                 {
-                    Remove((ITimePointViewModel) timePointViewModel);
+                    Remove(timePointViewModel);
                 }    
             }
 
@@ -170,7 +170,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
                 // ITimePointViewModel type throws InvalidCastException here.
                 foreach (TimePointViewModel timePointViewModel in e.NewItems)
                 {
-                    Add((ITimePointViewModel) timePointViewModel);
+                    Add(timePointViewModel);
                 }    
             }
 
@@ -261,7 +261,7 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
         
         private LineView NewLineView(ITimePointViewModel timePointViewModel)
         {
-            var lineView = new LineView(ContentView, "Marker")
+            return new LineView(ContentView, "Marker")
             {
                 ViewProportion = GetViewProportion(timePointViewModel),
                 Color = ApplicationColors.TimePointLineColor,
@@ -273,29 +273,24 @@ namespace Playable.Mac.Views.TimePoints.TimePointMarkers
                 HandleAlignment = VerticalAlignment.Top,
                 IsClosestToMouse = GetIsClosestToMouse,
             };
-
-            return lineView;
         }
 
         private bool GetIsClosestToMouse(LineView lineView)
         {
             // Decides whether this line reacts to the mouse. Among overlapping markers, only the
             // nearest one to the cursor takes the hover or drag.
-            var isClosest = IsClosestLineViewToContentViewPosition(lineView,
+            return IsClosestLineViewToContentViewPosition(lineView,
                 MouseViewPosition);
-            return isClosest;
         }
 
         private double MouseViewPosition
         {
             get
             {
-                // This is in window coordinates despite the variable name. Passing null to
-                // ConvertPointFromView converts from window coordinates.
-                var mouseLocationInScreen = ContentView.Window.MouseLocationOutsideOfEventStream;
-                var mouseLocationInContentView = ContentView.ConvertPointFromView(mouseLocationInScreen, null);
-                var mouseViewPosition = mouseLocationInContentView.X;
-                return (double)mouseViewPosition;
+                // Passing null to ConvertPointFromView converts from window coordinates.
+                var mouseLocationInWindow = ContentView.Window.MouseLocationOutsideOfEventStream;
+                var mouseLocationInContentView = ContentView.ConvertPointFromView(mouseLocationInWindow, null);
+                return mouseLocationInContentView.X;
             }
         }
         

@@ -242,11 +242,11 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
 
         private void TimePointTextView_EditNextRequested(object sender, EventArgs e)
         {
-            var sourceTimePointTextViews = (TimePointTextView)sender;
-            var destinationTimePointTextView = GetNextView(sourceTimePointTextViews);
+            var sourceTimePointTextView = (TimePointTextView)sender;
+            var destinationTimePointTextView = GetNextView(sourceTimePointTextView);
 
             // With one marker the next view is the source itself, so editing is not restarted.
-            if (sourceTimePointTextViews == destinationTimePointTextView) {
+            if (sourceTimePointTextView == destinationTimePointTextView) {
                 return;
             }
 
@@ -255,10 +255,10 @@ namespace Playable.Mac.Views.TimePoints.TimePointLabels
 
         private void TimePointTextView_EditPreviousRequested(object sender, EventArgs e)
         {
-            var sourceTimePointTextViews = (TimePointTextView)sender;
-            var destinationTimePointTextView = GetPreviousView(sourceTimePointTextViews);
+            var sourceTimePointTextView = (TimePointTextView)sender;
+            var destinationTimePointTextView = GetPreviousView(sourceTimePointTextView);
 
-            if (sourceTimePointTextViews == destinationTimePointTextView) {
+            if (sourceTimePointTextView == destinationTimePointTextView) {
                 return;
             }
 

@@ -227,9 +227,9 @@ namespace Playable.Mac.Views.TrackLoad
         /// paints only where the image is already opaque. The result is a single-colour silhouette
         /// in the tint colour.
         /// </summary>
-        private bool DrawImage(CGRect rect, NSImage _sourceImage)
+        private bool DrawImage(CGRect rect, NSImage sourceImage)
         {
-            _sourceImage.DrawInRect(rect, CGRect.Empty, NSCompositingOperation.SourceOver, 1);
+            sourceImage.DrawInRect(rect, CGRect.Empty, NSCompositingOperation.SourceOver, 1);
 
             var tintColor = _applicationViewModel.DefaultWaveColor.ToNsColor();
             tintColor.Set();

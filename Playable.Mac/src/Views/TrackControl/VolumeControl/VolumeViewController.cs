@@ -177,7 +177,7 @@ namespace Playable.Mac.Views.TrackControl.VolumeControl
                 }
 
                 _panIsEnabled = value;
-                OnPanIsVisibleChanged();
+                OnPanIsEnabledChanged();
             }
         }
 
@@ -239,7 +239,7 @@ namespace Playable.Mac.Views.TrackControl.VolumeControl
             UpdateGainValueLabel();
         }
         
-        private void OnPanIsVisibleChanged()
+        private void OnPanIsEnabledChanged()
         {
             PanningTitleLabel.TextColor = PanIsEnabled ? NSColor.LabelColor : NSColor.DisabledControlText;
             PanningResetButton.Enabled = PanIsEnabled;

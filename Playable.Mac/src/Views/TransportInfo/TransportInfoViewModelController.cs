@@ -81,7 +81,7 @@ namespace Playable.Mac.Views.TransportInfo
 
         private void RemoveEventHandlers(ITransportInfoViewModel transportInfoViewModel)
         {
-            transportInfoViewModel.TrackLengthValueTextChanged -= TransportInfoViewModelTrackLengthPositionValueTextChanged;
+            transportInfoViewModel.TrackLengthValueTextChanged -= TransportInfoViewModelTrackLengthValueTextChanged;
             transportInfoViewModel.PlayPositionValueTextChanged -= TransportInfoViewModelPlayPositionValueTextChanged;
             transportInfoViewModel.SelectionValueTextChanged -= TransportInfoViewModelSelectionValueTextChanged;
             transportInfoViewModel.ViewValueTextChanged -= TransportInfoViewModelViewValueTextChanged;
@@ -89,7 +89,7 @@ namespace Playable.Mac.Views.TransportInfo
 
         private void AddEventHandlers(ITransportInfoViewModel transportInfoViewModel)
         {
-            transportInfoViewModel.TrackLengthValueTextChanged += TransportInfoViewModelTrackLengthPositionValueTextChanged;
+            transportInfoViewModel.TrackLengthValueTextChanged += TransportInfoViewModelTrackLengthValueTextChanged;
             transportInfoViewModel.PlayPositionValueTextChanged += TransportInfoViewModelPlayPositionValueTextChanged;
             transportInfoViewModel.SelectionValueTextChanged += TransportInfoViewModelSelectionValueTextChanged;
             transportInfoViewModel.ViewValueTextChanged += TransportInfoViewModelViewValueTextChanged;
@@ -101,7 +101,7 @@ namespace Playable.Mac.Views.TransportInfo
         /// Value-text events can be raised from any thread; each handler only schedules a label
         /// refresh on the main thread.
         /// </summary>
-        private void TransportInfoViewModelTrackLengthPositionValueTextChanged(object sender, EventArgs<string> e)
+        private void TransportInfoViewModelTrackLengthValueTextChanged(object sender, EventArgs<string> e)
         {
             InvokeOnMainThread(UpdateTrackLengthLabels);
         }

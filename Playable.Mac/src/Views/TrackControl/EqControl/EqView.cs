@@ -9,6 +9,7 @@ using Playable.Application;
 using Playable.Application.Track;
 using Playable.Domain;
 using Playable.Application.Events;
+using Playable.Application.Settings;
 
 namespace Playable.Mac.Views.TrackControl.EqControl
 {
@@ -161,7 +162,7 @@ namespace Playable.Mac.Views.TrackControl.EqControl
         {
             // Fixed at 15 to match the 15-band equalizer. UpdateEqSliderValues indexes sliders by
             // band position.
-            var sliders = new NSSlider[15];
+            var sliders = new NSSlider[Track.EqBandCount];
             for (var i = 0; i < sliders.Length; i++)
             {
                 sliders[i] = GetNewSlider();
@@ -176,9 +177,9 @@ namespace Playable.Mac.Views.TrackControl.EqControl
             // on each slider, and the action routes to sliderValueChanged.
             return new Slider(new CGRect(0, 0, 3, SliderStackView.Frame.Height))
             {
-                MinValue = -96,
-                MaxValue = 0,
-                FloatValue = 0,
+                MinValue = ApplicationSettings.EqBandMinimumGain,
+                MaxValue = ApplicationSettings.EqBandMaximumGain,
+                FloatValue = ApplicationSettings.EqBandDefaultGain,
                 DragOnlyWhenOver = true,
                 Target = this,
                 Action = new ObjCRuntime.Selector("sliderValueChanged:")
@@ -213,7 +214,7 @@ namespace Playable.Mac.Views.TrackControl.EqControl
             }
             foreach (var band in SelectedTrackViewModel.EqBands)
             {
-                band.Gain = 0;
+                band.Gain = ApplicationSettings.EqBandDefaultGain;
             }
         }
 
@@ -283,7 +284,7 @@ namespace Playable.Mac.Views.TrackControl.EqControl
         {
             foreach (var slider in _sliders)
             {
-                slider.FloatValue = 0;
+                slider.FloatValue = ApplicationSettings.EqBandDefaultGain;
             }
 
             SetEnabled(false);

@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Foundation;
+using Playable.Application.Settings;
 using Playable.Common;
 using Playable.Mac.Controls;
 using Playable.Mac.Events;
@@ -86,8 +87,7 @@ namespace Playable.Mac.Views.TrackControl.TempoControl
         private const int _fineIncrement = 1;
 
         /// <summary>
-        /// Stepper step used with Shift held. It is also reused as the tempo minimum and as the
-        /// loop-count maximum, so changing it moves those limits too.
+        /// Stepper step used with Shift held.
         /// </summary>
         private const int _coarseIncrement = 10;
 
@@ -110,22 +110,21 @@ namespace Playable.Mac.Views.TrackControl.TempoControl
             base.AwakeFromNib();
 
             TempoField.ValueChanged += TempoField_ValueChanged;
-            // The tempo floor is the coarse step, 10 percent, so the range is 10 to 500 percent.
-            TempoField.MinValue = _coarseIncrement;
-            TempoField.MaxValue = 500;
-            TempoField.DefaultValue = 100;
+            TempoField.MinValue = ApplicationSettings.MinTempoPercentage;
+            TempoField.MaxValue = ApplicationSettings.MaxTempoPercentage;
+            TempoField.DefaultValue = ApplicationSettings.DefaultTempoPercentage;
 
             IncrementField.ValueChanged += IncrementFieldOnValueChanged;
             // The increment may be negative, which lets the automatic change slow the tempo down
             // as well as speed it up.
-            IncrementField.MinValue = -100;
-            IncrementField.MaxValue = 100;
-            IncrementField.DefaultValue = 1;
+            IncrementField.MinValue = ApplicationSettings.MinTempoIncrementPercentage;
+            IncrementField.MaxValue = ApplicationSettings.MaxTempoIncrementPercentage;
+            IncrementField.DefaultValue = ApplicationSettings.DefaultTempoIncrementPercentage;
 
             LoopCountField.ValueChanged += LoopCountFieldOnValueChanged;
-            LoopCountField.MinValue = 1;
-            LoopCountField.MaxValue = _coarseIncrement;
-            LoopCountField.DefaultValue = 1;
+            LoopCountField.MinValue = ApplicationSettings.MinTempoIncrementLoopCount;
+            LoopCountField.MaxValue = ApplicationSettings.MaxTempoIncrementLoopCount;
+            LoopCountField.DefaultValue = ApplicationSettings.DefaultTempoIncrementLoopCount;
 
             UpdateIncrementEnabled();
         }

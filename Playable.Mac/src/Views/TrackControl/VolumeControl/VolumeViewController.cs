@@ -5,10 +5,12 @@ using CoreAnimation;
 using CoreGraphics;
 using Playable.Application;
 using Playable.Application.Events;
+using Playable.Application.Settings;
 using Playable.Application.Track;
 using Playable.Application.Volume;
 using Playable.Common;
 using Playable.Common.DependencyInjection;
+using Playable.Domain;
 using Playable.Mac.Controls;
 using Playable.Mac.Extensions;
 using Playable.Mac.Styling;
@@ -39,7 +41,7 @@ namespace Playable.Mac.Views.TrackControl.VolumeControl
             base.ViewDidLoad();
             // Track gain runs from the slider minimum up to ×5. Master volume and pan keep their
             // designer ranges.
-            TrackVolumeSlider.MaxValue = 5d;
+            TrackVolumeSlider.MaxValue = (double)ApplicationSettings.MaxTrackGain;
 
             // Bound in ViewDidLoad, unlike the other controllers, because the update methods write
             // to outlets immediately.
@@ -151,7 +153,7 @@ namespace Playable.Mac.Views.TrackControl.VolumeControl
         
         private void UpdateTrackVolume()
         {
-            Gain = VolumeViewModel?.TrackGain ?? 1.0m;
+            Gain = VolumeViewModel?.TrackGain ?? Track.DefaultGain;
         }
 
         private void UpdatePanIsEnabled(bool isEnabled)
@@ -334,7 +336,7 @@ namespace Playable.Mac.Views.TrackControl.VolumeControl
             }
 
             // 1.0 is unity gain, the same default used when there is no view model.
-            VolumeViewModel.TrackGain = 1.0m;
+            VolumeViewModel.TrackGain = Track.DefaultGain;
         }
 
         // Gain

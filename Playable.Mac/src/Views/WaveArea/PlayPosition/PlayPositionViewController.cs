@@ -31,13 +31,13 @@ namespace Playable.Mac.Views.WaveArea.PlayPosition
         /// </summary>
         private void MouseDown(object sender, LocationInViewEventArgs e)
         {
-            var transportViewHitArgs = new TransportViewHitMessageArgs((double)e.LocationInView.X);
+            var transportViewHitArgs = new TransportViewHitMessageArgs(e.LocationInView.X);
             Message<TransportViewHitMessage, TransportViewHitMessageArgs>.Instance.Send(transportViewHitArgs);
         }
 
         private void MouseDragged(object sender, LocationInViewEventArgs e)
         {
-            var transportViewDraggedArgs = new TransportViewDraggedMessageArgs((double)e.LocationInView.X);
+            var transportViewDraggedArgs = new TransportViewDraggedMessageArgs(e.LocationInView.X);
             Message<TransportViewDraggedMessage, TransportViewDraggedMessageArgs>.Instance.Send(transportViewDraggedArgs);
         }
 

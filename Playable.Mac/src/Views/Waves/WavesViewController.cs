@@ -23,9 +23,6 @@ namespace Playable.Mac.Views.Waves
 
     public WaveCollectionViewDataSource Datasource { get; set; }
 
-    /// <summary>
-    /// Not used by the shown code.
-    /// </summary>
     CancellationTokenSource _showLoadingIndicatorCancellationTokenSource;
 
     private IWavesViewModel WavesViewModel

@@ -108,7 +108,7 @@ namespace Playable.Mac.Views.WaveArea.TimeSelection
 
             _startLine = new LineView(View, "Time Selection Start")
             {
-                LineWidth = 1.25f,
+                LineWidth = Styling.Constants.ThinLineWidth,
                 Color = Styling.CurrentTheme.SelectionStartLineColor.CGColor,
                 IsDraggable = true,
                 HandleAlignment = VerticalAlignment.Top,
@@ -121,7 +121,7 @@ namespace Playable.Mac.Views.WaveArea.TimeSelection
 
             _endLine = new LineView(View, "Time Selection End")
             {
-                LineWidth = 1.25f,
+                LineWidth = Styling.Constants.ThinLineWidth,
                 Color = Styling.CurrentTheme.SelectionEndLineColor.CGColor,
                 IsDraggable = true,
                 HandleAlignment = VerticalAlignment.Top,

@@ -41,6 +41,12 @@ namespace Playable.Tests
             Environment.SetEnvironmentVariable("TMPDIR", Directory.CreateDirectory(Path.Combine(Home, "tmp")).FullName);
             Environment.SetEnvironmentVariable("PLAYABLE_API_URL", ClosedPortUrl);
             Directory.CreateDirectory(Input);
+            // A test runs on a pool thread and sleeps there while it waits for the program, and the
+            // test host's socket loop holds another. On two cores that is all the workers the pool
+            // lets run, so the program's timer ticks (the play position) waited until it added one,
+            // up to a second. With more workers at hand they run on time.
+            ThreadPool.GetMinThreads(out var workerThreads, out var completionPortThreads);
+            ThreadPool.SetMinThreads(Math.Max(workerThreads, 8), completionPortThreads);
             AppDomain.CurrentDomain.ProcessExit += (sender, e) => { try { Directory.Delete(Home, true); } catch (IOException) { } };
             new Thread(MainQueue.Run) { IsBackground = true, Name = "Main" }.Start();
             SpinWait.SpinUntil(() => !MainQueue.IsMainThread);
